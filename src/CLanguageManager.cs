@@ -1,0 +1,214 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Xml;
+using System.Xml.Linq;
+using TMPro;
+using UnityEngine;
+
+public class CLanguageManager : MonoBehaviour
+{
+    public enum eLocLanguages
+    {
+        LANG_ENGLISH,
+        LANG_FRENCH,
+        LANG_ITALIAN,
+        LANG_GERMAN,
+        LANG_SPANISH,
+        LANG_PORTUGUESE,
+        LANG_RUSSIAN,
+        LANG_CHINESE,
+        NUM_LANGUAGES
+    }
+
+    public TMP_FontAsset latinFont;
+
+    public TMP_FontAsset cyrillicFont;
+
+    public float cyrillicSizeTweak;
+
+    public TMP_FontAsset chineseFont;
+
+    public float chineseSizeTweak;
+
+    public TMP_FontAsset fixedWidthNumberFont;
+
+    public float fixedWidthNumberSizeTweak;
+
+    [HideInInspector]
+    public eLocLanguages CurrentLanguage;
+
+    [HideInInspector]
+    public List<CLocText> LocTexts;
+
+    /// <summary>
+    /// Ordered with Chinese before Russian, which is the reverse of the eLocLanguages order. Do not
+    /// index this array by CurrentLanguage without accounting for that.
+    /// </summary>
+    public string[] LanguageNames = new string[8] { "english", "french", "italian", "german", "spanish", "portuguese", "chinese", "russian" };
+
+    private CGame game;
+
+    public void Initialize(CGame _game)
+    {
+        game = _game;
+        LocTexts = new List<CLocText>();
+    }
+
+    public void PostInitialize()
+    {
+        // The saved int is cast to the enum unchecked and also used as a toggle index. A value out
+        // of range for LanguageToggles throws here.
+        CurrentLanguage = (eLocLanguages)game.SaveManager.Save.Language;
+        game.MenuManager.menuFrontEnd.menuSettings.LanguageToggles[(int)CurrentLanguage].isOn = true;
+    }
+
+    public void DebugOutput()
+    {
+    }
+
+    /// <summary>
+    /// Snapshots the current text and size as the English key. Call this before any translation is
+    /// applied, or the key will not match the table.
+    /// </summary>
+    public void AddLocTexts(TextMeshProUGUI[] texts)
+    {
+        for (int i = 0; i < texts.Length; i++)
+        {
+            TextMeshProUGUI val = texts[i];
+            CLocText cLocText = new CLocText();
+            cLocText.String = val.text;
+            cLocText.Size = val.fontSize;
+            cLocText.Element = val;
+            LocTexts.Add(cLocText);
+        }
+    }
+
+    /// <summary>
+    /// Reloads and parses the whole localization XML on every call. If no row's english attribute
+    /// matches, it falls back to the English string in the Latin font at base size.
+    /// </summary>
+    public void LocalizeDynamicString(string english, CLocText locText)
+    {
+        bool flag = false;
+        TextAsset val = (TextAsset)((Object)Resources.Load("Localization/Localization", typeof(TextAsset)));
+        MemoryStream input = new MemoryStream(val.bytes);
+        using (XmlReader source = XmlReader.Create(input))
+        {
+            XDocument xDocument = XDocument.Load(source);
+            foreach (XElement item in xDocument.Element((XName)"strings").Elements())
+            {
+                // Every row must carry an english attribute, or Value throws on null.
+                if (item.Attribute((XName)"english").Value == english)
+                {
+                    flag = true;
+                    setElementString(item, locText);
+                    break;
+                }
+            }
+        }
+        val = null;
+        input.Dispose();
+        if (!flag)
+        {
+            locText.Element.font = latinFont;
+            locText.Element.fontSize = locText.Size;
+            locText.Element.text = english;
+        }
+    }
+
+    public void ChangeLanguage(eLocLanguages language)
+    {
+        CurrentLanguage = language;
+        game.SaveManager.Save.Language = (int)CurrentLanguage;
+        // The language is saved before the texts are updated, so the choice persists even if a
+        // lookup fails partway.
+        TextAsset val = (TextAsset)((Object)Resources.Load("Localization/Localization", typeof(TextAsset)));
+        MemoryStream memoryStream = new MemoryStream(val.bytes);
+        using (XmlReader source = XmlReader.Create(memoryStream))
+        {
+            XDocument xDocument = XDocument.Load(source);
+            for (int i = 0; i < LocTexts.Count; i++)
+            {
+                CLocText locText = LocTexts[i];
+                // A linear scan of all rows for each registered text, taking the first match.
+                // Texts with no row keep their current wording and font.
+                foreach (XElement item in xDocument.Element((XName)"strings").Elements())
+                {
+                    if (locText.String == item.Attribute((XName)"english").Value)
+                    {
+                        setElementString(item, locText);
+                        break;
+                    }
+                }
+            }
+        }
+        val = null;
+        memoryStream.Dispose();
+    }
+
+    private void setElementString(XElement translation, CLocText locText)
+    {
+        switch (CurrentLanguage)
+        {
+            case eLocLanguages.LANG_ENGLISH:
+                locText.Element.font = latinFont;
+                locText.Element.fontSize = locText.Size;
+                locText.Element.text = translation.Attribute((XName)"english").Value;
+                break;
+            case eLocLanguages.LANG_FRENCH:
+                locText.Element.font = latinFont;
+                locText.Element.fontSize = locText.Size;
+                locText.Element.text = translation.Attribute((XName)"french").Value;
+                break;
+            case eLocLanguages.LANG_ITALIAN:
+                locText.Element.font = latinFont;
+                locText.Element.fontSize = locText.Size;
+                locText.Element.text = translation.Attribute((XName)"italian").Value;
+                break;
+            case eLocLanguages.LANG_GERMAN:
+                locText.Element.font = latinFont;
+                locText.Element.fontSize = locText.Size;
+                locText.Element.text = translation.Attribute((XName)"german").Value;
+                break;
+            case eLocLanguages.LANG_SPANISH:
+                locText.Element.font = latinFont;
+                locText.Element.fontSize = locText.Size;
+                locText.Element.text = translation.Attribute((XName)"spanish").Value;
+                break;
+            case eLocLanguages.LANG_PORTUGUESE:
+                locText.Element.font = latinFont;
+                locText.Element.fontSize = locText.Size;
+                locText.Element.text = translation.Attribute((XName)"portuguese").Value;
+                break;
+            case eLocLanguages.LANG_RUSSIAN:
+                // An untranslated row repeats the English text. It then keeps the Latin font and
+                // base size, since the Cyrillic or Chinese font and its size tweak are not
+                // applied.
+                if (translation.Attribute((XName)"russian").Value != translation.Attribute((XName)"english").Value)
+                {
+                    locText.Element.font = cyrillicFont;
+                    locText.Element.fontSize = locText.Size + cyrillicSizeTweak;
+                }
+                else
+                {
+                    locText.Element.font = latinFont;
+                    locText.Element.fontSize = locText.Size;
+                }
+                locText.Element.text = translation.Attribute((XName)"russian").Value;
+                break;
+            case eLocLanguages.LANG_CHINESE:
+                if (translation.Attribute((XName)"chinese").Value != translation.Attribute((XName)"english").Value)
+                {
+                    locText.Element.font = chineseFont;
+                    locText.Element.fontSize = locText.Size + chineseSizeTweak;
+                }
+                else
+                {
+                    locText.Element.font = latinFont;
+                    locText.Element.fontSize = locText.Size;
+                }
+                locText.Element.text = translation.Attribute((XName)"chinese").Value;
+                break;
+        }
+    }
+}
