@@ -244,7 +244,7 @@ public class CCameraManager : MonoBehaviour
 		ChangeProfile(prePauseCameraProfile, prePauseCameraState, 0f, prePauseLookAtSkater);
 	}
 
-	public void ChangeProfile(eCameraProfile _cameraProfile, eCameraState state, float _transitionTime, bool _lookAtSkater)
+	public void ChangeProfile(eCameraProfile _cameraProfile, eCameraState state, float _transitionTime, bool _lookAtSkater = false)
 	{
 		// On entering OVERRIDE the camera is unparented so it stays in world space. The follow
 		// rig's position plus the old local offset becomes its world position. Once the parent is
@@ -342,7 +342,7 @@ public class CCameraManager : MonoBehaviour
 		}
 	}
 
-	public void SetState(eCameraState cameraState, float _transitionTime, bool _lookAtSkater)
+	public void SetState(eCameraState cameraState, float _transitionTime, bool _lookAtSkater = false)
 	{
 		CameraState = cameraState;
 		// Under OVERRIDE, plain state changes such as speed-tier updates only store the state and
@@ -366,32 +366,32 @@ public class CCameraManager : MonoBehaviour
 		}
 		else if (CameraState == eCameraState.CAM_VERT)
 		{
-			if (game.skater.SpeedIndex == CSkater.eSpeedIndex.TIER1)
+			if (game.skater.SpeedIndex == (int)CSkater.eSpeedIndex.TIER1)
 			{
 				destinationNode = currentCamProfile.Tier1VertNode;
 			}
-			else if (game.skater.SpeedIndex == CSkater.eSpeedIndex.TIER2)
+			else if (game.skater.SpeedIndex == (int)CSkater.eSpeedIndex.TIER2)
 			{
 				destinationNode = currentCamProfile.Tier2VertNode;
 			}
-			else if (game.skater.SpeedIndex == CSkater.eSpeedIndex.TIER3)
+			else if (game.skater.SpeedIndex == (int)CSkater.eSpeedIndex.TIER3)
 			{
 				destinationNode = currentCamProfile.Tier3VertNode;
 			}
 		}
 		else if (CameraState == eCameraState.CAM_EXITVERT)
 		{
-			if (game.skater.SpeedIndex == CSkater.eSpeedIndex.TIER1)
+			if (game.skater.SpeedIndex == (int)CSkater.eSpeedIndex.TIER1)
 			{
 				// Facing is read once, when the state is set. If the skater turns mid-state, the
 				// camera does not switch nodes until SetState is called again.
 				destinationNode = ((game.skater.HorizontalDirection > 0) ? currentCamProfile.Tier1Node : currentCamProfile.Tier1BackwardsNode);
 			}
-			else if (game.skater.SpeedIndex == CSkater.eSpeedIndex.TIER2)
+			else if (game.skater.SpeedIndex == (int)CSkater.eSpeedIndex.TIER2)
 			{
 				destinationNode = ((game.skater.HorizontalDirection > 0) ? currentCamProfile.Tier2Node : currentCamProfile.Tier2BackwardsNode);
 			}
-			else if (game.skater.SpeedIndex == CSkater.eSpeedIndex.TIER3)
+			else if (game.skater.SpeedIndex == (int)CSkater.eSpeedIndex.TIER3)
 			{
 				destinationNode = ((game.skater.HorizontalDirection > 0) ? currentCamProfile.Tier3Node : currentCamProfile.Tier3BackwardsNode);
 			}
@@ -746,7 +746,7 @@ public class CCameraManager : MonoBehaviour
 		// follows whether the preset allows shadows.
 		if (game.SaveManager.Save.ShadowsOn)
 		{
-			if (game.GameState == CGame.eGameState.GAMESTATE_GAME)
+			if (game.GameState == CGame.eGameState.GAME_PLAY)
 			{
 				game.ToggleGameElement(CGame.eElementType.SHADOWS, cQualitySettingsProfile.shadows > ShadowQuality.Disable);
 				game.SaveManager.Save.ShadowsOn = cQualitySettingsProfile.shadows > ShadowQuality.Disable;

@@ -20,6 +20,14 @@ public class CCity
 [System.Serializable]
 public class CSpot
 {
+	// Values of GoalTier: 0 to 2 goals done give TIER_01, 3 to 5 TIER_02, 6 or more TIER_03.
+	public enum eGoalTier
+	{
+		TIER_01,
+		TIER_02,
+		TIER_03
+	}
+
 	public string DisplayName;
 	
 	public ObscuredInt Index;

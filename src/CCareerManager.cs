@@ -48,11 +48,11 @@ public class CCareerManager : MonoBehaviour
   /// <summary>
   /// City 0, spot 0 is treated as basic training only in career mode.
   /// </summary>
-  public ObscuredBool InTraining { get { return game.GameMode == CGame.eGameMode.CAREER && CurrentCityIndex == 0 && CurrentSpotIndex == 0; } }
+  public ObscuredBool InTraining { get { return game.GameMode == CGame.eGameMode.MODE_CAREER && CurrentCityIndex == 0 && CurrentSpotIndex == 0; } }
   /// <summary>
   /// Advanced training is city 0, spot 1, and only while that spot is still at goal tier 0.
   /// </summary>
-  public ObscuredBool InAdvancedTraining { get { return game.GameMode == CGame.eGameMode.CAREER && CurrentCityIndex == 0 && CurrentSpotIndex == 1 && CurrentSpot.GoalTier == 0; } }
+  public ObscuredBool InAdvancedTraining { get { return game.GameMode == CGame.eGameMode.MODE_CAREER && CurrentCityIndex == 0 && CurrentSpotIndex == 1 && CurrentSpot.GoalTier == 0; } }
   ObscuredInt recordScore;
   ObscuredInt recordCombo;
   public ObscuredInt RecordScore { get { return recordScore; } }
@@ -399,7 +399,7 @@ public class CCareerManager : MonoBehaviour
           spot.LevelType = CCareerManager.eLevelType.SESSION;
 
         // Check if we're reading data or writing it
-        if (game.SaveManager.DataState == CSaveManager.eCareerSaveDataState.READY)
+        if (game.SaveManager.DataState == CSaveManager.eDataState.IN_SAVEFILE)
         {
           // grab from save file
           spot.SaveSpot = game.SaveManager.Save.Spots[spot.LevelName];
@@ -489,7 +489,7 @@ public class CCareerManager : MonoBehaviour
           goal.Index = currentGoalIndexRunning;
 
           // priortize save data goals
-          if (game.SaveManager.DataState == CSaveManager.eCareerSaveDataState.READY)
+          if (game.SaveManager.DataState == CSaveManager.eDataState.IN_SAVEFILE)
           {
             // check against save file
             goal.Completed = spot.SaveSpot.Goals[currentGoalIndexRunning];
@@ -556,7 +556,7 @@ public class CCareerManager : MonoBehaviour
         spotGoals.SetTiers();
 
         // record-keep scores
-        if (game.SaveManager.DataState == CSaveManager.eCareerSaveDataState.READY)
+        if (game.SaveManager.DataState == CSaveManager.eDataState.IN_SAVEFILE)
         {
           spot.HighScore = spot.SaveSpot.RecordScore;
           spot.HighCombo = spot.SaveSpot.RecordCombo;

@@ -58,7 +58,7 @@ public class CCasItem {
 		bool beenUnlocked = false;
 		bool beenPurchased = false;
 
-		if (game.SaveManager.DataState == CSaveManager.eSaveDataState.LOADED) {
+		if (game.SaveManager.DataState == CSaveManager.eDataState.IN_SAVEFILE) {
             // Assumes a loaded save already holds an entry for this id; a missing key makes the
             // dictionary indexer throw.
             saveCas = game.SaveManager.Save.Cas[id];

@@ -509,7 +509,7 @@ public class CContainer : MonoBehaviour
 	// =============================================================================================================================================
 
 	// Method instantiates all the container's objects.
-	public void Load(bool unloadUntracked, CEndlessPiece _endlessPiece)
+	public void Load(bool unloadUntracked, CEndlessPiece _endlessPiece = null)
 	{
 		// Decided before Unload so the children are still cleared before the container is
 		// destroyed.

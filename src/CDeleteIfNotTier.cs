@@ -23,10 +23,10 @@ public class CDeleteIfNotTier : MonoBehaviour
         {
             CEndlessManager.ePieceTier tier;
 
-			if (game.GameMode == CGame.eGameMode.MODE_CAREER_3D)
+			if (game.GameMode == CGame.eGameMode.MODE_CAREER)
 			{
                 // GoalTier is cast directly, so its values must line up with ePieceTier.
-                tier = (CEndlessManager.ePieceTier)game.CareerManager.CurrentSpot.GoalTier;
+                tier = (CEndlessManager.ePieceTier)(int)game.CareerManager.CurrentSpot.GoalTier;
             }
             else
 			{

@@ -355,7 +355,7 @@ public class CEndlessManager: MonoBehaviour
 	public void LoadLevel()
 	{
 		// analytics to track "first endless run" etc
-		if( game.ContinueContext == CGame.eContinueContext.SKATE )
+		if( game.ContinueContext == CGame.eContinueContext.NONE )
 		{
 			if( game.SaveManager.Save.FirstEndless )
 			{
@@ -453,7 +453,7 @@ public class CEndlessManager: MonoBehaviour
 
 	private void streamTier( ePendingStreamType streamType, CCheckpoint.eLocation _firstLeftLocation, CCheckpoint.eLocation _firstRightLocation )
 	{
-		if( game.GameMode == CGame.eGameMode.CAREER )
+		if( game.GameMode == CGame.eGameMode.MODE_CAREER )
 			return;
 
 		firstLeftLocation = _firstLeftLocation;
@@ -672,7 +672,7 @@ public class CEndlessManager: MonoBehaviour
 	{
 		currentPiece = _currentPiece;
 
-		if( game.skater.HorizontalDirection == CSkater.eHorizontalDirection.HORZ_RIGHT )
+		if( game.skater.HorizontalDirection == (int)CSkater.eHorizontalDirection.HORZ_RIGHT )
 		{
 			horizontalPieceIndex++;
 		}
@@ -698,11 +698,11 @@ public class CEndlessManager: MonoBehaviour
 			game.skater.tierTransitionRightSpeedIndex = game.skater.SpeedIndex; // when you transition to the next tier i am going right
 			game.skater.tierTransitionLeftSpeedIndex = game.skater.SpeedIndex; // when you transition to the next tier i am going left
 			
-			if( game.skater.SpeedIndex < 2 && game.skater.HorizontalDirection == CSkater.eHorizontalDirection.HORZ_RIGHT ) // increment speed when transitioning right
+			if( game.skater.SpeedIndex < 2 && game.skater.HorizontalDirection == (int)CSkater.eHorizontalDirection.HORZ_RIGHT ) // increment speed when transitioning right
 			{
 				game.skater.tierTransitionRightSpeedIndex = game.skater.SpeedIndex + 1;
 			}
-			else if( game.skater.SpeedIndex > 0 && game.skater.HorizontalDirection == CSkater.eHorizontalDirection.HORZ_LEFT ) // drop speed when transitioning left
+			else if( game.skater.SpeedIndex > 0 && game.skater.HorizontalDirection == (int)CSkater.eHorizontalDirection.HORZ_LEFT ) // drop speed when transitioning left
 			{
 				game.skater.tierTransitionLeftSpeedIndex = game.skater.SpeedIndex - 1;
 			}
@@ -970,7 +970,7 @@ public class CEndlessManager: MonoBehaviour
 		}
 
 		// below copied from CCareerManager
-		if( game.GameMode == CGame.eGameMode.CAREER ) // should never get here because we don't do the layer switches in career mode anymore
+		if( game.GameMode == CGame.eGameMode.MODE_CAREER ) // should never get here because we don't do the layer switches in career mode anymore
 		{
 			game.CareerManager.SwitchLayer( layerTransitionTrigger );
 			return;
@@ -981,7 +981,7 @@ public class CEndlessManager: MonoBehaviour
 		// reset goal time-limits
 		game.GoalManager.OnTransition();
 
-		if( game.skater.VerticalDirection == CSkater.eVerticalDirection.VERT_UP )
+		if( game.skater.VerticalDirection == (int)CSkater.eVerticalDirection.VERT_UP )
 		{
 			// copied from CCity
 			game.SoundManager.DoSoundTrigger( CSoundManager.eSoundTrigger.CROSS_LAYERUP );
@@ -1002,7 +1002,7 @@ public class CEndlessManager: MonoBehaviour
 				firstLeftLocation = CCheckpoint.eLocation.UP_LEFT;
 				firstRightLocation = CCheckpoint.eLocation.UP_RIGHT;
 
-				if( game.skater.HorizontalDirection == CSkater.eHorizontalDirection.HORZ_RIGHT ) // set up respawn params based on the next layer
+				if( game.skater.HorizontalDirection == (int)CSkater.eHorizontalDirection.HORZ_RIGHT ) // set up respawn params based on the next layer
 					game.RespawnPoint = currentPiece.upperRightExit;
 				else
 					game.RespawnPoint = currentPiece.upperLeftExit;
@@ -1012,7 +1012,7 @@ public class CEndlessManager: MonoBehaviour
 				firstLeftLocation = CCheckpoint.eLocation.LEFT;
 				firstRightLocation = CCheckpoint.eLocation.RIGHT;
 
-				if( game.skater.HorizontalDirection == CSkater.eHorizontalDirection.HORZ_RIGHT ) // set up respawn params based on the next layer
+				if( game.skater.HorizontalDirection == (int)CSkater.eHorizontalDirection.HORZ_RIGHT ) // set up respawn params based on the next layer
 					game.RespawnPoint = currentPiece.rightExit;
 				else
 					game.RespawnPoint = currentPiece.leftExit;
@@ -1039,7 +1039,7 @@ public class CEndlessManager: MonoBehaviour
 				firstLeftLocation = CCheckpoint.eLocation.DOWN_LEFT;
 				firstRightLocation = CCheckpoint.eLocation.DOWN_RIGHT;
 
-				if( game.skater.HorizontalDirection == CSkater.eHorizontalDirection.HORZ_RIGHT ) // set up respawn params based on the next layer
+				if( game.skater.HorizontalDirection == (int)CSkater.eHorizontalDirection.HORZ_RIGHT ) // set up respawn params based on the next layer
 					game.RespawnPoint = currentPiece.lowerRightExit;
 				else
 					game.RespawnPoint = currentPiece.lowerLeftExit;
@@ -1049,7 +1049,7 @@ public class CEndlessManager: MonoBehaviour
 				firstLeftLocation = CCheckpoint.eLocation.LEFT;
 				firstRightLocation = CCheckpoint.eLocation.RIGHT;
 
-				if( game.skater.HorizontalDirection == CSkater.eHorizontalDirection.HORZ_RIGHT ) // set up respawn params based on the next layer
+				if( game.skater.HorizontalDirection == (int)CSkater.eHorizontalDirection.HORZ_RIGHT ) // set up respawn params based on the next layer
 					game.RespawnPoint = currentPiece.rightExit;
 				else
 					game.RespawnPoint = currentPiece.leftExit;
@@ -1059,33 +1059,33 @@ public class CEndlessManager: MonoBehaviour
 		switch( layerTransitionTrigger.layerDivision )
 		{
 			case CTriggerLayerTransition.eLayerTransition.SPACE_CLOUDS:
-				if( CurrentLayer == eLayer.SPACE && game.skater.VerticalDirection == CSkater.eVerticalDirection.VERT_DOWN)
+				if( CurrentLayer == eLayer.SPACE && game.skater.VerticalDirection == (int)CSkater.eVerticalDirection.VERT_DOWN)
 					CurrentLayer = eLayer.CLOUDS;
-				else if( CurrentLayer == eLayer.CLOUDS && game.skater.VerticalDirection == CSkater.eVerticalDirection.VERT_UP)
+				else if( CurrentLayer == eLayer.CLOUDS && game.skater.VerticalDirection == (int)CSkater.eVerticalDirection.VERT_UP)
 					CurrentLayer = eLayer.SPACE;
 				break;
 			case CTriggerLayerTransition.eLayerTransition.CLOUDS_ROOFTOPS:
-				if( CurrentLayer == eLayer.CLOUDS && game.skater.VerticalDirection == CSkater.eVerticalDirection.VERT_DOWN)
+				if( CurrentLayer == eLayer.CLOUDS && game.skater.VerticalDirection == (int)CSkater.eVerticalDirection.VERT_DOWN)
 					CurrentLayer = eLayer.ROOFTOPS;
-				else if( CurrentLayer == eLayer.ROOFTOPS && game.skater.VerticalDirection == CSkater.eVerticalDirection.VERT_UP)
+				else if( CurrentLayer == eLayer.ROOFTOPS && game.skater.VerticalDirection == (int)CSkater.eVerticalDirection.VERT_UP)
 					CurrentLayer = eLayer.CLOUDS;
 				break;
 			case CTriggerLayerTransition.eLayerTransition.ROOFTOPS_STREETS:
-				if( CurrentLayer == eLayer.ROOFTOPS && game.skater.VerticalDirection == CSkater.eVerticalDirection.VERT_DOWN)
+				if( CurrentLayer == eLayer.ROOFTOPS && game.skater.VerticalDirection == (int)CSkater.eVerticalDirection.VERT_DOWN)
 					CurrentLayer = eLayer.STREETS;
-				else if( CurrentLayer == eLayer.STREETS && game.skater.VerticalDirection == CSkater.eVerticalDirection.VERT_UP)
+				else if( CurrentLayer == eLayer.STREETS && game.skater.VerticalDirection == (int)CSkater.eVerticalDirection.VERT_UP)
 					CurrentLayer = eLayer.ROOFTOPS;
 				break;
 			case CTriggerLayerTransition.eLayerTransition.STREETS_SUBWAYS:
-				if( CurrentLayer == eLayer.STREETS && game.skater.VerticalDirection == CSkater.eVerticalDirection.VERT_DOWN)
+				if( CurrentLayer == eLayer.STREETS && game.skater.VerticalDirection == (int)CSkater.eVerticalDirection.VERT_DOWN)
 					CurrentLayer = eLayer.SUBWAYS;
-				else if( CurrentLayer == eLayer.SUBWAYS && game.skater.VerticalDirection == CSkater.eVerticalDirection.VERT_UP)
+				else if( CurrentLayer == eLayer.SUBWAYS && game.skater.VerticalDirection == (int)CSkater.eVerticalDirection.VERT_UP)
 					CurrentLayer = eLayer.STREETS;
 				break;
 			case CTriggerLayerTransition.eLayerTransition.SUBWAYS_MINES:
-				if( CurrentLayer == eLayer.SUBWAYS && game.skater.VerticalDirection == CSkater.eVerticalDirection.VERT_DOWN)
+				if( CurrentLayer == eLayer.SUBWAYS && game.skater.VerticalDirection == (int)CSkater.eVerticalDirection.VERT_DOWN)
 					CurrentLayer = eLayer.MINES;
-				else if( CurrentLayer == eLayer.MINES && game.skater.VerticalDirection == CSkater.eVerticalDirection.VERT_UP)
+				else if( CurrentLayer == eLayer.MINES && game.skater.VerticalDirection == (int)CSkater.eVerticalDirection.VERT_UP)
 					CurrentLayer = eLayer.SUBWAYS;
 				break;
 		}
@@ -1111,7 +1111,7 @@ public class CEndlessManager: MonoBehaviour
 		// reset goal time-limits
 		game.GoalManager.OnTransition();
 
-		if( game.skater.HorizontalDirection == CSkater.eHorizontalDirection.HORZ_RIGHT )
+		if( game.skater.HorizontalDirection == (int)CSkater.eHorizontalDirection.HORZ_RIGHT )
 		{
 			game.SoundManager.DoSoundTrigger( CSoundManager.eSoundTrigger.CROSS_TIERUP );
 

@@ -185,9 +185,9 @@ public class CEndlessPiece : MonoBehaviour
         // Peds
         if (game.CasManager.SpawnPedestrians)
         {
-            // From PHASE3 upward pedestrians are hidden, and the lists gathered in Initialize are
+            // From TIER_03 upward pedestrians are hidden, and the lists gathered in Initialize are
             // not used.
-            if (game.EndlessManager.CurrentTier >= CEndlessManager.eTier.PHASE3)
+            if (game.EndlessManager.CurrentTier >= CEndlessManager.ePieceTier.TIER_03)
             {
                 game.CasManager.HidePedestriansForHighEndlessTiers();
             }

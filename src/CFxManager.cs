@@ -176,7 +176,7 @@ public class CFxManager : MonoBehaviour
 
     public void SetTrailsForState( CSkater.eSkaterState state )
     {
-        if ( state == CSkater.eSkaterState.MENU )
+        if ( state == CSkater.eSkaterState.SKATER_MENU )
         {
             trailProfile = eSkaterTrailProfile.MENU;
 

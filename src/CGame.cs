@@ -152,7 +152,8 @@ public class CGame : MonoBehaviour
     {
         GAME_LOAD,
         GAME_MENU,
-        GAME_PLAY
+        GAME_PLAY,
+        GAME_BOOT // never entered here: the scene-boot state of another version, so tests against it stay false
     }
 
     public enum eContinueContext
@@ -1119,9 +1120,9 @@ public class CGame : MonoBehaviour
 
         if (visualizeStance == true)
         {
-            // Non-regular stance mirrors the model on the Z axis. In the shop menu and outfits
+            // Non-regular stance mirrors the model on the Z axis. In the main menu and outfits
             // cameras it is also turned 180 degrees, so it keeps facing the camera.
-            if (this.skater.Stance == CSkater.eStance.STANCE_REGULAR)
+            if (this.skater.Stance == CSkater.eStance.REGULAR)
             {
                 this.CasManager.skateshopCasModel.gameObject.transform.localScale = Vector3.one;
             }
@@ -1129,7 +1130,7 @@ public class CGame : MonoBehaviour
             {
                 this.CasManager.skateshopCasModel.gameObject.transform.localScale = new Vector3(1.0f, 1.0f, -1.0f);
 
-                if (skateshopCamera == CCameraManager.eCameraState.CAM_SKATESHOPMENU || skateshopCamera == CCameraManager.eCameraState.CAM_SHOPOUTFITS)
+                if (skateshopCamera == CCameraManager.eCameraState.CAM_MAINMENU || skateshopCamera == CCameraManager.eCameraState.CAM_SHOPOUTFITS)
                 {
                     this.CasManager.skateshopCasModel.gameObject.transform.Rotate(Vector3.up, 180.0f);
                 }
@@ -2284,7 +2285,8 @@ public class CGame : MonoBehaviour
     {
         MODE_CAREER,
         MODE_ENDLESS,
-        MODE_MULTIPLAYER
+        MODE_MULTIPLAYER,
+        MODE_FREEPLAY // never set here: a mode of another version, so tests against it stay false
     }
     #endregion
 

@@ -1558,11 +1558,11 @@ public class CGoalManager : MonoBehaviour
 
 	/// <summary>
 	/// Replaces all endless goals with up to three fresh ones. A cost of 0 is passed from
-	/// PostInitialize, and that first call is kept out of analytics by the GAME_FIRST check.
+	/// PostInitialize, and that first call is kept out of analytics by the GAME_LOAD check.
 	/// </summary>
 	public void SetEndlessGoals(int cost)
 	{
-		if (game.GameState != CGame.eGameState.GAME_FIRST)
+		if (game.GameState != CGame.eGameState.GAME_LOAD)
 		{
 			Analytics.CustomEvent("regenedEndlessGoals", new Dictionary<string, object>
 			{

@@ -315,7 +315,7 @@ public class CMenuAd : MonoBehaviour {
   }
 
   private bool trySetReview() {
-    if(!game.SaveManager.Save.CompletedReview && game.GameMode == CGame.eGameMode.CAREER && game.MenuManager.MenuState == CMenuManager.eMenuState.MENU_END && game.CareerManager.HitFinishLine && game.IsPlayerOverAdThreshold() && !game.CareerManager.CurrentSpot.Beaten) {
+    if(!game.SaveManager.Save.CompletedReview && game.GameMode == CGame.eGameMode.MODE_CAREER && game.MenuManager.MenuState == CMenuManager.eMenuState.MENU_END && game.CareerManager.HitFinishLine && game.IsPlayerOverAdThreshold() && !game.CareerManager.CurrentSpot.Beaten) {
       int goalsCompleted = 0;
       List<CGoal> goals = game.GoalManager.activeGoals;
       for(int i=0; i<goals.Count; i++) {
@@ -493,10 +493,10 @@ public class CMenuAd : MonoBehaviour {
     if(item.Type == CShopManager.eConsumableItemType.SHOP_GEMSPECIAL_S) {
       SpecialOfferGems.SetActive(true);
       SpecialOfferGemItem.SetActive(true);
-    } else if(item.Type >= CShopManager.eConsumableItemType.SHOP_COINSPECIAL_XS && item.Type <= CShopManager.eConsumableItemType.SHOP_COINSPECIAL_XL) {
+    } else if(item.Type >= CShopManager.eConsumableItemType.SHOP_COINSPECIAL_XXL && item.Type <= CShopManager.eConsumableItemType.SHOP_COINSPECIAL_S) {
       SpecialOfferCoins.SetActive(true);
       SpecialOfferCoinItem.SetActive(true);
-    } else if(item.Type >= CShopManager.eConsumableItemType.SHOP_DRINKSPECIAL_XS && item.Type <= CShopManager.eConsumableItemType.SHOP_DRINKSPECIAL_L) {
+    } else if(item.Type >= CShopManager.eConsumableItemType.SHOP_DRINKSPECIAL_L && item.Type <= CShopManager.eConsumableItemType.SHOP_DRINKSPECIAL_S) {
       SpecialOfferDrinks.SetActive(true);
       SpecialOfferDrinkItem.SetActive(true);
     }

@@ -102,7 +102,7 @@ public class CMenuEntryCareerCameras : MonoBehaviour
                 // Bypass mode, a missing or empty shot list, or career training skip straight to
                 // CLOSED. In that case the camera is never detached, so CLOSING must not be
                 // entered.
-                if (game.BypassEntryMenus || shots == null || shots.Count == 0 || (game.GameMode == CGame.eGameMode.CAREER && game.CareerManager.InTraining))
+                if (game.BypassEntryMenus || shots == null || shots.Count == 0 || (game.GameMode == CGame.eGameMode.MODE_CAREER && game.CareerManager.InTraining))
                 {
                     SetState(eCareerCamerasState.CAREERCAMERAS_CLOSED);
                 }

@@ -83,7 +83,7 @@ public class CMenuEntryLoading : MonoBehaviour
 
     private void updateRecords()
     {
-        if (game.GameMode == CGame.eGameMode.CAREER)
+        if (game.GameMode == CGame.eGameMode.MODE_CAREER)
         {
             // Values above 9 use a grouped format. The two-digit pattern would pad single digits,
             // for example 5 would show as "05", so those values are printed plainly.
@@ -170,7 +170,7 @@ public class CMenuEntryLoading : MonoBehaviour
                     game.MusicManager.PauseGameMusic(true);
                 }
 
-                if (game.GameMode == CGame.eGameMode.CAREER)
+                if (game.GameMode == CGame.eGameMode.MODE_CAREER)
                 {
                     LoadingText.text = "Loading...";
                     LocationText.text = game.CareerManager.Cities[game.CareerManager.CurrentCityIndex].DisplayName + ": " + game.CareerManager.CurrentSpot.DisplayName;
@@ -209,7 +209,7 @@ public class CMenuEntryLoading : MonoBehaviour
                     if (menuEntry.EntryState == CMenuEntry.eEntryState.ENTRY_LOADING)
                     {
                         tierIndex = game.skater.StartSpeedIndex;
-                        layerIndex = game.EndlessManager.StartLayer;
+                        layerIndex = (int)game.EndlessManager.StartLayer;
                     }
                     else
                     {
@@ -282,7 +282,7 @@ public class CMenuEntryLoading : MonoBehaviour
 
                 // Career mode always moves on to the intro cameras. Endless mode goes to the HUD
                 // from ENTRY, or just hides the panel when opened elsewhere.
-                if (game.GameMode == CGame.eGameMode.CAREER)
+                if (game.GameMode == CGame.eGameMode.MODE_CAREER)
                 {
                     menuEntry.SetState(CMenuEntry.eEntryState.ENTRY_CAREERCAMERAS);
                 }

@@ -65,7 +65,7 @@ public class CMenuEntrySpotItemButton : MonoBehaviour {
         // 12500 as 12,500.
         this.PurchaseCostText.text = string.Format("{0:0,0}", (int)this.spot.PurchaseCost);
 
-        if (this.spot.LevelType == CSpot.eLevelType.FINISHLINE) {
+        if (this.spot.LevelType == CCareerManager.eLevelType.FINISHLINE) {
             this.LevelType.sprite = this.menuEntrySpot.FinishLineSprite;
             this.SessionPanel.SetActive(false);
         } else {
@@ -152,7 +152,7 @@ public class CMenuEntrySpotItemButton : MonoBehaviour {
 
                     // The current tier is highlighted, earlier tiers show completed and later
                     // tiers show locked.
-                    if (spot.GoalTier == CSpot.eGoalTier.TIER_01) {
+                    if (spot.GoalTier == (int)CSpot.eGoalTier.TIER_01) {
                         GoalTier01[(int)eGoalTierLayers.HIGHLIGHT].gameObject.SetActive(true);
                         GoalTier01[(int)eGoalTierLayers.LOCKED].gameObject.SetActive(false);
                         GoalTier01[(int)eGoalTierLayers.UNLOCKED].gameObject.SetActive(unlockedGoals == 0);
@@ -173,7 +173,7 @@ public class CMenuEntrySpotItemButton : MonoBehaviour {
                         GoalTier03[(int)eGoalTierLayers.SECOND].gameObject.SetActive(false);
                         GoalTier03[(int)eGoalTierLayers.UNLOCKED].gameObject.SetActive(false);
                         GoalTier03[(int)eGoalTierLayers.COMPLETED].gameObject.SetActive(false);
-                    } else if (spot.GoalTier == CSpot.eGoalTier.TIER_02) {
+                    } else if (spot.GoalTier == (int)CSpot.eGoalTier.TIER_02) {
                         GoalTier01[(int)eGoalTierLayers.HIGHLIGHT].gameObject.SetActive(false);
                         GoalTier01[(int)eGoalTierLayers.LOCKED].gameObject.SetActive(false);
                         GoalTier01[(int)eGoalTierLayers.FIRST].gameObject.SetActive(false);
@@ -194,7 +194,7 @@ public class CMenuEntrySpotItemButton : MonoBehaviour {
                         GoalTier03[(int)eGoalTierLayers.SECOND].gameObject.SetActive(false);
                         GoalTier03[(int)eGoalTierLayers.UNLOCKED].gameObject.SetActive(false);
                         GoalTier03[(int)eGoalTierLayers.COMPLETED].gameObject.SetActive(false);
-                    } else if (spot.GoalTier == CSpot.eGoalTier.TIER_03) {
+                    } else if (spot.GoalTier == (int)CSpot.eGoalTier.TIER_03) {
                         GoalTier01[(int)eGoalTierLayers.HIGHLIGHT].gameObject.SetActive(false);
                         GoalTier01[(int)eGoalTierLayers.LOCKED].gameObject.SetActive(false);
                         GoalTier01[(int)eGoalTierLayers.FIRST].gameObject.SetActive(false);
@@ -259,7 +259,7 @@ public class CMenuEntrySpotItemButton : MonoBehaviour {
             // twice.
             if (pieceLayers[layerIndex].Tiers[tierIndex].LockedPieces.Contains(unlock.Id)) {
                 pieceLayers[layerIndex].Tiers[tierIndex].LockedPieces.Remove(unlock.Id);
-                pieceLayers[layerIndex].Tiers[tierIndex].Types[(int)CRoadPiece.ePieceType.NORMAL].Add(unlock.Id);
+                pieceLayers[layerIndex].Tiers[tierIndex].Types[(int)CEndlessManager.ePieceType.NORMAL].Add(unlock.Id);
             }
 
             UpdateSpotItem();

@@ -124,7 +124,7 @@ public class CMenuHeader : MonoBehaviour
 		{
 			// While paused in watch-and-continue, the back button is swapped for a back-and-play
 			// variant.
-			if (game.MenuManager.MenuState == CMenuManager.eMenuState.MENU_PAUSE && game.MenuManager.menuPause.PauseState == CMenuPause.ePauseState.PAUSE_GAME_WATCH_AND_CONTINUE)
+			if (game.MenuManager.MenuState == CMenuManager.eMenuState.MENU_PAUSE && game.MenuManager.menuPause.PauseState == CMenuPause.ePauseState.PAUSE_AD)
 			{
 				panelBack.SetActive(false);
 				panelBackPlay.SetActive(true);

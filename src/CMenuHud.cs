@@ -852,9 +852,9 @@ public class CMenuHud : MonoBehaviour {
             if (totalEndlessGoals >= game.RewardManager.TokensToNextEpicCrate) {
                 GetRewardsCrateEpic.SetActive(true);
             } else if (game.RewardManager.GotAllLettersThisRun) {
-                if (game.RewardManager.TodayIndex < 2) {
+                if ((int)game.RewardManager.TodayIndex < 2) {
                     GetRewardsCrateCommon.SetActive(true);
-                } else if (game.RewardManager.TodayIndex < 4) {
+                } else if ((int)game.RewardManager.TodayIndex < 4) {
                     GetRewardsCrateRare.SetActive(true);
                 } else {
                     GetRewardsCrateEpic.SetActive(true);
@@ -1291,7 +1291,7 @@ public class CMenuHud : MonoBehaviour {
     public void Finish(bool gotToEnd) {
         if (gotToEnd) {
             game.MenuManager.menuEnd.menuRunStats.EndContext = CMenuRunStats.eEndContext.FINISHED;
-        } else if (game.CareerManager.CurrentSpot.LevelType == CCareerManager.eLevelType.TIMED) {
+        } else if (game.CareerManager.CurrentSpot.LevelType == CCareerManager.eLevelType.FINISHLINE) {
             game.MenuManager.menuEnd.menuRunStats.EndContext = CMenuRunStats.eEndContext.TIMEENDED;
         } else {
             game.MenuManager.menuEnd.menuRunStats.EndContext = CMenuRunStats.eEndContext.FINISHED;

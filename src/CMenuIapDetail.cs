@@ -50,7 +50,7 @@ public class CMenuIapDetail : MonoBehaviour
         hide();
     }
 
-    public void Show(CConsumableItem _item, int _cratePackIndex)
+    public void Show(CConsumableItem _item, int _cratePackIndex = -1)
     {
         item = _item;
         // The crate pack index is stored for later use but is not read by Show or by the purchase

@@ -333,7 +333,7 @@ public class CMenuManager : MonoBehaviour {
 						checkReturnReward();
 
 						// skip the intro entry if this is the first time the player has entered this spot
-						if (game.CareerManager.Cities[0].Spots[0].GoalTier == CCareerManager.eGoalTier.BRONZE) {
+						if (game.CareerManager.Cities[0].Spots[0].GoalTier == (int)CSpot.eGoalTier.TIER_01) {
 							game.BypassEntryMenus = true;
 
 							game.GameMode = CGame.eGameMode.MODE_CAREER;
@@ -372,7 +372,7 @@ public class CMenuManager : MonoBehaviour {
 			menuEnd.SetState(CMenuEnd.eEndState.END_OFF);
 
 			if(NextMultiplayerMenuState != CMenuMultiplayer.eMultiplayerState.MULTIPLAYER_OFF) {
-				CMenuMultiplayer.eMultiplayerState state = NextMultiplayerMenuState;
+				CMenuMultiplayer.eMultiplayerState multiplayerState = NextMultiplayerMenuState;
 				NextMultiplayerMenuState = CMenuMultiplayer.eMultiplayerState.MULTIPLAYER_OFF;
 			}
 
@@ -386,9 +386,9 @@ public class CMenuManager : MonoBehaviour {
 			menuEnd.SetState(CMenuEnd.eEndState.END_OFF);
 
 			if(NextEntryState != CMenuEntry.eEntryState.ENTRY_OFF) {
-				CMenuEntry.eEntryState state = NextEntryState;
+				CMenuEntry.eEntryState entryState = NextEntryState;
 				NextEntryState = CMenuEntry.eEntryState.ENTRY_OFF;
-				menuEntry.SetState(state);
+				menuEntry.SetState(entryState);
 
 			} else {
 				if(game.GameMode == CGame.eGameMode.MODE_FREEPLAY) {
@@ -449,9 +449,9 @@ public class CMenuManager : MonoBehaviour {
 			}
 
 			if (NextPauseState != CMenuPause.ePauseState.PAUSE_OFF) {
-				CMenuPause.ePauseState state = NextPauseState;
+				CMenuPause.ePauseState pauseState = NextPauseState;
 				NextPauseState = CMenuPause.ePauseState.PAUSE_OFF;
-				menuPause.SetState(state);
+				menuPause.SetState(pauseState);
 			} else {
 				// from in game
 				menuPause.SetState(CMenuPause.ePauseState.PAUSE_RUNSTATS);

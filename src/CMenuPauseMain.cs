@@ -165,7 +165,7 @@ public class CMenuPauseMain : MonoBehaviour
                     menuHeader.SetState(CMenuHeader.eHeaderState.HEADER_OPENING);
 
                     // time remaining
-                    if (game.GameMode == CGame.eGameMode.GAMEMODE_NORMAL)
+                    if (game.GameMode == CGame.eGameMode.MODE_CAREER)
                     {
                         this.updateTimeRemaining();
                         TimeRemaining.gameObject.SetActive(true);

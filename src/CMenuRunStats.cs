@@ -305,7 +305,7 @@ public class CMenuRunStats : MonoBehaviour
 						// Bail Specific Setup --------------
 						game.SetContinueContext( CGame.eContinueContext.NONE );
 						if ((EndContext == eEndContext.BAILED) || 
-							(!game.CareerManager.HitFinishLine && (game.CareerManager.CurrentSpot.LevelType == CCareerManager.eLevelType.SKATEPARK)))
+							(!game.CareerManager.HitFinishLine && (game.CareerManager.CurrentSpot.LevelType == CCareerManager.eLevelType.FINISHLINE)))
 						{
 							if (BailSkipContext == eBailSkipContext.NONE)
 							{

@@ -167,10 +167,10 @@ public class CMenuSettings : MonoBehaviour
     }
     public void btnToggleMusic(Toggle toggle)
     {
-        // While the game is in CALIBRATING_PAUSE, toggle handlers return without applying the
+        // While the game is in GAME_LOAD, toggle handlers return without applying the
         // value. The Toggle widget still shows the new isOn, so the UI and the actual setting can
         // disagree until the toggle is set again.
-        if(game.GameState == CGame.eGameState.CALIBRATING_PAUSE)
+        if(game.GameState == CGame.eGameState.GAME_LOAD)
         {
             return;
         }
@@ -181,7 +181,7 @@ public class CMenuSettings : MonoBehaviour
     }
     public void btnToggleSfx(Toggle toggle)
     {
-        if (game.GameState == CGame.eGameState.CALIBRATING_PAUSE)
+        if (game.GameState == CGame.eGameState.GAME_LOAD)
         {
             return;
         }
@@ -191,7 +191,7 @@ public class CMenuSettings : MonoBehaviour
     }
     public void btnToggleAmbience(Toggle toggle)
     {
-        if (game.GameState == CGame.eGameState.CALIBRATING_PAUSE)
+        if (game.GameState == CGame.eGameState.GAME_LOAD)
         {
             return;
         }
@@ -211,7 +211,7 @@ public class CMenuSettings : MonoBehaviour
     {
         if (toggle.isOn)
         {
-            if (game.GameState != CGame.eGameState.CALIBRATING_PAUSE)
+            if (game.GameState != CGame.eGameState.GAME_LOAD)
                 game.SoundManager.PlayMenuSound(CSoundManager.eMenuSound.BTN_ACCEPT);
             // Matching is case-sensitive and checked in this order; a name that matches none still
             // plays the sound and refreshes the title.
@@ -246,7 +246,7 @@ public class CMenuSettings : MonoBehaviour
     /// </summary>
     public void btnSetQuality(int setting)
     {
-        if (game.GameState != CGame.eGameState.CALIBRATING_PAUSE)
+        if (game.GameState != CGame.eGameState.GAME_LOAD)
             game.SoundManager.PlayMenuSound(CSoundManager.eMenuSound.BTN_ACCEPT);
         for (int i = 0; i < QualityButtons.Length; i++)
         {
@@ -262,7 +262,7 @@ public class CMenuSettings : MonoBehaviour
 
     public void btnTogglePeds(Toggle toggle)
     {
-        if (game.GameState == CGame.eGameState.CALIBRATING_PAUSE)
+        if (game.GameState == CGame.eGameState.GAME_LOAD)
         {
             return;
         }
@@ -279,7 +279,7 @@ public class CMenuSettings : MonoBehaviour
     }
     public void btnToggleProps(Toggle toggle)
     {
-        if (game.GameState == CGame.eGameState.CALIBRATING_PAUSE)
+        if (game.GameState == CGame.eGameState.GAME_LOAD)
         {
             return;
         }
@@ -292,7 +292,7 @@ public class CMenuSettings : MonoBehaviour
     }
     public void btnToggleVehicles(Toggle toggle)
     {
-        if (game.GameState == CGame.eGameState.CALIBRATING_PAUSE)
+        if (game.GameState == CGame.eGameState.GAME_LOAD)
         {
             return;
         }
@@ -305,7 +305,7 @@ public class CMenuSettings : MonoBehaviour
     }
     public void btnToggleShadows(Toggle toggle)
     {
-        if (game.GameState == CGame.eGameState.CALIBRATING_PAUSE)
+        if (game.GameState == CGame.eGameState.GAME_LOAD)
         {
             return;
         }
@@ -404,7 +404,7 @@ public class CMenuSettings : MonoBehaviour
     /// </summary>
     public void btnToggleDevHudDisplay(Toggle toggle)
     {
-        if(game.GameState == CGame.eGameState.CALIBRATING_PAUSE)
+        if(game.GameState == CGame.eGameState.GAME_LOAD)
         {
             return;
         }

@@ -39,7 +39,7 @@ public class CPerk
         upgradePurchaseCosts = _upgradePurchaseCosts;
         upgradeUnlockGroups = _upgradeUnlockGroups;
 
-        if(saveManager.DataState == CSaveManager.eDataState.DATA_LOADED)
+        if(saveManager.DataState == CSaveManager.eDataState.IN_SAVEFILE)
         {
             // With save data loaded, the saved entry for this perk name must exist, or the
             // dictionary lookup throws.

@@ -498,9 +498,9 @@ public class CScoreManager : MonoBehaviour
         }
         else if (game.CareerManager.currentCLevel != null)
         {
-            if (game.CareerManager.CurrentSpot.LevelType == CCareerManager.eSpotType.LEVEL_SCOREATTACK)
+            if (game.CareerManager.CurrentSpot.LevelType == CCareerManager.eLevelType.FINISHLINE)
             {
-                // In score attack the distance counts down to the last checkpoint, and it starts
+                // On a finish-line level the distance counts down to the last checkpoint, and it starts
                 // as the straight-line distance from the skater to that checkpoint.
                 careerEndPos = game.CareerManager.currentCLevel.checkpoints[game.CareerManager.currentCLevel.checkpoints.Count - 1].gameObject.transform.position;
                 actualDistance = Vector3.Distance(game.skater.xForm.position, careerEndPos);

@@ -25,12 +25,30 @@ public class CSkater : MonoBehaviour {
         SKATER_TRANSFER,
         SKATER_AIR,
         SKATER_VERT,
-        SKATER_WALLDROP
+        SKATER_WALLDROP,
+        SKATER_DRINKBAIL // never entered here: a state of another version, so tests against it stay false
     }
 
     public enum eStance {
         REGULAR,
         GOOFY
+    }
+
+    // Names for the values of SpeedIndex (0 to 2), HorizontalDirection and VerticalDirection (signs).
+    public enum eSpeedIndex {
+        TIER1,
+        TIER2,
+        TIER3
+    }
+
+    public enum eHorizontalDirection {
+        HORZ_LEFT = -1,
+        HORZ_RIGHT = 1
+    }
+
+    public enum eVerticalDirection {
+        VERT_DOWN = -1,
+        VERT_UP = 1
     }
 
     enum eMovementCollision {
@@ -1544,7 +1562,7 @@ public class CSkater : MonoBehaviour {
     public void FixedUpdate() {
         // Skips simulation while paused or loading. Pausing uses a tiny time scale, so without
         // timePaused the skater would keep creeping forward.
-        if (!Application.isPlaying || !initialized || (game.GameState == CGame.eGameState.GAME_INIT) || timePaused || loadPause) {
+        if (!Application.isPlaying || !initialized || (game.GameState == CGame.eGameState.GAME_LOAD) || timePaused || loadPause) {
             return;
         }
 
@@ -3470,7 +3488,7 @@ public class CSkater : MonoBehaviour {
                     if ((game.MenuManager.menuFrontEnd.FrontEndState == CMenuFrontEnd.eFrontEndState.FRONTEND_MAIN) && (game.MenuManager.menuFrontEnd.menuMain.MotdPanel.activeInHierarchy)) {
                         closedMenu = true;
                         game.MenuManager.menuFrontEnd.menuMain.btnCloseMotd();
-                    } else if ((game.MenuManager.menuFrontEnd.FrontEndState == CMenuFrontEnd.eFrontEndState.FRONTEND_CRATES) && (game.MenuManager.menuCrate.State == CMenuCrate.eState.MAINPAGE)) {
+                    } else if ((game.MenuManager.menuFrontEnd.FrontEndState == CMenuFrontEnd.eFrontEndState.FRONTEND_CRATES) && (game.MenuManager.menuCrate.State == CMenuCrate.eState.MAIN)) {
                         closedMenu = true;
                         game.MenuManager.menuCrate.menuCrateMain.Back();
                     } else if (game.MenuManager.menuFrontEnd.FrontEndState == CMenuFrontEnd.eFrontEndState.FRONTEND_DAILY) {
@@ -3491,7 +3509,7 @@ public class CSkater : MonoBehaviour {
                         closedMenu = true;
                         game.MenuManager.menuRunStats.Back();
                     }
-                } else if ((game.MenuManager.MenuState == CMenuManager.eMenuState.MENU_PAUSE) && (game.MenuManager.menuPause.PauseState == CMenuPause.ePauseState.PAUSE_MAIN)) {
+                } else if ((game.MenuManager.MenuState == CMenuManager.eMenuState.MENU_PAUSE) && (game.MenuManager.menuPause.PauseState == CMenuPause.ePauseState.PAUSE_RUNSTATS)) {
                     closedMenu = true;
                     game.MenuManager.menuRunStats.Back();
                 }

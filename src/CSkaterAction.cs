@@ -67,7 +67,7 @@ public class CSkaterAction
       bool purchased_save = false;
       // A loaded save must already hold an entry keyed by animStateName. Otherwise a fresh entry
       // is created and registered, with its indices at their defaults.
-      if (saveManager.DataState == eSaveDataState.SUCCESS)
+      if (saveManager.DataState == CSaveManager.eDataState.IN_SAVEFILE)
       {
         saveTrick = saveManager.Save.Tricks[animStateName];
         unlocked_save = saveTrick.Unlocked; 

@@ -151,7 +151,13 @@ public class CSkaterActionManager : MonoBehaviour {
 		ACTION_FRONTROLL,
 		ACTION_BACKROLL,
 		
-		ACTION_END
+		ACTION_END,
+
+		// Range bounds of another version, as aliases so no action number moves: grinds start at
+		// ACTION_GRIND, slides at ACTION_SLIDE, and ACTION_QUICKBWSLIDEEXIT is the last slide.
+		ACTION_GRIND = ACTION_GRINDTRICKS,
+		ACTION_SLIDE = ACTION_SLIDETRICKS,
+		ACTION_QUICKBWSLIDEEXIT = ACTION_FSCASPERSLIDE
 	};
 
     /// <summary>

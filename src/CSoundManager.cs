@@ -78,7 +78,12 @@ public class CSoundManager : MonoBehaviour
         OVERRIDE_SIDEWALK,
         OVERRIDE_WOOD,
         OVERRIDE_METAL,
-        OVERRIDE_EXIT
+        OVERRIDE_EXIT,
+
+        // Bases of consecutive runs, as aliases so no event number moves: the n-th goal or
+        // training objective plays the n-th goal-complete sound.
+        GOALSALL0 = GOALCOMPLETE01,
+        OBJECTIVE_FIRST = GOALCOMPLETE01
     }
 
     // SFX that trigger in response to non gameplay events, like shop purchases or crate opening
@@ -1569,12 +1574,12 @@ public class CSoundManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Menu sounds are skipped while the game is in STATE_INIT. They are also skipped entirely
+    /// Menu sounds are skipped while the game is in GAME_LOAD. They are also skipped entirely
     /// while effects are off, unlike gameplay sounds, which still take a source at volume 0.
     /// </summary>
     public void PlayMenuSound(eMenuSound menuSound)
     {
-        if (game.GameState == CGame.eGameState.STATE_INIT)
+        if (game.GameState == CGame.eGameState.GAME_LOAD)
         {
             return;
         }
@@ -1908,7 +1913,7 @@ public class CSoundManager : MonoBehaviour
     public void TriggeredSound(CTriggerSound sound)
     {
         if ((sound.IgnoreLayer || sound.layer == game.EndlessManager.CurrentLayer) &&
-            (sound.direction == 0 || sound.direction == game.skater.HorizontalDirection))
+            (sound.direction == 0 || (int)sound.direction == game.skater.HorizontalDirection))
         {
             DoSoundTrigger(sound.sound);
         }

@@ -4,6 +4,12 @@ using UnityEngine;
 
 public class CTrickScore
 {
+    // STATE_PROGENY is the highest HealthIndex, the one Degrade stops at.
+    public enum eHealthState
+    {
+        STATE_PROGENY = 4
+    }
+
     public ObscuredFloat HealTime;
     private ObscuredFloat healDelay;
     public CSkaterActionManager.eSkaterAction SkaterActionEnum = CSkaterActionManager.eSkaterAction.ACTION_NONE;

@@ -22,7 +22,8 @@ public class CTriggerPickup : MonoBehaviour {
 		CRATE_COMMON,
 		CRATE_RARE,
 		CAREER,
-		CRATE_EPIC
+		CRATE_EPIC,
+		NONE // no pickup; last, so it indexes no special pickup slot
 	}
 
 	public ePickupType Type;
@@ -98,7 +99,7 @@ public class CTriggerPickup : MonoBehaviour {
 		if( initialized == false )
 		{
 			// In endless mode, career pickups register with the career manager.
-			if( (int)game.GameMode == (int)CGame.eGameMode.ENDLESS )
+			if( (int)game.GameMode == (int)CGame.eGameMode.MODE_ENDLESS )
 			{
 				if( Type == ePickupType.CAREER )
 				{

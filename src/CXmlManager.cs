@@ -49,13 +49,11 @@ public class CXmlManager : MonoBehaviour {
 			// Assigning InnerXml parses the decrypted text as markup, so it must be well-formed
 			// XML fragments or this throws.
 			rootElement.InnerXml = decryptedText;
-
-			// Save decrypted xml file to persistence file on device disk
-			xmlDocument.Save(getPath("tempDoc.xml"));
 		}
 
-		// On the plain path no temp file is written here, so the reader below opens whatever
-		// tempDoc.xml the last decrypting call left, or fails if none exists.
+		// Save the decrypted (or already plain) xml file to persistence file on device disk, so the
+		// reader below opens this file's content on both paths.
+		xmlDocument.Save(getPath("tempDoc.xml"));
 		encryptedXmlFile = null;
 		xmlStream.Dispose();
 

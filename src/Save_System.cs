@@ -200,7 +200,7 @@ public class CSaveManager : MonoBehaviour
 
     public void SaveGame()
     {
-        if(game.GameState != CGame.eGameState.INIT) { updateCloudActivity(CMenuHeader.eCloudActivity.OFF); }
+        if(game.GameState != CGame.eGameState.GAME_LOAD) { updateCloudActivity(CMenuHeader.eCloudActivity.OFF); }
         Save.PreSave();
         string saveAsJson = JsonUtility.ToJson(Save);
         encryptedSaveAsJson = Encrypt(saveAsJson);

@@ -1,0 +1,15 @@
+// Stands in for the InternetReachabilityVerifier plugin: reports no verified network unless a test sets `status`.
+public class InternetReachabilityVerifier
+{
+    public enum Status
+    {
+        Offline,
+        NetVerified
+    }
+
+    private static InternetReachabilityVerifier instance;
+
+    public static InternetReachabilityVerifier Instance => instance ?? (instance = new InternetReachabilityVerifier());
+
+    public Status status { get; set; } = Status.Offline;
+}

@@ -1,0 +1,5 @@
+// Stands in for UnityEngine.SceneManagement: src only imports it.
+namespace UnityEngine.SceneManagement
+{
+    internal static class Placeholder { }
+}

@@ -1,0 +1,73 @@
+// Stand-in for UnityEngine.Resources and TextAsset: assets read from the folder Resources/ beside the program.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+
+namespace UnityEngine
+{
+    public static class Resources
+    {
+        static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
+        static string root { get { return Path.Combine(AppContext.BaseDirectory, "Resources"); } }
+
+        // A missing asset is null.
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            string key = systemTypeInstance.FullName + ":" + path;
+            Object asset;
+            if (!cache.TryGetValue(key, out asset) || !asset)
+            {
+                asset = systemTypeInstance == typeof(TextAsset) ? loadText(path) : systemTypeInstance == typeof(GameObject) ? loadPrefab(path) : null;
+                cache[key] = asset;
+            }
+            return asset;
+        }
+
+        // The assets of that type in the folder and its subfolders.
+        public static Object[] LoadAll(string path, Type systemTypeInstance)
+        {
+            List<Object> list = new List<Object>();
+            string dir = Path.Combine(root, path);
+            if (!Directory.Exists(dir)) { return list.ToArray(); }
+            string[] files = Directory.GetFiles(dir, "*", SearchOption.AllDirectories);
+            Array.Sort(files, StringComparer.Ordinal);
+            foreach (string file in files)
+            {
+                Object asset = Load(Path.ChangeExtension(Path.GetRelativePath(root, file), null).Replace('\\', '/'), systemTypeInstance);
+                if (asset != null) { list.Add(asset); }
+            }
+            return list.ToArray();
+        }
+
+        // Loaded assets stay cached: nothing here tracks whether they are still used.
+        public static void UnloadUnusedAssets() { }
+
+        internal static void clear() { cache.Clear(); }
+
+        // Resources/<path>.<any extension>.
+        static TextAsset loadText(string path)
+        {
+            string dir = Path.Combine(root, Path.GetDirectoryName(path));
+            if (!Directory.Exists(dir)) { return null; }
+            foreach (string file in Directory.GetFiles(dir))
+            {
+                if (Path.GetFileNameWithoutExtension(file) == Path.GetFileName(path)) { return new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileName(path) }; }
+            }
+            return null;
+        }
+
+        // Prefab placeholders are not made yet: every prefab is missing.
+        static GameObject loadPrefab(string path) { return null; }
+    }
+
+    public class TextAsset : Object
+    {
+        readonly byte[] m_bytes;
+
+        internal TextAsset(byte[] bytes) { m_bytes = bytes; }
+
+        public byte[] bytes { get { return m_bytes; } }
+        public string text { get { return new StreamReader(new MemoryStream(m_bytes), Encoding.UTF8, true).ReadToEnd(); } }
+    }
+}
