@@ -23,6 +23,7 @@ namespace UnityEngine
         public Transform transform { get { return m_transform; } }
         public GameObject gameObject { get { return this; } }
         public string tag { get; set; } = "Untagged";
+        public int layer { get; set; }
         public bool activeSelf { get { return m_activeSelf; } }
 
         public bool activeInHierarchy

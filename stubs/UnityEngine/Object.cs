@@ -91,6 +91,7 @@ namespace UnityEngine
         {
             GameObject g = new GameObject(source.name);
             g.tag = source.tag;
+            g.layer = source.layer;
             g.m_activeSelf = source.m_activeSelf;
             if (source.transform is RectTransform) { g.AddComponent<RectTransform>(); }
             map[source] = g;

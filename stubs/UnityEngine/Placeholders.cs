@@ -12,6 +12,10 @@ namespace UnityEngine
         public static readonly Dictionary<string, int> ArraySizes = new Dictionary<string, int>();
         // Components of the scene of which there is one of a kind: a field of such a type points at it.
         public static readonly List<Component> Scene = new List<Component>();
+        // "Class.field" -> the components that the prefab in that GameObject field carries; it is made under EngineLoop.AssetRoot.
+        public static readonly Dictionary<string, Type[]> Prefabs = new Dictionary<string, Type[]>();
+        // "Class.field" -> the Resources path of the prefab placeholder that the GameObject field holds.
+        public static readonly Dictionary<string, string> PrefabFiles = new Dictionary<string, string>();
         const int maxDepth = 4;
 
         // Fills the serialized fields of every component under root. Call it while root is inactive, as a loading scene is.
@@ -41,7 +45,7 @@ namespace UnityEngine
                     if (f.IsDefined(typeof(HideInInspector), false)) { continue; }
                     if (typeof(Object).IsAssignableFrom(ft))
                     {
-                        if ((value as Object) == null) { f.SetValue(owner, make(ft, f.Name, holder, depth)); }
+                        if ((value as Object) == null) { f.SetValue(owner, make(ft, t.Name + "." + f.Name, f.Name, holder, depth)); }
                     }
                     else if (ft.IsArray && typeof(Object).IsAssignableFrom(ft.GetElementType()))
                     {
@@ -49,13 +53,13 @@ namespace UnityEngine
                         int size;
                         if (a == null || a.Length == 0)
                         {
-                            ArraySizes.TryGetValue(type.Name + "." + f.Name, out size);
+                            ArraySizes.TryGetValue(t.Name + "." + f.Name, out size);
                             a = Array.CreateInstance(ft.GetElementType(), size);
                             f.SetValue(owner, a);
                         }
                         for (int i = 0; i < a.Length; i++)
                         {
-                            if ((a.GetValue(i) as Object) == null) { a.SetValue(make(ft.GetElementType(), f.Name + i, holder, depth), i); }
+                            if ((a.GetValue(i) as Object) == null) { a.SetValue(make(ft.GetElementType(), t.Name + "." + f.Name, f.Name + i, holder, depth), i); }
                         }
                     }
                     else if (value == null && ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
@@ -76,8 +80,12 @@ namespace UnityEngine
             }
         }
 
-        static Object make(Type ft, string name, GameObject holder, int depth)
+        static Object make(Type ft, string key, string name, GameObject holder, int depth)
         {
+            Type[] carried;
+            string file;
+            if (ft == typeof(GameObject) && Prefabs.TryGetValue(key, out carried)) { return Prefab(name, carried); }
+            if (ft == typeof(GameObject) && PrefabFiles.TryGetValue(key, out file)) { return Resources.Load(file, typeof(GameObject)); }
             if (ft == typeof(GameObject)) { return child(holder, name, false); }
             if (ft == typeof(Transform)) { return child(holder, name, false).transform; }
             if (ft == typeof(RectTransform)) { return child(holder, name, true).transform; }
@@ -99,6 +107,15 @@ namespace UnityEngine
             Object blank = (Object)Activator.CreateInstance(ft, true);
             blank.name = name;
             return blank;
+        }
+
+        // A prefab asset carrying the given components, its own serialized fields filled in turn.
+        public static GameObject Prefab(string name, params Type[] carried)
+        {
+            GameObject go = child(EngineLoop.AssetRoot, name, true);
+            foreach (Type t in carried) { go.AddComponent(t); }
+            Fill(go);
+            return go;
         }
 
         static GameObject child(GameObject holder, string name, bool rect)

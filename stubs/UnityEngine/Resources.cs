@@ -57,8 +57,15 @@ namespace UnityEngine
             return null;
         }
 
-        // Prefab placeholders are not made yet: every prefab is missing.
-        static GameObject loadPrefab(string path) { return null; }
+        // A prefab placeholder: Resources/<path>.prefab, a text file that PrefabText builds.
+        static GameObject loadPrefab(string path)
+        {
+            string file = Path.Combine(root, path + ".prefab");
+            if (!File.Exists(file)) { return null; }
+            GameObject prefab = PrefabText.Build(File.ReadAllText(file));
+            prefab.name = Path.GetFileName(path);
+            return prefab;
+        }
     }
 
     public class TextAsset : Object
