@@ -19,7 +19,6 @@ public class GameHost
 
     // Prefab fields typed GameObject and the component each prefab carries (what the scene's prefab files hold).
     static readonly Dictionary<string, Type[]> prefabs = new Dictionary<string, Type[]> {
-        { "CGame.CrateMenuTypePrefabs", new[] { typeof(CMenuCrateObject) } },
         { "CMenuManager.pfbColorProfiles", new[] { typeof(CMenuColorProfiles) } },
         { "CMenuManager.pfbBgBackdrop", new Type[0] },
         { "CMenuManager.pfbHud", new[] { typeof(CMenuHud) } },
@@ -37,15 +36,13 @@ public class GameHost
         { "CMenuCrate.pfbCrateRewards", new[] { typeof(CMenuCrateRewards) } },
         { "CMenuCrate.pfbCrateReveal", new[] { typeof(CMenuCrateReveal) } },
         { "CMenuCrateReveal.CrateRewardPrefab", new[] { typeof(CMenuCrateReward) } },
-        { "CMenuDailyChallenge.DailyChallengeProgressPrefab", new Type[0] },
-        { "CMenuMain.DailyChallengeProgressPrefab", new Type[0] },
         { "CMenuEnd.pfbUnlock", new[] { typeof(CMenuEndUnlock) } },
         { "CMenuEntry.pfbSelectSpot", new[] { typeof(CMenuEntrySpot) } },
         { "CMenuEntry.pfbPerksUpsell", new[] { typeof(CMenuEntryUpsell) } },
         { "CMenuEntry.pfbLoading", new[] { typeof(CMenuEntryLoading) } },
         { "CMenuEntry.pfbCareerCameras", new[] { typeof(CMenuEntryCareerCameras) } },
         { "CMenuEntrySpot.ItemButtonPrefab", new[] { typeof(CMenuEntrySpotItemButton) } },
-        { "CMenuEntryUpsell.perkPrefab", new[] { typeof(CMenuEntryUpsellItemButton) } },
+        { "CMenuEntryUpsell.perkPrefab", new[] { typeof(CMenuEntryUpsellItemButton), typeof(UIPopScale) } },
         { "CMenuFrontEnd.pfbMainMenu", new[] { typeof(CMenuMain) } },
         { "CMenuFrontEnd.pfbRecords", new[] { typeof(CMenuRecords) } },
         { "CMenuRecords.pfbRecordsItemGap", new[] { typeof(CMenuRecordsItemGap) } },
@@ -57,6 +54,21 @@ public class GameHost
     static readonly Dictionary<string, int> arraySizes = new Dictionary<string, int> {
         { "CGame.CrateMenuTypePrefabs", 6 }, { "CGame.CrateEntering", 6 }, { "CGame.CrateIdle", 6 }, { "CGame.CrateOpening", 6 },
         { "CGame.CrateOpen", 6 }, { "CGame.CrateTake", 6 }, { "CGame.EndlessSpecialPickups", 12 }, { "CGame.CanvasScalars", 1 },
+        { "CMenuDailyChallenge.DayPanels", 5 }, { "CMenuDailyChallenge.DayPanelTitles", 5 }, { "CMenuDailyChallenge.DayPanelAmounts", 5 },
+        { "CMenuDailyChallenge.DayPanelBgs", 5 }, { "CMenuDailyChallenge.DayPanelBgTodays", 5 }, { "CMenuDailyChallenge.DayPanelCompletedBanners", 5 },
+        { "CMenuDailyChallenge.DayPanelTakeFx", 5 },
+        { "CMenuCrateMain.crateTypeNames", 6 }, { "CMenuCrateMain.CrateTypeIcons", 6 }, { "CMenuCrateMain.CrateTypeAmountTexts", 6 },
+        { "CMenuCrateReveal.CrateTypeIcons", 6 }, { "CMenuCrateReveal.CrateTypeAmountTexts", 6 },
+        { "CMenuHud.BailContinuAdRewardIcons", 12 }, { "CMenuHud.UsedPerks", 3 }, { "CMenuHud.UsedPerkLevels", 3 }, { "CMenuHud.HudActions", 4 },
+        { "CMenuHud.CareerStokenImagesOff", 3 }, { "CMenuHud.CareerStokenImagesOn", 3 }, { "CMenuHud.GoalItems", 3 }, { "CMenuHud.GotLetterFx", 5 },
+        { "CMenuSettings.LanguageToggles", 8 }, { "CMenuSettings.QualityButtons", 4 },
+        { "CMenuEntrySpot.CityButtonImages", 3 }, { "CMenuEntrySpot.CityButtonTexts", 3 }, { "CMenuEntrySpot.CityButtonLocks", 3 },
+        { "CMenuEntrySpot.CityButtonChecksPanels", 3 }, { "CMenuEntrySpot.CityButtonChecksTexts", 3 }, { "CMenuEntrySpot.CityMenus", 3 },
+        { "CMenuEntrySpot.CityContentPanels", 3 },
+        { "CMenuControls.KicktrickTexts", 8 }, { "CMenuControls.KicktrickLocks", 8 }, { "CMenuControls.GrabsTexts", 8 }, { "CMenuControls.GrabsLocks", 8 },
+        { "CMenuControls.GrindsTexts", 9 }, { "CMenuControls.GrindsLocks", 9 }, { "CMenuControls.SlidesTexts", 8 }, { "CMenuControls.SlidesLocks", 8 },
+        { "CMenuControls.FlipsTexts", 4 }, { "CMenuControls.FlipsLocks", 4 },
+        { "CSoundManager.*", 5 },
         { "CMenuShop.PerksSprites", Enum.GetValues(typeof(CPerksManager.ePerkType)).Length },
     };
 
@@ -71,15 +83,33 @@ public class GameHost
         Placeholders.Prefabs.Clear();
         Placeholders.ArraySizes.Clear();
         Placeholders.PrefabFiles.Clear();
+        Placeholders.Carries.Clear();
+        Placeholders.ElementNames.Clear();
+        Placeholders.Templates.Clear();
         foreach (var p in prefabs) { Placeholders.Prefabs[p.Key] = p.Value; }
         foreach (var a in arraySizes) { Placeholders.ArraySizes[a.Key] = a.Value; }
         Placeholders.PrefabFiles["CGame.pfbSplash"] = "Scene/Splash";
+        Placeholders.PrefabFiles["CGame.CrateMenuTypePrefabs"] = "Scene/CratePack,Scene/CratePack,Scene/CratePack,Scene/Crate";
+        Placeholders.PrefabFiles["CMenuDailyChallenge.DailyChallengeProgressPrefab"] = "Scene/DailyChallengeProgress";
+        Placeholders.PrefabFiles["CMenuMain.DailyChallengeProgressPrefab"] = "Scene/DailyChallengeProgress";
+        Placeholders.Templates["CMenuRecords.*Progress"] = "Scene/Pips";
+        Placeholders.ElementNames["CMenuSettings.LanguageToggles"] = new[] { "toggle_english", "toggle_french", "toggle_italian", "toggle_german", "toggle_spanish", "toggle_portuguese", "toggle_russian", "toggle_chinese" };
+        Placeholders.Templates["CMenuHud.DailyChallengePanel"] = "Scene/DailyChallengeProgress";
+        foreach (string pop in new[] { "GoalItems", "CareerStokenImagesOn", "DrinkPickupOn", "CratePickupCommon", "CratePickupRare", "CratePickupEpic", "PlusTimeRemaining", "GotObjectivePanel" })
+        {
+            Placeholders.Carries["CMenuHud." + pop] = new[] { typeof(UIPopScale) };
+        }
+        Placeholders.Carries["CMenuHud.TrainingPanel"] = new[] { typeof(CMenuHudTraining) };
+        Placeholders.Carries["CMenuHud.HudSwipeArrowXform"] = new[] { typeof(UnityEngine.UI.Image) };
+        Placeholders.Carries["CMenuDailyChallenge.DayPanels"] = new[] { typeof(UIPulse), typeof(UnityEngine.UI.Button) };
+        Placeholders.Carries["CMenuCrateMain.CrateTypeIcons"] = new[] { typeof(UnityEngine.UI.Image) };
+        Placeholders.Carries["CMenuCrateReveal.CrateTypeIcons"] = new[] { typeof(UnityEngine.UI.Image) };
         Placeholders.PrefabFiles["CCasModel.SkaterPrefab"] = "Scene/SkaterModel";
         Placeholders.PrefabFiles["CCasModel.BoardPrefab"] = "Scene/BoardModel";
 
         GameObject game = root("Game", gameManagers);
         Canvas = root("Canvas", typeof(CMenuManager));
-        GameObject skater = root("Skater", typeof(CSkater));
+        GameObject skater = root("Skater", typeof(CSkater), typeof(CCasModel));
         GameObject camera = root("Camera", typeof(Camera), typeof(CCameraManager));
         camera.tag = "MainCamera";
         GameObject ambience = root("Ambience", typeof(CAmbienceManager));
@@ -96,6 +126,11 @@ public class GameHost
         splashHolder.transform.SetParent(Canvas.transform, false);
         Game.xFormSplash = (RectTransform)splashHolder.transform;
         skater.GetComponent<CSkater>().xForm = skater.transform;
+        // The effects and the bones they follow, by the names the model and effect placeholders carry.
+        foreach (FieldInfo f in typeof(CFxManager).GetFields().Where(f => f.FieldType == typeof(string)))
+        {
+            f.SetValue(game.GetComponent<CFxManager>(), f.Name.EndsWith("Bone") ? f.Name.Substring(0, f.Name.Length - 4) : f.Name.EndsWith("Trail") ? "Trail" : "Particles");
+        }
 
         foreach (GameObject r in new[] { game, Canvas, skater, camera, ambience, skateshop })
         {

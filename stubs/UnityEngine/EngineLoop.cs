@@ -57,6 +57,7 @@ namespace UnityEngine
                 fixedTime += Time.fixedDeltaTime;
                 Time.deltaTime = Time.fixedDeltaTime;
                 send(MonoBehaviour.Msg.FixedUpdate);
+                Physics.step();
             }
             Time.deltaTime = dt;
             if (OnBeforeUpdate != null) { OnBeforeUpdate(); }

@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -14,8 +15,16 @@ namespace UnityEngine
         public static readonly List<Component> Scene = new List<Component>();
         // "Class.field" -> the components that the prefab in that GameObject field carries; it is made under EngineLoop.AssetRoot.
         public static readonly Dictionary<string, Type[]> Prefabs = new Dictionary<string, Type[]>();
-        // "Class.field" -> the Resources path of the prefab placeholder that the GameObject field holds.
+        // "Class.field" -> the Resources path of the prefab placeholder that the GameObject field holds (for an array, one a comma, by index).
         public static readonly Dictionary<string, string> PrefabFiles = new Dictionary<string, string>();
+        // "Class.field" -> the components that the placeholder of that field (or each element) carries beside the field's own type.
+        // "Class.field" -> the names of an array's element placeholders (else field name and index).
+        public static readonly Dictionary<string, string[]> ElementNames = new Dictionary<string, string[]>();
+        public static readonly Dictionary<string, Type[]> Carries = new Dictionary<string, Type[]>();
+        // "Class.field" (or "Class.*Suffix") -> the Resources path of a prefab placeholder whose copy is that field's placeholder.
+        public static readonly Dictionary<string, string> Templates = new Dictionary<string, string>();
+        // Fields that a prefab file leaves empty on purpose (Type.field=null): no placeholder for them.
+        public static readonly HashSet<(object, string)> LeftEmpty = new HashSet<(object, string)>();
         const int maxDepth = 4;
 
         // Fills the serialized fields of every component under root. Call it while root is inactive, as a loading scene is.
@@ -38,14 +47,14 @@ namespace UnityEngine
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     bool serialized = (f.IsPublic && !f.IsNotSerialized) || f.IsDefined(typeof(SerializeField), false);
-                    if (!serialized || f.IsInitOnly) { continue; }
+                    if (!serialized || f.IsInitOnly || LeftEmpty.Contains((owner, f.Name))) { continue; }
                     object value = f.GetValue(owner);
                     Type ft = f.FieldType;
                     if (ft == typeof(string)) { if (value == null) { f.SetValue(owner, ""); } continue; }
                     if (f.IsDefined(typeof(HideInInspector), false)) { continue; }
                     if (typeof(Object).IsAssignableFrom(ft))
                     {
-                        if ((value as Object) == null) { f.SetValue(owner, make(ft, t.Name + "." + f.Name, f.Name, holder, depth)); }
+                        if ((value as Object) == null) { f.SetValue(owner, make(ft, t.Name + "." + f.Name, f.Name, holder, depth, 0)); }
                     }
                     else if (ft.IsArray && typeof(Object).IsAssignableFrom(ft.GetElementType()))
                     {
@@ -53,22 +62,28 @@ namespace UnityEngine
                         int size;
                         if (a == null || a.Length == 0)
                         {
-                            ArraySizes.TryGetValue(t.Name + "." + f.Name, out size);
+                            size = sizeOf(t.Name, f.Name);
                             a = Array.CreateInstance(ft.GetElementType(), size);
                             f.SetValue(owner, a);
                         }
+                        string[] names;
+                        ElementNames.TryGetValue(t.Name + "." + f.Name, out names);
                         for (int i = 0; i < a.Length; i++)
                         {
-                            if ((a.GetValue(i) as Object) == null) { a.SetValue(make(ft.GetElementType(), t.Name + "." + f.Name, f.Name + i, holder, depth), i); }
+                            if ((a.GetValue(i) as Object) == null) { a.SetValue(make(ft.GetElementType(), t.Name + "." + f.Name, names != null ? names[i] : f.Name + i, holder, depth, i), i); }
                         }
                     }
                     else if (value == null && ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
                     {
                         f.SetValue(owner, Activator.CreateInstance(ft));
                     }
-                    else if (value == null && ft.IsArray)
+                    else if (ft.IsArray && (value == null || ((Array)value).Length == 0))
                     {
-                        f.SetValue(owner, Array.CreateInstance(ft.GetElementType(), 0));
+                        int size;
+                        size = sizeOf(t.Name, f.Name);
+                        Array a = Array.CreateInstance(ft.GetElementType(), size);
+                        if (ft.GetElementType() == typeof(string)) { for (int i = 0; i < size; i++) { a.SetValue("", i); } }
+                        f.SetValue(owner, a);
                     }
                     else if (value == null && ft.IsClass && ft.IsSerializable && !typeof(Delegate).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null && depth < maxDepth)
                     {
@@ -80,16 +95,21 @@ namespace UnityEngine
             }
         }
 
-        static Object make(Type ft, string key, string name, GameObject holder, int depth)
+        // An array's placeholder count: by "Class.field", else by "Class.*" (every array of that class).
+        static int sizeOf(string type, string field)
+        {
+            int size;
+            return ArraySizes.TryGetValue(type + "." + field, out size) || ArraySizes.TryGetValue(type + ".*", out size) ? size : 0;
+        }
+
+        static Object make(Type ft, string key, string name, GameObject holder, int depth, int index)
         {
             Type[] carried;
             string file;
             if (ft == typeof(GameObject) && Prefabs.TryGetValue(key, out carried)) { return Prefab(name, carried); }
-            if (ft == typeof(GameObject) && PrefabFiles.TryGetValue(key, out file)) { return Resources.Load(file, typeof(GameObject)); }
-            if (ft == typeof(GameObject)) { return child(holder, name, false); }
-            if (ft == typeof(Transform)) { return child(holder, name, false).transform; }
-            if (ft == typeof(RectTransform)) { return child(holder, name, true).transform; }
-            if (typeof(Component).IsAssignableFrom(ft))
+            if (ft == typeof(GameObject) && PrefabFiles.TryGetValue(key, out file)) { return Resources.Load(file.Split(',')[Math.Min(index, file.Split(',').Length - 1)], typeof(GameObject)); }
+            if (!typeof(Component).IsAssignableFrom(ft) && ft != typeof(GameObject)) { return blank(ft, name); }
+            if (!typeof(Transform).IsAssignableFrom(ft) && ft != typeof(GameObject))
             {
                 foreach (Component s in Scene) { if (s && ft.IsInstanceOfType(s)) { return s; } }
                 for (Transform p = holder.transform; p != null; p = p.parent)
@@ -98,15 +118,24 @@ namespace UnityEngine
                     if (up) { return up; }
                 }
                 if (ft.IsAbstract || depth >= maxDepth) { return null; }
-                GameObject go = child(holder, name, false);
-                Component c = go.AddComponent(ft);
-                fillComponent(c, depth + 1);
-                return c;
             }
+            string template = Templates.Keys.FirstOrDefault(k => k == key || (k.Contains("*") && key.StartsWith(k.Substring(0, k.IndexOf('*'))) && key.EndsWith(k.Substring(k.IndexOf('*') + 1))));
+            GameObject go = template != null ? copy(Templates[template], holder, name) : child(holder, name, ft == typeof(RectTransform));
+            Type[] more;
+            if (Carries.TryGetValue(key, out more)) { foreach (Type m in more) { fillComponent(go.AddComponent(m), depth + 1); } }
+            if (ft == typeof(GameObject)) { return go; }
+            if (typeof(Transform).IsAssignableFrom(ft)) { return go.transform; }
+            Component c = go.GetComponent(ft) ?? go.AddComponent(ft);
+            fillComponent(c, depth + 1);
+            return c;
+        }
+
+        static Object blank(Type ft, string name)
+        {
             if (ft.IsAbstract || ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null) { return null; }
-            Object blank = (Object)Activator.CreateInstance(ft, true);
-            blank.name = name;
-            return blank;
+            Object o = (Object)Activator.CreateInstance(ft, true);
+            o.name = name;
+            return o;
         }
 
         // A prefab asset carrying the given components, its own serialized fields filled in turn.
@@ -115,6 +144,13 @@ namespace UnityEngine
             GameObject go = child(EngineLoop.AssetRoot, name, true);
             foreach (Type t in carried) { go.AddComponent(t); }
             Fill(go);
+            return go;
+        }
+
+        static GameObject copy(string path, GameObject holder, string name)
+        {
+            GameObject go = Object.Instantiate((GameObject)Resources.Load(path, typeof(GameObject)), holder.transform);
+            go.name = name;
             return go;
         }
 

@@ -1,6 +1,6 @@
 // Stand-in for a prefab file: a prefab placeholder written as plain text, which Resources.Load and the start build into objects.
 // One object a line, two spaces of indent a level deeper: its name, then words — a component type (the game's or Unity's),
-// Type.member=value for a value the code reads (@path for an object of the prefab), and tag=, layer=, active=false, position=x,y,z, euler=x,y,z, scale=x,y,z.
+// Type.member=value for a value the code reads (@path for an object of the prefab, null for one left empty), and tag=, layer=, active=false, position=x,y,z, euler=x,y,z, scale=x,y,z.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -67,10 +67,11 @@ namespace UnityEngine
         // Type.member=value on the object's component of that type.
         static void set(GameObject go, string key, string value)
         {
-            int dot = key.IndexOf('.');
+            int dot = key.LastIndexOf('.');
             Component c = go.GetComponent(type(key.Substring(0, dot)));
             string member = key.Substring(dot + 1);
             FieldInfo f = c.GetType().GetField(member, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            if (f != null && value == "null") { Placeholders.LeftEmpty.Add((c, member)); return; }
             if (f != null) { f.SetValue(c, value.StartsWith("@") ? find(go, f.FieldType, value) : parse(f.FieldType, value)); return; }
             PropertyInfo p = c.GetType().GetProperty(member, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             p.SetValue(c, parse(p.PropertyType, value));
