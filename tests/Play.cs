@@ -27,6 +27,16 @@ public class Play
         return play;
     }
 
+    // A player past the first training tier: the next start comes up in the front end, as the code sends players there.
+    public static Play AtFrontEnd()
+    {
+        Play first = New();
+        CSaveSpot training = first.Game.SaveManager.Save.Spots[first.Game.CareerManager.Cities[0].Spots[0].LevelName];
+        for (int goal = 0; goal < 3; goal++) { training.Goals[goal] = true; }
+        first.Game.SaveManager.SaveGame();
+        return new Play(first.SaveFolder);
+    }
+
     public string Do(string line) { return Host.Act(line); }
     public string Screen() { return Host.Screen(); }
 }
