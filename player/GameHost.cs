@@ -24,7 +24,6 @@ public class GameHost
         { "CMenuManager.pfbHud", new[] { typeof(CMenuHud) } },
         { "CMenuManager.pfbHeader", new[] { typeof(CMenuHeader) } },
         { "CMenuManager.pfbFooter", new[] { typeof(CMenuFooter) } },
-        { "CMenuManager.pfbSettings", new[] { typeof(CMenuSettings) } },
         { "CMenuManager.pfbShop", new[] { typeof(CMenuShop) } },
         { "CMenuManager.pfbDailyChallenge", new[] { typeof(CMenuDailyChallenge) } },
         { "CMenuManager.pfbAd", new[] { typeof(CMenuAd) } },
@@ -35,7 +34,6 @@ public class GameHost
         { "CMenuCrate.pfbCrateMain", new[] { typeof(CMenuCrateMain) } },
         { "CMenuCrate.pfbCrateRewards", new[] { typeof(CMenuCrateRewards) } },
         { "CMenuCrate.pfbCrateReveal", new[] { typeof(CMenuCrateReveal) } },
-        { "CMenuCrateReveal.CrateRewardPrefab", new[] { typeof(CMenuCrateReward) } },
         { "CMenuEnd.pfbUnlock", new[] { typeof(CMenuEndUnlock) } },
         { "CMenuEntry.pfbSelectSpot", new[] { typeof(CMenuEntrySpot) } },
         { "CMenuEntry.pfbPerksUpsell", new[] { typeof(CMenuEntryUpsell) } },
@@ -65,11 +63,15 @@ public class GameHost
         { "CMenuEntrySpot.CityButtonImages", 3 }, { "CMenuEntrySpot.CityButtonTexts", 3 }, { "CMenuEntrySpot.CityButtonLocks", 3 },
         { "CMenuEntrySpot.CityButtonChecksPanels", 3 }, { "CMenuEntrySpot.CityButtonChecksTexts", 3 }, { "CMenuEntrySpot.CityMenus", 3 },
         { "CMenuEntrySpot.CityContentPanels", 3 },
+        { "CMenuEntrySpotItemButton.GoalTier01", 6 }, { "CMenuEntrySpotItemButton.GoalTier02", 6 }, { "CMenuEntrySpotItemButton.GoalTier03", 6 },
         { "CMenuControls.KicktrickTexts", 8 }, { "CMenuControls.KicktrickLocks", 8 }, { "CMenuControls.GrabsTexts", 8 }, { "CMenuControls.GrabsLocks", 8 },
         { "CMenuControls.GrindsTexts", 9 }, { "CMenuControls.GrindsLocks", 9 }, { "CMenuControls.SlidesTexts", 8 }, { "CMenuControls.SlidesLocks", 8 },
         { "CMenuControls.FlipsTexts", 4 }, { "CMenuControls.FlipsLocks", 4 },
+        { "CMenuRecords.CareerPipImages", 10 }, { "CMenuRecords.EndlessPipImages", 10 }, { "CMenuRecords.TricksPipImages", 10 },
+        { "CMenuRecords.PerksPipImages", 10 }, { "CMenuRecords.GearPipImages", 10 }, { "CMenuRecords.GapsPipImages", 10 },
         { "CSoundManager.*", 5 },
         { "CMenuShop.PerksSprites", Enum.GetValues(typeof(CPerksManager.ePerkType)).Length },
+        { "CMenuRunStats.goalItems", 3 }, { "CMenuRunStats.BuyGoalItemsFx", 3 }, { "CMenuRunStats.NewGoalItemFx", 3 }, { "CMenuEntryUpsell.*", 4 },
     };
 
     public CGame Game { get; private set; }
@@ -86,21 +88,69 @@ public class GameHost
         Placeholders.Carries.Clear();
         Placeholders.ElementNames.Clear();
         Placeholders.Templates.Clear();
+        Placeholders.Under.Clear();
+        Placeholders.OnValueChanged.Clear();
         foreach (var p in prefabs) { Placeholders.Prefabs[p.Key] = p.Value; }
         foreach (var a in arraySizes) { Placeholders.ArraySizes[a.Key] = a.Value; }
         Placeholders.PrefabFiles["CGame.pfbSplash"] = "Scene/Splash";
         Placeholders.PrefabFiles["CGame.CrateMenuTypePrefabs"] = "Scene/CratePack,Scene/CratePack,Scene/CratePack,Scene/Crate";
+        Placeholders.PrefabFiles["CMenuCrateReveal.CrateRewardPrefab"] = "Scene/CrateReward";
         Placeholders.PrefabFiles["CMenuDailyChallenge.DailyChallengeProgressPrefab"] = "Scene/DailyChallengeProgress";
         Placeholders.PrefabFiles["CMenuMain.DailyChallengeProgressPrefab"] = "Scene/DailyChallengeProgress";
         Placeholders.Templates["CMenuRecords.*Progress"] = "Scene/Pips";
         Placeholders.ElementNames["CMenuSettings.LanguageToggles"] = new[] { "toggle_english", "toggle_french", "toggle_italian", "toggle_german", "toggle_spanish", "toggle_portuguese", "toggle_russian", "toggle_chinese" };
+        // The settings' toggles call their handlers when their value changes, as the scene wires them.
+        Placeholders.PrefabFiles["CMenuManager.pfbSettings"] = "Scene/Settings";
+        Placeholders.OnValueChanged["CMenuSettings.LanguageToggles"] = "ChangeLanguage";
+        Placeholders.OnValueChanged["CMenuSettings.musicToggle"] = "btnToggleMusic";
+        Placeholders.OnValueChanged["CMenuSettings.sfxToggle"] = "btnToggleSfx";
+        Placeholders.OnValueChanged["CMenuSettings.ambienceToggle"] = "btnToggleAmbience";
+        // Panels hold their texts: the records' tabs (fields in declared order: the overall records from CareerText, the
+        // achievements from GoalsText, the gap rows' content), the controls' categories, and the message of the day, closed at first.
+        string tab = null;
+        foreach (FieldInfo f in typeof(CMenuRecords).GetFields())
+        {
+            tab = f.Name == "CareerText" ? "panelOverall" : f.Name == "GoalsText" ? "panelAchievements" : f.Name == "pfbRecordsItemGap" ? null : tab;
+            if (tab != null) { Placeholders.Under["CMenuRecords." + f.Name] = tab; }
+        }
+        Placeholders.Under["CMenuRecords.GapsContent"] = "panelGaps";
+        foreach (string c in new[] { "Kicktrick", "Grabs", "Grinds", "Slides", "Flips" })
+        {
+            Placeholders.Under["CMenuControls." + c + "Texts"] = Placeholders.Under["CMenuControls." + c + "Locks"] = (c == "Kicktrick" ? "Kicktricks" : c) + "Panel";
+        }
+        Placeholders.Templates["CMenuControls.*Locks"] = "Scene/Lock";
+        Placeholders.Templates["CMenuMain.MotdPanel"] = "Scene/Hidden";
+        Placeholders.Under["CMenuMain.messageOfTheDay"] = "MotdPanel";
         Placeholders.Templates["CMenuHud.DailyChallengePanel"] = "Scene/DailyChallengeProgress";
+        Placeholders.Templates["CMenuHud.GoalItems"] = "Scene/HudGoalItem";
+        Placeholders.Templates["CMenuHeader.panelCloudActivity"] = "Scene/Hidden";
         foreach (string pop in new[] { "GoalItems", "CareerStokenImagesOn", "DrinkPickupOn", "CratePickupCommon", "CratePickupRare", "CratePickupEpic", "PlusTimeRemaining", "GotObjectivePanel" })
         {
             Placeholders.Carries["CMenuHud." + pop] = new[] { typeof(UIPopScale) };
         }
         Placeholders.Carries["CMenuHud.TrainingPanel"] = new[] { typeof(CMenuHudTraining) };
         Placeholders.Carries["CMenuHud.HudSwipeArrowXform"] = new[] { typeof(UnityEngine.UI.Image) };
+        Placeholders.Carries["CMenuHud.HudActions"] = new[] { typeof(RectTransform) };
+        // The HUD's panels hold their texts: the combo under the gameplay panel; the bail's reason, combo, cost and countdown under the bail panel.
+        foreach (string f in new[] { "Multiplier", "MultiplierX", "BaseScore", "ActiveTrick", "TrickLog", "HudActions" }) { Placeholders.Under["CMenuHud." + f] = "GameplayPanel"; }
+        foreach (string f in new[] { "BailText", "BailComboPanel", "BailContinuePanel" }) { Placeholders.Under["CMenuHud." + f] = "BailPanel"; }
+        Placeholders.Under["CMenuHud.BailComboText"] = "BailComboPanel";
+        Placeholders.Under["CMenuHud.BailContinueCostText"] = Placeholders.Under["CMenuHud.BailCountdownText"] = "BailContinuePanel";
+        foreach (string f in new[] { "DevPiece", "DevFps", "DevActiveCamera", "DevBuildVersion" }) { Placeholders.Under["CMenuHud." + f] = "DevPanel"; }
+        Placeholders.Carries["CMenuHudTraining.SwipeArrowXform"] = new[] { typeof(UnityEngine.UI.Image) };
+        // Career panels hold their texts: the training's popup, header and objective; each city's spot cards and check count; a spot
+        // card's checks, price, reward and records; the intro shot's caption.
+        foreach (string t in new[] { "PopupHeaderText", "PopupHeaderSubText", "PopupFooterText", "PopupFooterSubText" }) { Placeholders.Under["CMenuHudTraining." + t] = "PopupPanel"; }
+        Placeholders.Under["CMenuHudTraining.HeaderTitle"] = Placeholders.Under["CMenuHudTraining.HeaderText"] = "Header";
+        Placeholders.Under["CMenuHudTraining.GotObjectiveText"] = "GotObjectivePanel";
+        Placeholders.Under["CMenuEntrySpot.CityContentPanels"] = "CityMenus";
+        Placeholders.Under["CMenuEntrySpot.CityButtonChecksTexts"] = "CityButtonChecksPanels";
+        Placeholders.Under["CMenuEntrySpotItemButton.ChecksRequiredText"] = "ChecksRequiredPanel";
+        Placeholders.Under["CMenuEntrySpotItemButton.PurchaseCostText"] = "PurchaseButton";
+        Placeholders.Under["CMenuEntrySpotItemButton.PurchaseButton"] = Placeholders.Under["CMenuEntrySpotItemButton.ChecksRequiredPanel"] = "LockedPanel";
+        foreach (string r in new[] { "RewardNameText", "RewardPurchaseCostText", "RewardPurchaseButton" }) { Placeholders.Under["CMenuEntrySpotItemButton." + r] = "RewardPanel"; }
+        Placeholders.Under["CMenuEntrySpotItemButton.RecordScoreText"] = Placeholders.Under["CMenuEntrySpotItemButton.RecordComboText"] = "BeatenPanel";
+        Placeholders.Under["CMenuEntryCareerCameras.ShotText"] = "ShotPanel";
         Placeholders.Carries["CMenuDailyChallenge.DayPanels"] = new[] { typeof(UIPulse), typeof(UnityEngine.UI.Button) };
         Placeholders.Carries["CMenuCrateMain.CrateTypeIcons"] = new[] { typeof(UnityEngine.UI.Image) };
         Placeholders.Carries["CMenuCrateReveal.CrateTypeIcons"] = new[] { typeof(UnityEngine.UI.Image) };
@@ -109,11 +159,21 @@ public class GameHost
 
         GameObject game = root("Game", gameManagers);
         Canvas = root("Canvas", typeof(CMenuManager));
-        GameObject skater = root("Skater", typeof(CSkater), typeof(CCasModel));
+        // The HUD and header canvases stand beside the menus' canvas: the HUD turns the menus' one off, and the header shows on it.
+        CMenuManager menus = Canvas.GetComponent<CMenuManager>();
+        menus.CanvasHud = root("CanvasHud");
+        menus.CanvasHeader = root("CanvasHeader");
+        foreach (string x in new[] { "Hud", "Header" }) { Placeholders.Under["CMenuManager.xForm" + x] = "Canvas" + x; }
+        // The skater's body and its board and pickup colliders, so that the level's triggers reach them.
+        Placeholders.Carries["CSkater.boardCollider"] = new[] { typeof(BoxCollider) };
+        Placeholders.Carries["CSkater.pickupCollider"] = new[] { typeof(BoxCollider) };
+        GameObject skater = root("Skater", typeof(CSkater), typeof(CCasModel), typeof(Rigidbody));
         GameObject camera = root("Camera", typeof(Camera), typeof(CCameraManager));
         camera.tag = "MainCamera";
         GameObject ambience = root("Ambience", typeof(CAmbienceManager));
-        GameObject skateshop = root("Skateshop", typeof(CEndlessPiece), typeof(CContainer));
+        // The streets skate-shop piece of the endless pool, which the scene holds.
+        GameObject skateshop = UnityEngine.Object.Instantiate((GameObject)Resources.Load("Prefabs/Endless/endless_Streets_T0", typeof(GameObject)));
+        skateshop.SetActive(false);
 
         Game = game.GetComponent<CGame>();
         Game.CanvasObject = Canvas;
@@ -134,12 +194,15 @@ public class GameHost
 
         foreach (GameObject r in new[] { game, Canvas, skater, camera, ambience, skateshop })
         {
-            Placeholders.Scene.AddRange(r.GetComponentsInChildren<Component>(true).Where(c => !(c is Transform)));
+            // A skater model is not one of a kind: the skate shop's skater (CCasManager.skateshopCasModel) is a model of its own.
+            Placeholders.Scene.AddRange(r.GetComponentsInChildren<Component>(true).Where(c => !(c is Transform) && !(c is CCasModel)));
         }
         foreach (GameObject r in new[] { game, Canvas, skater, camera, ambience, skateshop }) { Placeholders.Fill(r); }
 
         // The canvas starts off: CGame.Start turns it on once the splash is up.
         foreach (GameObject r in new[] { game, skater, camera, ambience, skateshop }) { r.SetActive(true); }
+        // The HUD's canvas is on in the scene: the HUD's Initialize finds the daily challenge letters under it, then turns it off.
+        menus.CanvasHud.SetActive(true);
     }
 
     static GameObject root(string name, params Type[] components)
@@ -168,19 +231,21 @@ public class GameHost
         return done();
     }
 
-    // What a person would see: each active text with its path.
+    // What a person would see: each active text with its path, in the order of the hierarchy (the layout's order).
     public List<string> ScreenLines()
     {
         var lines = new List<string>();
-        foreach (GameObject go in EngineLoop.AllObjects)
-        {
-            if (!go.activeInHierarchy) { continue; }
-            TMPro.TMP_Text tmp = go.GetComponent<TMPro.TMP_Text>();
-            string text = tmp ? tmp.text : null;
-            if (string.IsNullOrEmpty(text)) { continue; }
-            lines.Add(path(go.transform) + ": " + text.Replace("\n", " / ").Replace("\t", ""));
-        }
+        foreach (GameObject go in EngineLoop.AllObjects.Where(g => g.transform.parent == null)) { texts(go.transform, lines); }
         return lines;
+    }
+
+    static void texts(Transform t, List<string> lines)
+    {
+        if (!t.gameObject.activeSelf) { return; }
+        TMPro.TMP_Text tmp = t.gameObject.GetComponent<TMPro.TMP_Text>();
+        string text = tmp ? tmp.text : null;
+        if (!string.IsNullOrEmpty(text)) { lines.Add(path(t) + ": " + text.Replace("\n", " / ").Replace("\t", "")); }
+        for (int i = 0; i < t.childCount; i++) { texts(t.GetChild(i), lines); }
     }
 
     public string Screen() { return string.Join("\n", ScreenLines()); }
@@ -202,9 +267,12 @@ public class GameHost
         {
             case "screen": return Screen();
             case "wait": EngineLoop.RunSeconds(num(w[1])); break;
+            // The player leaves the game (the phone pauses it, and the game saves) and returns to it.
+            case "leave": EngineLoop.SendMessageToAll("OnApplicationPause", true); break;
+            case "return": EngineLoop.SendMessageToAll("OnApplicationPause", false); EngineLoop.RunSeconds(settleSeconds); break;
             case "touch": hold(num(w[1]), num(w[2]), num(w[1]), num(w[2]), w.Length > 3 ? num(w[3]) : 0.1f, 1); break;
-            case "swipe": hold(num(w[1]), num(w[2]), num(w[3]), num(w[4]), 0.15f, 1); break;
-            case "swipe2": hold(num(w[1]), num(w[2]), num(w[3]), num(w[4]), 0.15f, 2); break;
+            case "swipe": hold(num(w[1]), num(w[2]), num(w[3]), num(w[4]), 0.15f, 1, w.Length > 5 ? num(w[5]) : 0f); break;
+            case "swipe2": hold(num(w[1]), num(w[2]), num(w[3]), num(w[4]), 0.15f, 2, w.Length > 5 ? num(w[5]) : 0f); break;
             default:
                 string error = call(w);
                 if (error != null) { return error; }
@@ -216,21 +284,23 @@ public class GameHost
 
     static float num(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
-    // Touches for the Rewired touch stand-in: down at (x1,y1), moving to (x2,y2) over the hold, then lifted.
-    static void hold(float x1, float y1, float x2, float y2, float seconds, int fingers)
+    // Touches for the Rewired touch stand-in: down at (x1,y1), moving to (x2,y2) over the hold, resting there rest seconds, then lifted.
+    static void hold(float x1, float y1, float x2, float y2, float seconds, int fingers, float rest = 0f)
     {
-        int frames = Math.Max(2, (int)(seconds / EngineLoop.FrameStep));
-        for (int i = 0; i <= frames; i++)
+        int frames = Math.Max(2, (int)(seconds / EngineLoop.FrameStep)), end = frames + (int)(rest / EngineLoop.FrameStep);
+        for (int i = 0; i <= end; i++)
         {
-            float k = (float)i / frames;
-            TouchPhase phase = i == 0 ? TouchPhase.Began : (i == frames ? TouchPhase.Ended : TouchPhase.Moved);
+            float k = Math.Min(1f, (float)i / frames);
+            TouchPhase phase = i == 0 ? TouchPhase.Began : (i == end ? TouchPhase.Ended : (k < 1f ? TouchPhase.Moved : TouchPhase.Stationary));
             var touches = new Touch[fingers];
             for (int f = 0; f < fingers; f++)
             {
                 touches[f] = new Touch { fingerId = f, phase = phase, position = new Vector2(x1 + (x2 - x1) * k + 40 * f, y1 + (y2 - y1) * k) };
             }
             ReInput.touch.SetTouches(touches);
-            EngineLoop.Step();
+            // The game reads touches in FixedUpdate: the lift stays on screen until a physics step has read it.
+            int steps = EngineLoop.FixedSteps;
+            do { EngineLoop.Step(); } while (phase == TouchPhase.Ended && EngineLoop.FixedSteps == steps);
         }
         ReInput.touch.SetTouches();
         EngineLoop.Step();
@@ -253,9 +323,34 @@ public class GameHost
         if (m == null) { return "no method " + w[0] + " with " + (w.Length - 1) + " arguments"; }
         ParameterInfo[] ps = m.GetParameters();
         object[] args = new object[ps.Length];
-        for (int i = 0; i < ps.Length; i++) { args[i] = argument(ps[i].ParameterType, w[i + 1]); }
+        string button;
+        if (buttons.TryGetValue(className + "." + methodName, out button))
+        {
+            // A button object (GameObject) is tapped only while shown, a Selectable only while interactable too.
+            object b = type.GetField(button).GetValue(active[index]);
+            if (!(b as GameObject ?? ((Component)b).gameObject).activeInHierarchy) { return button + " is not shown"; }
+            if (b is UnityEngine.UI.Selectable && !((UnityEngine.UI.Selectable)b).interactable) { return button + " is not interactable"; }
+        }
+        for (int i = 0; i < ps.Length; i++) { args[i] = argument(ps[i].ParameterType, w[i + 1]); tap(args[i] as UnityEngine.UI.Toggle, active[index]); }
         m.Invoke(active[index], args);
         return null;
+    }
+
+    // Handlers whose button the code makes interactable or not: a tap on a button that is not interactable does nothing.
+    static readonly Dictionary<string, string> buttons = new Dictionary<string, string> { { "CMenuMain.btnEndless", "EndlessButton" },
+        { "CMenuEntrySpotItemButton.btnPurchase", "PurchaseButton" }, { "CMenuEntrySpotItemButton.btnPurchaseReward", "RewardPurchaseButton" },
+        { "CMenuEntrySpotItemButton.btnSelect", "SelectButton" }, { "CMenuGoalsItem.btnBuy", "BuyButton" },
+        { "CMenuEntryCareerCameras.btnNext", "NextButton" }, { "CMenuHudTraining.btnOk", "PopupPanel" }, { "CMenuHudTraining.btnHelp", "Header" },
+        { "CMenuHud.btnBailContinueAd", "BailContinueAdButton" }, { "CMenuHud.btnGetRewards", "GetRewardsButton" }, { "CMenuHud.btnTransfer", "TransferButton" } };
+
+    // A tap on a toggle switches it before its handler runs; in a set of toggles (a Toggle[] field of the handler's class, as the
+    // language toggles) the tapped one goes on and the others off.
+    static void tap(UnityEngine.UI.Toggle t, Component owner)
+    {
+        if (!t) { return; }
+        UnityEngine.UI.Toggle[] set = owner.GetType().GetFields().Select(f => f.GetValue(owner) as UnityEngine.UI.Toggle[]).FirstOrDefault(s => s != null && s.Contains(t));
+        if (set != null) { foreach (UnityEngine.UI.Toggle o in set) { if (o != t) { o.isOn = false; } } }
+        t.SetIsOnWithoutNotify(set != null || !t.isOn);
     }
 
     // An argument of a component type names the object that holds it.

@@ -1,4 +1,4 @@
-// The start: builds the game's scene, boots it to the front end, then reads one action a line from standard input.
+// The start: builds the game's scene, boots it to the front end, then reads one action a line from standard input; at the end the player leaves the game (it saves).
 using System;
 
 public static class Program
@@ -14,5 +14,6 @@ public static class Program
             string shown = host.Act(line);
             if (shown.Length > 0) { Console.WriteLine(shown); }
         }
+        host.Act("leave");
     }
 }

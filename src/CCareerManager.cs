@@ -418,11 +418,6 @@ public class CCareerManager : MonoBehaviour
           game.SaveManager.Save.Spots.Add(spot.LevelName, spot.SaveSpot);
         }
 
-        // record any purchased spot unlocks 
-        // LEGACY - handles saves when buying spots didn't save as purchased
-        if (spot.RewardPurchased && spot.Unlocks.Count > 0 && spot.Unlocks[0] != null)
-          PurchasedSpotRewards.Add(spot.Unlocks[0].Id, true);
-
         // figure out if this city is unlocked, course beaten, etc
         if (spot.Unlocked)
           city.Unlocked = true;
@@ -542,6 +537,11 @@ public class CCareerManager : MonoBehaviour
           currentUnlockIndexRunning++;
         }
         en2.Dispose();
+
+        // record any purchased spot unlocks 
+        // LEGACY - handles saves when buying spots didn't save as purchased
+        if (spot.RewardPurchased && spot.Unlocks.Count > 0 && spot.Unlocks[0] != null)
+          PurchasedSpotRewards.Add(spot.Unlocks[0].Id, true);
 
         if (spot.Unlocks.Count == 0)
         {

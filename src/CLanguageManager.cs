@@ -41,10 +41,9 @@ public class CLanguageManager : MonoBehaviour
     public List<CLocText> LocTexts;
 
     /// <summary>
-    /// Ordered with Chinese before Russian, which is the reverse of the eLocLanguages order. Do not
-    /// index this array by CurrentLanguage without accounting for that.
+    /// In the eLocLanguages order, so CurrentLanguage indexes it.
     /// </summary>
-    public string[] LanguageNames = new string[8] { "english", "french", "italian", "german", "spanish", "portuguese", "chinese", "russian" };
+    public string[] LanguageNames = new string[8] { "english", "french", "italian", "german", "spanish", "portuguese", "russian", "chinese" };
 
     private CGame game;
 
@@ -52,6 +51,8 @@ public class CLanguageManager : MonoBehaviour
     {
         game = _game;
         LocTexts = new List<CLocText>();
+        // The news, read at the next step, picks its message in the saved language.
+        CurrentLanguage = (eLocLanguages)game.SaveManager.Save.Language;
     }
 
     public void PostInitialize()

@@ -140,19 +140,19 @@ public class CMenuIapDetail : MonoBehaviour
             string unit = String.Empty;
             // These range checks depend on the declaration order of eConsumableItemType; any new
             // type placed between the bounds will pick up that unit and icon.
-            if (item.Type >= CShopManager.eConsumableItemType.SHOP_GEMS_S && item.Type <= CShopManager.eConsumableItemType.SHOP_GEMS_L)
+            if (item.Type >= CShopManager.eConsumableItemType.SHOP_GEMS_L && item.Type <= CShopManager.eConsumableItemType.SHOP_GEMS_S)
             {
                 unit = " Gems!";
                 GemIcon.SetActive(true);
             }
             else
-            if (item.Type >= CShopManager.eConsumableItemType.SHOP_COINSPECIAL_S && item.Type <= CShopManager.eConsumableItemType.SHOP_COINSPECIAL_XXL)
+            if (item.Type >= CShopManager.eConsumableItemType.SHOP_COINSPECIAL_XXL && item.Type <= CShopManager.eConsumableItemType.SHOP_COINSPECIAL_S)
             {
                 unit = " Coins!";
                 CoinIcon.SetActive(true);
             }
             else
-            if (item.Type >= CShopManager.eConsumableItemType.SHOP_DRINKSPECIAL_S && item.Type <= CShopManager.eConsumableItemType.SHOP_DRINKSPECIAL_L)
+            if (item.Type >= CShopManager.eConsumableItemType.SHOP_DRINKSPECIAL_L && item.Type <= CShopManager.eConsumableItemType.SHOP_DRINKSPECIAL_S)
             {
                 unit = " Drinks!";
                 DrinkIcon.SetActive(true);

@@ -83,9 +83,10 @@ public class CProgressionManager : MonoBehaviour
 
             for (int i = 0; i < epicCrateUnlockTypesChances.Length; i++)
             {
-                // Walks cumulative chance bands. An empty type list is skipped while its band is
-                // still added, so a roll landing there falls to later types or to the rare pool.
-                if (rando < (float)epicCrateUnlockTypesChances[i] + current && EpicCrateUnlocks[currentEpicUnlockTierIndex][i].Count > 0)
+                // Walks cumulative chance bands. A type list with nothing to draw (empty, or only
+                // upgrades of locked tricks) is skipped while its band is still added, so a roll
+                // landing there falls to later types or to the rare pool.
+                if (rando < (float)epicCrateUnlockTypesChances[i] + current && EpicCrateUnlocks[currentEpicUnlockTierIndex][i].Exists(u => u.Type != CCrateUnlock.eType.TRICKUPGRADE || u.Action.Unlocked))
                 {
                     unlockItemList = EpicCrateUnlocks[currentEpicUnlockTierIndex][i];
                     isEpic = true;
@@ -114,8 +115,8 @@ public class CProgressionManager : MonoBehaviour
         {
             int randomOne = -1;
 
-            // For epic trick upgrades, redraws until the chosen trick is already unlocked. If no
-            // entry in the list qualifies, this loop never ends.
+            // For epic trick upgrades, redraws until the chosen trick is already unlocked; the band
+            // check above chose a list holding such an entry.
             while (randomOne == -1)
             {
                 randomOne = Random.Range(0, unlockItemList.Count);

@@ -155,6 +155,20 @@ public class CRewardManager : MonoBehaviour
     }
 
     #region pickups
+    // The pickup collider hands each pickup here first, so the HUD it tells next reads the counts.
+    public void OnPickup(CTriggerPickup.ePickupType type)
+    {
+        if (type == CTriggerPickup.ePickupType.DRINK) GotDrinkThisRun = true;
+        else if (type == CTriggerPickup.ePickupType.CRATE_COMMON) cratePickups.Add(eRewardType.REWARD_COMMONCRATE);
+        else if (type == CTriggerPickup.ePickupType.CRATE_RARE) cratePickups.Add(eRewardType.REWARD_RARECRATE);
+        else if (type == CTriggerPickup.ePickupType.CRATE_EPIC) cratePickups.Add(eRewardType.REWARD_EPICCRATE);
+        else if (type >= CTriggerPickup.ePickupType.LETTER_S && type <= CTriggerPickup.ePickupType.LETTER_E)
+        {
+            game.SaveManager.Save.DailyLetter++;
+            GotAllLettersThisRun = GotAllLetterPickups();
+        }
+    }
+
     public CTriggerPickup.ePickupType TryGetCareerSpecialPickup(CTriggerPickup.ePickupType type)
     {
         if (type == CTriggerPickup.ePickupType.DRINK)
@@ -442,9 +456,11 @@ public class CRewardManager : MonoBehaviour
     #region achievements and social
     public void IncrementAchievement(CAchievement.eType type) { Achievements[(int)type].Increment(); }
 
+    // Syncs the counters with the save, then shows them in the records.
     public void UpdateAchievements()
     {
         foreach (CAchievement achievement in Achievements) achievement.Update();
+        game.MenuManager.menuFrontEnd.menuRecords.UpdateAchievements();
     }
 
     public ObscuredInt GetSavedAchievementCount(int index) { return savedAchievementCount(index); }

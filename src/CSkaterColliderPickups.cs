@@ -2,8 +2,9 @@ using UnityEngine;
 
 /// <summary>
 /// Sits on the skater's pickup collider. A pickup it meets counts once (CTriggerPickup.Pickup),
-/// then its type decides who is told: coins and drinks go to the run's inventory, letters, crates
-/// and career stokens to the HUD, with the type's pickup sound.
+/// the reward manager counts it for the run, then its type decides who is told: coins and drinks
+/// go to the run's inventory, letters, crates and career stokens to the HUD, with the type's
+/// pickup sound.
 /// </summary>
 public class CSkaterColliderPickups : MonoBehaviour {
 
@@ -20,6 +21,7 @@ public class CSkaterColliderPickups : MonoBehaviour {
 		if( pickup == null || pickup.Pickup() == false )
 			return;
 
+		game.RewardManager.OnPickup( pickup.Type );
 		switch( pickup.Type )
 		{
 		case CTriggerPickup.ePickupType.COIN:
@@ -44,8 +46,7 @@ public class CSkaterColliderPickups : MonoBehaviour {
 		case CTriggerPickup.ePickupType.LETTER_A:
 		case CTriggerPickup.ePickupType.LETTER_T:
 		case CTriggerPickup.ePickupType.LETTER_E:
-			// LetterIndex is this saved count, and GotLetter shows the letter just counted.
-			game.SaveManager.Save.DailyLetter++;
+			// OnPickup counted the letter (LetterIndex), and GotLetter shows it.
 			game.MenuManager.menuHud.GotLetter();
 			game.SoundManager.DoSoundTrigger( game.RewardManager.GotAllLetterPickups() ? CSoundManager.eSoundTrigger.LASTLETTER : CSoundManager.eSoundTrigger.LETTER );
 			break;

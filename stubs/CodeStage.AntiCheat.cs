@@ -6,7 +6,7 @@ using UnityEngine;
 namespace CodeStage.AntiCheat.ObscuredTypes
 {
     [Serializable]
-    public struct ObscuredInt
+    public struct ObscuredInt : IFormattable
     {
         [SerializeField] private int value;
         public ObscuredInt(int value) { this.value = value; }
@@ -18,10 +18,11 @@ namespace CodeStage.AntiCheat.ObscuredTypes
         public override int GetHashCode() => value.GetHashCode();
         public override string ToString() => value.ToString();
         public string ToString(string format) => value.ToString(format);
+        public string ToString(string format, IFormatProvider provider) => value.ToString(format, provider);
     }
 
     [Serializable]
-    public struct ObscuredFloat
+    public struct ObscuredFloat : IFormattable
     {
         [SerializeField] private float value;
         public ObscuredFloat(float value) { this.value = value; }
@@ -33,6 +34,7 @@ namespace CodeStage.AntiCheat.ObscuredTypes
         public override int GetHashCode() => value.GetHashCode();
         public override string ToString() => value.ToString();
         public string ToString(string format) => value.ToString(format);
+        public string ToString(string format, IFormatProvider provider) => value.ToString(format, provider);
     }
 
     [Serializable]

@@ -28,17 +28,19 @@ namespace Rewired
             { "SwipeSouthWest", "TrickSouthWest" },
             { "SwipeWest", "TrickWest" },
             { "SwipeNorthWest", "TrickNorthWest" },
-            // "DoubleScreen" is left unmapped: no action name pairs with it plainly.
+            // "DoubleScreen" drives no action: no action name pairs with it, and CTouchController never lets it go but in ClearAll.
         };
 
         public static bool isReady => true;
-        public static PlayerHelper players { get; } = new PlayerHelper();
-        public static TouchHelper touch { get; } = new TouchHelper();
-        public static ControllerHelper controllers { get; } = new ControllerHelper();
+        public static PlayerHelper players { get; private set; } = new PlayerHelper();
+        public static TouchHelper touch { get; private set; } = new TouchHelper();
+        public static ControllerHelper controllers { get; private set; } = new ControllerHelper();
 
         static ReInput()
         {
             EngineLoop.OnBeforeUpdate += update;
+            // A new game starts with no delegates, touches or buttons of the last one.
+            EngineLoop.OnReset += () => { players = new PlayerHelper(); touch = new TouchHelper(); controllers = new ControllerHelper(); };
         }
 
         private static void update()

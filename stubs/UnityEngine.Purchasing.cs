@@ -99,18 +99,20 @@ namespace UnityEngine.Purchasing
 
             public StoreController(IStoreListener listener, List<Product> products) { this.listener = listener; this.products = products; }
 
+            // The store answers on the next frame, as a store answers after its own dialog.
             public void InitiatePurchase(string productId)
             {
                 Product product = products.Find(p => p.definition.id == productId);
-                if (approveNext)
+                bool approved = approveNext;
+                approveNext = false;
+                System.Action answer = null;
+                answer = () =>
                 {
-                    approveNext = false;
-                    listener.ProcessPurchase(new PurchaseEventArgs(product));
-                }
-                else
-                {
-                    listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
-                }
+                    EngineLoop.OnBeforeUpdate -= answer;
+                    if (approved) { listener.ProcessPurchase(new PurchaseEventArgs(product)); }
+                    else { listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined); }
+                };
+                EngineLoop.OnBeforeUpdate += answer;
             }
         }
     }

@@ -26,7 +26,23 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable
     {
-        public bool isOn { get; set; }
+        bool m_IsOn;
+        // The scene's On Value Changed: the handler of m_Target that takes this toggle (Placeholders.OnValueChanged).
+        internal Component m_Target;
+        internal string m_Handler = "";
+
+        public bool isOn
+        {
+            get { return m_IsOn; }
+            set
+            {
+                if (m_IsOn == value) { return; }
+                m_IsOn = value;
+                if (m_Target) { m_Target.GetType().GetMethod(m_Handler).Invoke(m_Target, new object[] { this }); }
+            }
+        }
+
+        public void SetIsOnWithoutNotify(bool value) { m_IsOn = value; }
     }
 
     public class CanvasScaler : MonoBehaviour

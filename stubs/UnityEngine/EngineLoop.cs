@@ -16,6 +16,8 @@ namespace UnityEngine
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<Object> pendingDestroy = new List<Object>();
         internal static int frame;
+        // Physics steps run so far.
+        public static int FixedSteps { get; private set; }
         internal static double now; // scaled game time
         static double fixedTime;
         static GameObject assetRoot;
@@ -55,6 +57,7 @@ namespace UnityEngine
             while (Time.fixedDeltaTime > 0 && fixedTime + Time.fixedDeltaTime <= now)
             {
                 fixedTime += Time.fixedDeltaTime;
+                FixedSteps++;
                 Time.deltaTime = Time.fixedDeltaTime;
                 send(MonoBehaviour.Msg.FixedUpdate);
                 Physics.step();
@@ -111,7 +114,11 @@ namespace UnityEngine
             Time.timeScale = 1f;
             Time.fixedDeltaTime = 0.02f;
             Resources.clear();
+            if (OnReset != null) { OnReset(); }
         }
+
+        // Raised at the end of Reset; other stand-ins drop what they hold for the last game here.
+        public static event Action OnReset;
 
         // Calls the method of that name (with arg, or with no parameter) on each MonoBehaviour of an active object, as Unity sends
         // OnApplicationPause and the like.

@@ -28,6 +28,11 @@ namespace UnityEngine
         public Vector3 center { get; set; }
         public Vector3 size { get; set; } = Vector3.one;
 
+        // Every box made, so that a query need not walk the scene (those under the inactive asset root are not live).
+        internal static readonly List<BoxCollider> made = new List<BoxCollider>();
+
+        public BoxCollider() { made.Add(this); }
+
         // World centre, axes and half sizes: the box turned by the object's rotation and scaled by its lossy scale.
         internal void world(out Vector3 c, out Vector3[] axes, out float[] half)
         {
@@ -63,11 +68,8 @@ namespace UnityEngine
         static List<BoxCollider> boxes()
         {
             List<BoxCollider> list = new List<BoxCollider>();
-            foreach (GameObject g in EngineLoop.AllObjects)
-            {
-                if (!g.activeInHierarchy) { continue; }
-                foreach (Component c in g.components) { if (c is BoxCollider && ((BoxCollider)c).enabled) { list.Add((BoxCollider)c); } }
-            }
+            BoxCollider.made.RemoveAll(b => !b);
+            foreach (BoxCollider b in BoxCollider.made) { if (b.live) { list.Add(b); } }
             return list;
         }
 

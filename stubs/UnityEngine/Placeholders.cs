@@ -25,6 +25,10 @@ namespace UnityEngine
         public static readonly Dictionary<string, string> Templates = new Dictionary<string, string>();
         // Fields that a prefab file leaves empty on purpose (Type.field=null): no placeholder for them.
         public static readonly HashSet<(object, string)> LeftEmpty = new HashSet<(object, string)>();
+        // "Class.field" -> the GameObject field of Class whose object holds the field's placeholder (or each element's): a panel's contents.
+        public static readonly Dictionary<string, string> Under = new Dictionary<string, string>();
+        // "Class.field" -> the method of Class that the field's Toggle (or each element's) calls with itself when its value changes.
+        public static readonly Dictionary<string, string> OnValueChanged = new Dictionary<string, string>();
         const int maxDepth = 4;
 
         // Fills the serialized fields of every component under root. Call it while root is inactive, as a loading scene is.
@@ -37,6 +41,22 @@ namespace UnityEngine
         {
             if (c is Transform) { return; }
             fillFields(c, c.GetType(), c.gameObject, depth);
+            string prefix = c.GetType().Name + ".";
+            foreach (string key in Under.Keys.Concat(OnValueChanged.Keys).Distinct().Where(k => k.StartsWith(prefix)))
+            {
+                object v = c.GetType().GetField(key.Substring(prefix.Length)).GetValue(c);
+                Object[] list = v as Object[] ?? new[] { (Object)v };
+                for (int i = 0; i < list.Length; i++)
+                {
+                    Object o = list[i];
+                    string s;
+                    // Under a GameObject field, or each element under the same element of a GameObject[] field.
+                    object under = Under.TryGetValue(key, out s) ? c.GetType().GetField(s).GetValue(c) : null;
+                    if (o && under != null) { (o as GameObject ?? ((Component)o).gameObject).transform.SetParent((under as GameObject ?? ((GameObject[])under)[i]).transform, false); }
+                    UI.Toggle t = o as UI.Toggle;
+                    if (t && OnValueChanged.TryGetValue(key, out s)) { t.m_Target = c; t.m_Handler = s; }
+                }
+            }
         }
 
         static void fillFields(object owner, Type type, GameObject holder, int depth)

@@ -1,7 +1,9 @@
 // Stand-in for a prefab file: a prefab placeholder written as plain text, which Resources.Load and the start build into objects.
 // One object a line, two spaces of indent a level deeper: its name, then words — a component type (the game's or Unity's),
-// Type.member=value for a value the code reads (@path for an object of the prefab, null for one left empty), and tag=, layer=, active=false, position=x,y,z, euler=x,y,z, scale=x,y,z.
+// Type.member=value for a value the code reads (@path for an object of the prefab, @a,@b for an array of them, null for one left
+// empty; Type.list[i].member=value for a list of plain objects; x,y,z,w for a Quaternion), and tag=, layer=, active=false, position=x,y,z, euler=x,y,z, scale=x,y,z.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -64,12 +66,14 @@ namespace UnityEngine
             throw new ArgumentException("prefab names an unknown component " + name);
         }
 
-        // Type.member=value on the object's component of that type.
+        // Type.member=value on the object's component of that type; Type.list[i].member=value on a list's i-th plain object.
         static void set(GameObject go, string key, string value)
         {
-            int dot = key.LastIndexOf('.');
-            Component c = go.GetComponent(type(key.Substring(0, dot)));
+            int br = key.IndexOf('[');
+            int dot = key.LastIndexOf('.', br < 0 ? key.Length - 1 : br);
+            object c = go.GetComponent(type(key.Substring(0, dot)));
             string member = key.Substring(dot + 1);
+            if (br >= 0) { c = element(c, member, out member); }
             FieldInfo f = c.GetType().GetField(member, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             if (f != null && value == "null") { Placeholders.LeftEmpty.Add((c, member)); return; }
             if (f != null) { f.SetValue(c, value.StartsWith("@") ? find(go, f.FieldType, value) : parse(f.FieldType, value)); return; }
@@ -77,9 +81,29 @@ namespace UnityEngine
             p.SetValue(c, parse(p.PropertyType, value));
         }
 
-        // @path: an object of the same prefab, by its path from the prefab's root (@ alone is the root).
+        // The list's element at the index, made (with those before it) as the list grows to it.
+        static object element(object owner, string path, out string member)
+        {
+            int open = path.IndexOf('['), close = path.IndexOf(']');
+            FieldInfo f = owner.GetType().GetField(path.Substring(0, open));
+            IList list = (IList)(f.GetValue(owner) ?? Activator.CreateInstance(f.FieldType));
+            f.SetValue(owner, list);
+            int i = int.Parse(path.Substring(open + 1, close - open - 1), CultureInfo.InvariantCulture);
+            while (list.Count <= i) { list.Add(Activator.CreateInstance(f.FieldType.GetGenericArguments()[0])); }
+            member = path.Substring(close + 2);
+            return list[i];
+        }
+
+        // @path: an object of the same prefab, by its path from the prefab's root (@ alone is the root); @a,@b for an array.
         static object find(GameObject go, Type t, string value)
         {
+            if (t.IsArray)
+            {
+                string[] refs = value.Split(',');
+                Array a = Array.CreateInstance(t.GetElementType(), refs.Length);
+                for (int i = 0; i < refs.Length; i++) { a.SetValue(find(go, t.GetElementType(), refs[i]), i); }
+                return a;
+            }
             Transform root = go.transform;
             while (root.parent != EngineLoop.AssetRoot.transform) { root = root.parent; }
             Transform found = value.Length == 1 ? root : root.Find(value.Substring(1));
@@ -91,9 +115,10 @@ namespace UnityEngine
         {
             if (t == typeof(string)) { return s; }
             if (t.IsEnum) { return Enum.Parse(t, s); }
-            if (t == typeof(Vector3) || t == typeof(Vector2))
+            if (t == typeof(Vector3) || t == typeof(Vector2) || t == typeof(Quaternion))
             {
                 float[] v = s.Split(',').Select(x => float.Parse(x, CultureInfo.InvariantCulture)).ToArray();
+                if (t == typeof(Quaternion)) { return new Quaternion(v[0], v[1], v[2], v[3]); }
                 return t == typeof(Vector3) ? (object)new Vector3(v[0], v[1], v[2]) : new Vector2(v[0], v[1]);
             }
             if (t.IsPrimitive) { return Convert.ChangeType(s, t, CultureInfo.InvariantCulture); }

@@ -1,0 +1,241 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Endless mode from the main menu: the pre-run goals, the perk upsell, the loading, the streamed run and its tokens.
+public class EndlessTests
+{
+    // A player past the first training tier who has unlocked the second city: the next start comes up in the front end with
+    // endless open; the boot ad is closed.
+    static Play EndlessOpen(Action<CSave> prepare = null)
+    {
+        Play first = Play.New();
+        CSave save = first.Game.SaveManager.Save;
+        CCareerManager career = first.Game.CareerManager;
+        for (int goal = 0; goal < 3; goal++) { save.Spots[career.Cities[0].Spots[0].LevelName].Goals[goal] = true; }
+        save.Spots[career.Cities[1].Spots[0].LevelName].Unlocked = true;
+        if (prepare != null) { prepare(save); }
+        first.Game.SaveManager.SaveGame();
+        Play play = new Play(first.SaveFolder);
+        play.Do("wait 6");
+        play.Do("CMenuAd.btnCloseOurAdOrTip");
+        play.Do("CMenuAd.btnCloseSpecialOffer");
+        return play;
+    }
+
+    // Endless, the pre-run goals and the upsell passed: the skater rolls from the skate shop.
+    static Play Riding(Action<CSave> prepare = null)
+    {
+        Play play = EndlessOpen(prepare);
+        play.Do("CMenuMain.btnEndless");
+        play.Do("CMenuRunStats.btnOk");
+        play.Do("CMenuFooter.btnOk");
+        Assert.True(play.Host.RunUntil(() => play.Game.skater.SkaterState == CSkater.eSkaterState.SKATER_ROLLING, 20));
+        return play;
+    }
+
+    // Pause (once the HUD is up), end the run and close the tip: the first unlock of the run's end shows.
+    static string EndRun(Play play)
+    {
+        Assert.True(play.Host.RunUntil(() => play.Game.MenuManager.menuHud.HudState == CMenuHud.eHudState.HUD_OPEN, 10));
+        play.Do("CMenuHeader.btnPause");
+        play.Do("CMenuRunStats.btnEndRun");
+        play.Do("CMenuRunStats.btnConfirmEndRun");
+        return play.Do("CMenuAd.btnCloseOurAdOrTip");
+    }
+
+    static List<CEndlessPiece> pieces(Play play)
+    {
+        return play.Game.LevelRoot.GetComponentsInChildren<CEndlessPiece>().OrderBy(p => p.transform.position.x).ToList();
+    }
+
+    [Fact]
+    public void EndlessOpensThePreRunGoalsAndNewGoalsCostCoins()
+    {
+        Play play = EndlessOpen(s => s.Coins = 700);
+        string shown = play.Do("CMenuMain.btnEndless");
+        Assert.Contains("Title: Get Ready!", shown);
+        Assert.Equal(3, shown.Split('\n').Count(l => l.Contains("/Description: ")));
+        Assert.Contains("RegenGoalsCostText: 500", shown);
+        List<CGoal> goals = play.Game.GoalManager.EndlessGoals.ToList();
+
+        shown = play.Do("CMenuRunStats.btnBuyRegenEndlessGoals");
+        Assert.Contains("txtCoins: 200", shown);
+        Assert.Equal(3, play.Game.GoalManager.EndlessGoals.Count);
+        Assert.DoesNotContain(play.Game.GoalManager.EndlessGoals, g => goals.Contains(g));
+
+        // Short of coins: the coin offer opens and the goals stay.
+        goals = play.Game.GoalManager.EndlessGoals.ToList();
+        shown = play.Do("CMenuRunStats.btnBuyRegenEndlessGoals");
+        Assert.Contains("TitleText: Pocket of Coins", shown);
+        Assert.Equal(200, (int)play.Game.SaveManager.Save.Coins);
+        Assert.Equal(goals, play.Game.GoalManager.EndlessGoals);
+    }
+
+    [Fact]
+    public void PerksBoughtWithCoinsAreActiveAndPermanentPerksStartTheRunAhead()
+    {
+        Play play = EndlessOpen(s => s.Coins = 3000);
+        play.Do("CMenuMain.btnEndless");
+        play.Do("CMenuRunStats.btnOk");
+        CMenuEntryUpsell upsell = play.Game.MenuManager.menuEntry.menuEntryUpsell;
+        Assert.All(upsell.PermanentPerkWatchAdButtons, b => Assert.False(b.interactable));
+        Assert.All(upsell.PermanentPerkWatchAdNoInternetPanels, p => Assert.True(p.activeSelf));
+        Assert.All(upsell.GetComponentsInChildren<CMenuEntryUpsellItemButton>(), c => Assert.False(c.WatchAdButton.interactable));
+
+        string shown = play.Do("CMenuEntryUpsellItemButton.btnPurchase");
+        Assert.Contains("txtCoins: 2,900", shown);
+        Assert.NotEqual(-1, (int)play.Game.PerksManager.ActivePerks[0]);
+        Assert.Contains("txtCoins: 2,400", play.Do("CMenuFooter.btnRespin False"));
+        play.Do("CMenuEntryUpsellItemButton#1.btnPurchase");
+        play.Do("CMenuEntryUpsellItemButton#2.btnPurchase");
+        // Three perks fill the run: none is left to buy and the respin is gone.
+        Assert.Equal(3, play.Game.PerksManager.ActivePerks.Select(p => (int)p).Distinct().Count(p => p >= 0));
+        Assert.DoesNotContain(upsell.GetComponentsInChildren<CMenuEntryUpsellItemButton>(), c => c.PurchaseButton.interactable);
+        Assert.False(EngineLoop.AllObjects.Select(g => g.GetComponent<CMenuFooter>()).First(f => f).upsellPanel.activeSelf);
+
+        // A head start to tier 2 and the start at the Rooftops: with everything taken the upsell closes into the loading.
+        play.Do("CMenuEntryUpsell.btnBuyPermanentPerk 0");
+        shown = play.Do("CMenuEntryUpsell.btnBuyPermanentPerk 2");
+        Assert.Contains("LocationText: Rooftops: Tier Two", shown);
+        Assert.Equal(950, (int)play.Game.SaveManager.Save.Coins);
+        Assert.True(play.Host.RunUntil(() => play.Game.skater.SkaterState == CSkater.eSkaterState.SKATER_ROLLING, 20));
+        Assert.Equal(CEndlessManager.eLayer.ROOFTOPS, play.Game.EndlessManager.CurrentLayer);
+        Assert.Equal(1, (int)play.Game.skater.SpeedIndex);
+        Assert.StartsWith("endless_Rooftops_T0", pieces(play)[0].name);
+        Assert.All(pieces(play).Skip(1), p => Assert.StartsWith("endless_Rooftops_T2", p.name));
+    }
+
+    [Fact]
+    public void PerkTapsAreRefusedWhileTheCardsDealAndWhenCoinsAreShort()
+    {
+        Play play = EndlessOpen(s => s.Coins = 250);
+        play.Do("CMenuMain.btnEndless");
+        play.Host.Act("CMenuRunStats.btnOk", 0.1f);
+        play.Host.Act("CMenuEntryUpsellItemButton.btnPurchase", 0.1f);
+        Assert.All(play.Game.PerksManager.ActivePerks, p => Assert.Equal(-1, (int)p));
+        Assert.Equal(250, (int)play.Game.SaveManager.Save.Coins);
+
+        play.Do("wait 1");
+        play.Do("CMenuEntryUpsellItemButton.btnPurchase");
+        play.Do("CMenuEntryUpsellItemButton#1.btnPurchase");
+        string shown = play.Do("CMenuEntryUpsellItemButton#2.btnPurchase");
+        Assert.Contains("TitleText: Pocket of Coins", shown);
+        Assert.Equal(50, (int)play.Game.SaveManager.Save.Coins);
+        Assert.Equal(-1, (int)play.Game.PerksManager.ActivePerks[2]);
+    }
+
+    [Fact]
+    public void LoadingBuildsTheFirstTierFromThePiecePools()
+    {
+        Play play = EndlessOpen();
+        play.Do("CMenuMain.btnEndless");
+        play.Do("CMenuRunStats.btnOk");
+        string shown = play.Do("CMenuFooter.btnOk");
+        Assert.Contains("LoadingText: Generating...", shown);
+        Assert.Contains("LocationText: Streets: Tier One", shown);
+        Assert.True(play.Host.RunUntil(() => play.Game.MenuManager.MenuState == CMenuManager.eMenuState.MENU_HUD, 10));
+
+        // Three to five pieces end to end from the skate shop's right end, the last the way to tier 2.
+        List<CEndlessPiece> streamed = pieces(play);
+        Assert.InRange(streamed.Count, 3, 5);
+        Assert.Equal(new[] { 0f, 40f, 80f, 120f, 160f }.Take(streamed.Count), streamed.Select(p => p.transform.position.x));
+        Assert.All(streamed.Take(streamed.Count - 1), p => Assert.Matches("^endless_Streets_T1(_|LD_)A", p.name));
+        Assert.StartsWith("endless_Streets_T1-2_A", streamed.Last().name);
+    }
+
+    [Fact]
+    public void TheRunCrossesTiersAndDropsALayerAndItsEndSavesTheRecordTierAndTurnsTokensIntoACrate()
+    {
+        Play play = Riding(s => { s.EndlessChecks = 4; s.Drinks = 1; });
+        CEndlessManager endless = play.Game.EndlessManager;
+        Assert.True(play.Host.RunUntil(() => endless.TierNumber == 2, 120));
+        // The first tier's pieces are dropped; the second tier streams on from the transition piece.
+        CEndlessPiece transition = endless.currentPiece;
+        Assert.True(play.Host.RunUntil(() => play.Game.MenuManager.menuHud.TierLoadComplete, 5));
+        Assert.All(pieces(play), p => Assert.True(p.transform.position.x >= transition.transform.position.x));
+        Assert.Equal(1, (int)play.Game.skater.SpeedIndex);
+
+        // A layer-down piece comes at random: the skater falls through it into the Subways and rides on there.
+        Assert.True(play.Host.RunUntil(() => endless.CurrentLayer == CEndlessManager.eLayer.SUBWAYS, 900));
+        Assert.True(play.Host.RunUntil(() => endless.currentPiece.layer == CEndlessManager.eLayer.SUBWAYS, 30));
+        Assert.Equal(-10f, play.Game.skater.xForm.position.y);
+
+        // A goal bought with a drink in the pause makes at least the fifth token; the crate takes five.
+        Assert.True(play.Host.RunUntil(() => play.Game.MenuManager.menuHud.HudState == CMenuHud.eHudState.HUD_OPEN, 10));
+        play.Do("CMenuHeader.btnPause");
+        play.Do("CMenuGoalsItem.btnBuy");
+        play.Do("CMenuRunStats.Back");
+        int tier = Math.Min(endless.TierNumber, 3);
+        string shown = EndRun(play);
+        int tokens = play.Game.SaveManager.Save.EndlessChecks;
+        Assert.True(tokens >= 5);
+        for (int i = 0; i < 6 && !shown.Contains("CrateTypeText: Epic Crate"); i++) { shown += play.Do("CMenuEndUnlock.btnOk"); }
+        Assert.Contains("UnlockTypeName: Reached New Endless Tier\nCanvas/menuEnd/xFormUnlock/pfbUnlock(Clone)/UnlockItemName: " + tier, shown);
+        Assert.Contains("UnlockTypeName: Earned Crate", shown);
+        play.Do("CMenuCrateReveal.btnTakeRewards");
+        CSave save = new Play(play.SaveFolder).Game.SaveManager.Save;
+        Assert.Equal(tier, (int)save.RecordTier);
+        Assert.Equal(tokens - 5, (int)save.EndlessChecks);
+        Assert.Equal(1, (int)save.EarnedEpicCrates);
+    }
+
+    [Fact]
+    public void FromTheSubwaysStartAnOllieIntoTheLayerBoostLiftsTheSkaterIntoTheStreets()
+    {
+        Play play = EndlessOpen(s => s.Coins = 750);
+        play.Do("CMenuMain.btnEndless");
+        play.Do("CMenuRunStats.btnOk");
+        play.Do("CMenuEntryUpsell.btnBuyPermanentPerk 3");
+        Assert.Contains("LocationText: Subways: Tier One", play.Do("CMenuFooter.btnOk"));
+        CEndlessManager endless = play.Game.EndlessManager;
+        CSkater skater = play.Game.skater;
+        Assert.True(play.Host.RunUntil(() => skater.SkaterState == CSkater.eSkaterState.SKATER_ROLLING, 20));
+        Assert.StartsWith("endless_Subways_T0", pieces(play)[0].name);
+
+        // A layer-up piece comes at random.
+        Assert.True(play.Host.RunUntil(() => endless.currentPiece.name.Contains("LU_"), 900));
+        play.Do("touch 500 500 0.4");
+        Assert.True(play.Host.RunUntil(() => endless.CurrentLayer == CEndlessManager.eLayer.STREETS && skater.SkaterState == CSkater.eSkaterState.SKATER_ROLLING, 20));
+        Assert.Equal(10f, skater.xForm.position.y);
+    }
+
+    [Fact]
+    public void TokensSavedBeyondACrateBecomeEpicCratesAtTheNextStart()
+    {
+        Play first = Play.New();
+        first.Game.SaveManager.Save.EndlessChecks = 12;
+        first.Game.SaveManager.SaveGame();
+        CSave save = new Play(first.SaveFolder).Game.SaveManager.Save;
+        Assert.Equal(2, (int)save.EndlessChecks);
+        Assert.Equal(2, (int)save.CratesEpic);
+    }
+
+    [Fact]
+    public void PiecesGoToTheirLayerTierAndTypeByTheirNames()
+    {
+        Play first = Play.New();
+        first.Game.SaveManager.Save.Spots[first.Game.CareerManager.Cities[0].Spots[0].LevelName].RewardPurchased = true;
+        first.Game.SaveManager.SaveGame();
+        List<CEndlessManager.CPiecePrefabLayer> layers = new Play(first.SaveFolder).Game.EndlessManager.PiecePrefabLayers;
+
+        CEndlessManager.CPiecePrefabTier streets1 = layers[(int)CEndlessManager.eLayer.STREETS].Tiers[0];
+        Assert.Equal(new[] { "endless_Streets_T0" }, streets1.skateshop);
+        // The bought training reward is a normal piece; the other reward stays locked.
+        Assert.Equal(new[] { "endless_Streets_T1_A", "endless_Streets_T1_Locked_A" }, streets1.normal.OrderBy(n => n, StringComparer.Ordinal));
+        Assert.Equal(new[] { "endless_Streets_T1_Locked_B" }, streets1.LockedPieces);
+        Assert.Equal(new[] { "endless_Streets_T1-2_A" }, streets1.tierTransition);
+        Assert.Equal(new[] { "endless_Streets_T1LD_A" }, streets1.layerDown);
+        Assert.Empty(streets1.layerUp);
+
+        CEndlessManager.CPiecePrefabTier subways3 = layers[(int)CEndlessManager.eLayer.SUBWAYS].Tiers[2];
+        Assert.Equal(new[] { "endless_Subways_T3_A" }, subways3.normal);
+        Assert.Equal(new[] { "endless_Subways_T3-4_A" }, subways3.tierTransition);
+        Assert.Equal(new[] { "endless_Subways_T3LU_A" }, subways3.layerUp);
+        Assert.Empty(subways3.skateshop);
+        Assert.Equal(new[] { "endless_Rooftops_T0" }, layers[(int)CEndlessManager.eLayer.ROOFTOPS].Tiers[0].skateshop);
+        Assert.Empty(layers[(int)CEndlessManager.eLayer.SPACE].Tiers[0].normal);
+    }
+}
