@@ -7,19 +7,13 @@ public class CareerTests
     // A player at the main menu (boot ad closed) whose save holds these unspent checks, coins and drinks; edit changes it further.
     static Play Career(int checks, int coins = 0, int drinks = 0, Action<CSave> edit = null)
     {
-        Play first = Play.New();
-        CSave save = first.Game.SaveManager.Save;
-        goals(save, "career_training_1", "111000000");
-        save.CareerChecks = checks;
-        save.Coins = coins;
-        save.Drinks = drinks;
-        if (edit != null) { edit(save); }
-        first.Game.SaveManager.SaveGame();
-        Play play = new Play(first.SaveFolder);
-        play.Do("wait 5");
-        play.Do("CMenuAd.btnCloseOurAdOrTip");
-        play.Do("CMenuAd.btnCloseSpecialOffer");
-        return play;
+        return Play.AtMenu(save =>
+        {
+            save.CareerChecks = checks;
+            save.Coins = coins;
+            save.Drinks = drinks;
+            if (edit != null) { edit(save); }
+        });
     }
 
     // The spot's goals done ("1") or not, in Career.xml's order.

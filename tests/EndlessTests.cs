@@ -11,18 +11,7 @@ public class EndlessTests
     // endless open; the boot ad is closed.
     static Play EndlessOpen(Action<CSave> prepare = null)
     {
-        Play first = Play.New();
-        CSave save = first.Game.SaveManager.Save;
-        CCareerManager career = first.Game.CareerManager;
-        for (int goal = 0; goal < 3; goal++) { save.Spots[career.Cities[0].Spots[0].LevelName].Goals[goal] = true; }
-        save.Spots[career.Cities[1].Spots[0].LevelName].Unlocked = true;
-        if (prepare != null) { prepare(save); }
-        first.Game.SaveManager.SaveGame();
-        Play play = new Play(first.SaveFolder);
-        play.Do("wait 6");
-        play.Do("CMenuAd.btnCloseOurAdOrTip");
-        play.Do("CMenuAd.btnCloseSpecialOffer");
-        return play;
+        return Play.AtMenu(save => { Play.OpenStreets(save); if (prepare != null) { prepare(save); } });
     }
 
     // Endless, the pre-run goals and the upsell passed: the skater rolls from the skate shop.

@@ -27,15 +27,29 @@ public class Play
         return play;
     }
 
-    // A player past the first training tier: the next start comes up in the front end, as the code sends players there.
-    public static Play AtFrontEnd()
+    // A player past the first training tier, the save changed as the test needs: the next start comes up in the front end,
+    // as the code sends players there.
+    public static Play AtFrontEnd(Action<CSave> edit = null)
     {
         Play first = New();
-        CSaveSpot training = first.Game.SaveManager.Save.Spots[first.Game.CareerManager.Cities[0].Spots[0].LevelName];
+        CSave save = first.Game.SaveManager.Save;
+        CSaveSpot training = save.Spots[first.Game.CareerManager.Cities[0].Spots[0].LevelName];
         for (int goal = 0; goal < 3; goal++) { training.Goals[goal] = true; }
+        if (edit != null) { edit(save); }
         first.Game.SaveManager.SaveGame();
         return new Play(first.SaveFolder);
     }
+
+    // The same, at the main menu: the boot ad has run its timer and is closed.
+    public static Play AtMenu(Action<CSave> edit = null)
+    {
+        Play play = AtFrontEnd(edit);
+        foreach (string line in new[] { "wait 6", "CMenuAd.btnCloseOurAdOrTip", "CMenuAd.btnCloseSpecialOffer" }) { play.Do(line); }
+        return play;
+    }
+
+    // The Streets city unlocked, which opens endless too.
+    public static void OpenStreets(CSave save) { save.Spots["career_streets_1"].Unlocked = true; }
 
     public string Do(string line) { return Host.Act(line); }
     public string Screen() { return Host.Screen(); }

@@ -7,21 +7,7 @@ using Xunit;
 // Crates, the daily challenge, return rewards and achievements.
 public class RewardTests
 {
-    // A player past training whose save holds the test's data: the next start comes up in the front end, its boot ad closed.
-    static Play AtMenu(Action<CSave> data)
-    {
-        Play first = Play.New();
-        CSave save = first.Game.SaveManager.Save;
-        CSaveSpot training = save.Spots[first.Game.CareerManager.Cities[0].Spots[0].LevelName];
-        for (int goal = 0; goal < 3; goal++) { training.Goals[goal] = true; }
-        data(save);
-        first.Game.SaveManager.SaveGame();
-        Play play = new Play(first.SaveFolder);
-        play.Do("wait 5");
-        play.Do("CMenuAd.btnCloseOurAdOrTip");
-        play.Do("CMenuAd.btnCloseSpecialOffer");
-        return play;
-    }
+    static Play AtMenu(Action<CSave> data) { return Play.AtMenu(data); }
 
     // Unlocked gear and tricks and unlocked upgrade levels: a crate's special reward adds one.
     static int unlocks(CSave save)
@@ -194,7 +180,7 @@ public class RewardTests
     [Fact]
     public void TheLastLetterFoundInARunGivesTodaysRewardOnceAndCountsInTheRecords()
     {
-        Play play = AtMenu(save => { save.Spots[CGame.Instance.CareerManager.Cities[1].Spots[0].LevelName].Unlocked = true; save.DailyLetter = 4; });
+        Play play = AtMenu(save => { Play.OpenStreets(save); save.DailyLetter = 4; });
         CSave save = play.Game.SaveManager.Save;
         play.Do("CMenuMain.btnEndless");
         play.Do("CMenuRunStats.btnOk");

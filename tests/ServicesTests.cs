@@ -94,16 +94,8 @@ public class ServicesTests
     public void OverTheAdThresholdACashInFallsBackToTheSponsorAdWithItsTimerThenTheRewardsFollow()
     {
         // An endless run with 4 saved tokens and a goal bought: a reward waits, so the cash-in button shows.
-        Play first = Play.New();
-        CSave save = first.Game.SaveManager.Save;
-        for (int goal = 0; goal < 3; goal++) { save.Spots[first.Game.CareerManager.Cities[0].Spots[0].LevelName].Goals[goal] = true; }
-        save.Spots[first.Game.CareerManager.Cities[1].Spots[0].LevelName].Unlocked = true;
-        save.EndlessChecks = 4;
-        save.Drinks = 1;
-        save.EarnedEpicCrates = 5;
-        first.Game.SaveManager.SaveGame();
-        Play play = new Play(first.SaveFolder);
-        foreach (string a in new[] { "wait 5", "CMenuAd.btnCloseOurAdOrTip", "CMenuAd.btnCloseSpecialOffer", "CMenuMain.btnEndless", "CMenuRunStats.btnOk",
+        Play play = Play.AtMenu(save => { Play.OpenStreets(save); save.EndlessChecks = 4; save.Drinks = 1; save.EarnedEpicCrates = 5; });
+        foreach (string a in new[] { "CMenuMain.btnEndless", "CMenuRunStats.btnOk",
             "CMenuFooter.btnOk", "wait 3", "CMenuHeader.btnPause", "CMenuGoalsItem.btnBuy", "CMenuRunStats.Back", "wait 3" }) { play.Do(a); }
 
         CMenuAd ad = play.Game.MenuManager.menuAd;

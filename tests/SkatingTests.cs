@@ -5,19 +5,7 @@ using Xunit;
 public class SkatingTests
 {
     // A player past the first training tier with the Streets city open and the save changed as the test needs, at the front end.
-    static Play player(Action<CSave> edit)
-    {
-        Play first = Play.New();
-        CSave save = first.Game.SaveManager.Save;
-        CCareerManager career = first.Game.CareerManager;
-        for (int goal = 0; goal < 3; goal++) { save.Spots[career.Cities[0].Spots[0].LevelName].Goals[goal] = true; }
-        save.Spots[career.Cities[1].Spots[0].LevelName].Unlocked = true;
-        edit(save);
-        first.Game.SaveManager.SaveGame();
-        Play play = new Play(first.SaveFolder);
-        foreach (string line in new[] { "wait 5", "CMenuAd.btnCloseOurAdOrTip", "CMenuAd.btnCloseSpecialOffer" }) { play.Do(line); }
-        return play;
-    }
+    static Play player(Action<CSave> edit) { return Play.AtMenu(save => { Play.OpenStreets(save); edit(save); }); }
 
     // Main Street, rolling from its start: flat, coins at x 20-34, a rail beside the lane at 60-80, a gap over 100-104,
     // checkpoints every 150 and the finish at 600.
