@@ -119,6 +119,8 @@ public class GameHost
             Placeholders.Under["CMenuControls." + c + "Texts"] = Placeholders.Under["CMenuControls." + c + "Locks"] = (c == "Kicktrick" ? "Kicktricks" : c) + "Panel";
         }
         Placeholders.Templates["CMenuControls.*Locks"] = "Scene/Lock";
+        // The endless pool of special pickups: one spot each, naming the item prefabs it loads.
+        Placeholders.Templates["CGame.EndlessSpecialPickups"] = "Prefabs/Items/SpecialPickup";
         Placeholders.Templates["CMenuMain.MotdPanel"] = "Scene/Hidden";
         Placeholders.Under["CMenuMain.messageOfTheDay"] = "MotdPanel";
         Placeholders.Templates["CMenuHud.DailyChallengePanel"] = "Scene/DailyChallengeProgress";

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -161,14 +162,21 @@ public class EndlessTests
         string shown = EndRun(play);
         int tokens = play.Game.SaveManager.Save.EndlessChecks;
         Assert.True(tokens >= 5);
-        for (int i = 0; i < 6 && !shown.Contains("CrateTypeText: Epic Crate"); i++) { shown += play.Do("CMenuEndUnlock.btnOk"); }
+        shown = play.EndScreens(shown);
+        // All five letters found on the way open the daily challenge: today's reward is taken and the unlocks go on.
+        if (play.Game.MenuManager.menuEnd.EndState == CMenuEnd.eEndState.END_DAILYCHALLENGE)
+        {
+            play.Do("CMenuDailyChallenge.btnToday " + (int)play.Game.RewardManager.TodayIndex);
+            shown = play.EndScreens(shown + play.Do("wait 1"));
+        }
         Assert.Contains("UnlockTypeName: Reached New Endless Tier\nCanvas/menuEnd/xFormUnlock/pfbUnlock(Clone)/UnlockItemName: " + tier, shown);
         Assert.Contains("UnlockTypeName: Earned Crate", shown);
-        play.Do("CMenuCrateReveal.btnTakeRewards");
+        Assert.Contains("CrateTypeText: Epic Crate", shown);
         CSave save = new Play(play.SaveFolder).Game.SaveManager.Save;
         Assert.Equal(tier, (int)save.RecordTier);
         Assert.Equal(tokens - 5, (int)save.EndlessChecks);
-        Assert.Equal(1, (int)save.EarnedEpicCrates);
+        // The tokens' crate, and any epic crate found on the way.
+        Assert.Equal(1 + Regex.Matches(shown, "UnlockItemName: Epic Crate").Count, (int)save.EarnedEpicCrates);
     }
 
     [Fact]
@@ -184,9 +192,9 @@ public class EndlessTests
         Assert.True(play.Host.RunUntil(() => skater.SkaterState == CSkater.eSkaterState.SKATER_ROLLING, 20));
         Assert.StartsWith("endless_Subways_T0", pieces(play)[0].name);
 
-        // A layer-up piece comes at random.
+        // A layer-up piece comes at random; a quick ollie as it starts reaches the boost at any tier's speed.
         Assert.True(play.Host.RunUntil(() => endless.currentPiece.name.Contains("LU_"), 900));
-        play.Do("touch 500 500 0.4");
+        play.Do("touch 500 500 0.1");
         Assert.True(play.Host.RunUntil(() => endless.CurrentLayer == CEndlessManager.eLayer.STREETS && skater.SkaterState == CSkater.eSkaterState.SKATER_ROLLING, 20));
         Assert.Equal(10f, skater.xForm.position.y);
     }

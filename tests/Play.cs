@@ -51,6 +51,21 @@ public class Play
     // The Streets city unlocked, which opens endless too.
     public static void OpenStreets(CSave save) { save.Spots["career_streets_1"].Unlocked = true; }
 
+    // On through the unlocks of a run's end or cash-in, each unlock's OK and each crate's rewards taken (crates found in the run
+    // come up too), until they are left, the daily challenge opens or one shows the text looked for: all that they showed.
+    public string EndScreens(string shown, string until = null)
+    {
+        CMenuManager menus = Game.MenuManager;
+        for (int i = 0; i < 12 && (until == null || !shown.Contains(until)); i++)
+        {
+            bool end = menus.MenuState == CMenuManager.eMenuState.MENU_END, pause = menus.MenuState == CMenuManager.eMenuState.MENU_PAUSE;
+            bool crate = (end && menus.menuEnd.EndState == CMenuEnd.eEndState.END_CRATE) || (pause && menus.menuPause.PauseState == CMenuPause.ePauseState.PAUSE_CRATE);
+            if (!crate && !(end && menus.menuEnd.EndState == CMenuEnd.eEndState.END_UNLOCK) && !(pause && menus.menuPause.PauseState == CMenuPause.ePauseState.PAUSE_UNLOCK)) { break; }
+            shown += Do(crate ? "CMenuCrateReveal.btnTakeRewards" : "CMenuEndUnlock.btnOk");
+        }
+        return shown;
+    }
+
     public string Do(string line) { return Host.Act(line); }
     public string Screen() { return Host.Screen(); }
 }

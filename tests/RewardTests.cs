@@ -165,18 +165,6 @@ public class RewardTests
         Assert.Equal(CMenuFrontEnd.eFrontEndState.FRONTEND_MAIN, play.Game.MenuManager.menuFrontEnd.FrontEndState);
     }
 
-    // A pickup just ahead of the rolling skater, as a level's pickup spot would hold it.
-    static void pickupAhead(Play play, CTriggerPickup.ePickupType type)
-    {
-        GameObject go = new GameObject(type.ToString());
-        go.AddComponent<BoxCollider>().isTrigger = true;
-        go.transform.localScale = new Vector3(1, 4, 4);
-        go.transform.position = play.Game.skater.pickupCollider.transform.position + new Vector3(5, 0, 0);
-        CTriggerPickup pickup = go.AddComponent<CTriggerPickup>();
-        pickup.Type = type;
-        pickup.IdleFx = "Coin";
-    }
-
     [Fact]
     public void TheLastLetterFoundInARunGivesTodaysRewardOnceAndCountsInTheRecords()
     {
@@ -186,27 +174,29 @@ public class RewardTests
         play.Do("CMenuRunStats.btnOk");
         play.Do("CMenuFooter.btnOk");
         Assert.True(play.Host.RunUntil(() => play.Game.skater.SkaterState == CSkater.eSkaterState.SKATER_ROLLING, 20));
-        pickupAhead(play, CTriggerPickup.ePickupType.LETTER_E);
-        Assert.True(play.Host.RunUntil(() => save.DailyLetter == 5, 10));
+        // The pieces' special pickup spots bring up the missing letter by themselves.
+        Assert.True(play.Host.RunUntil(() => save.DailyLetter == 5, 120));
 
         Assert.True(play.Host.RunUntil(() => play.Game.MenuManager.menuHud.HudState == CMenuHud.eHudState.HUD_OPEN, 10));
         play.Do("CMenuHeader.btnPause");
         play.Do("CMenuRunStats.btnEndRun");
         play.Do("CMenuRunStats.btnConfirmEndRun");
-        string shown = play.Do("CMenuAd.btnCloseOurAdOrTip");
-        for (int i = 0; i < 5 && !shown.Contains("UnlockTypeName: Beat Daily Challenge"); i++) { shown = play.Do("CMenuEndUnlock.btnOk"); }
-        Assert.Contains("UnlockItemName: Challenge 1", shown);
-        Assert.Contains("DayPanelTitles0: Take", play.Do("CMenuEndUnlock.btnOk"));
+        string shown = play.EndScreens(play.Do("CMenuAd.btnCloseOurAdOrTip"));
+        Assert.Contains("UnlockTypeName: Beat Daily Challenge\nCanvas/menuEnd/xFormUnlock/pfbUnlock(Clone)/UnlockItemName: Challenge 1", shown);
+        Assert.Contains("DayPanelTitles0: Take", play.Screen());
 
         // A second tap before the screen closes is refused: one common crate, which opens at once.
+        int earned = save.EarnedCommonCrates;
         play.Host.Act("CMenuDailyChallenge.btnToday 0", 0.1f);
         play.Host.Act("CMenuDailyChallenge.btnToday 0", 0.1f);
         Assert.Contains("CrateTypeText: Common Crate", play.Do("wait 1"));
-        Assert.Equal((1, 0), ((int)save.EarnedCommonCrates, (int)save.CratesCommon));
+        Assert.Equal((earned + 1, 0), ((int)save.EarnedCommonCrates, (int)save.CratesCommon));
         Assert.True(save.DailyUnlock > DateTime.Now);
         play.Do("CMenuCrateReveal.btnTakeRewards");
         play.Do("wait 1");
-        Assert.Equal(CMenuFrontEnd.eFrontEndState.FRONTEND_SHOP, play.Game.MenuManager.menuFrontEnd.FrontEndState);
+        // Unlocks sorted after the challenge's come next (a tier reached on the way).
+        play.EndScreens("");
+        Assert.True(play.Host.RunUntil(() => play.Game.MenuManager.menuFrontEnd.FrontEndState == CMenuFrontEnd.eFrontEndState.FRONTEND_SHOP, 5));
         // The run's end saved its achievement counts; the records show them (the sign-in stand-in took no report).
         Assert.Equal(1, (int)save.CompletedDailyChallenges);
         play.Do("CMenuShop.BackFrontEnd");

@@ -107,7 +107,8 @@ public class ServicesTests
 
         play.Do("CMenuAd.btnCloseOurAdOrTip");
         Assert.True(ad.RemoveAdsPanel.activeInHierarchy);
-        Assert.Contains("UnlockTypeName: Earned Crate", play.Do("CMenuAd.btnCloseSpecialOffer"));
+        // Pickups found on the way may come first.
+        Assert.Contains("UnlockTypeName: Earned Crate", play.EndScreens(play.Do("CMenuAd.btnCloseSpecialOffer"), "UnlockTypeName: Earned Crate"));
     }
 
     [Fact]
