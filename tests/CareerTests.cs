@@ -42,15 +42,11 @@ public class CareerTests
         return play.Screen();
     }
 
-    // At the run's end: on through the ad and each unlock (a crate's rewards taken), to the main menu.
+    // At the run's end: on through the ad and each unlock (a crate's rewards taken), to the menu that follows.
     static void claimAll(Play play)
     {
         play.Do("CMenuRunStats.btnNext");
-        play.Do("CMenuAd.btnCloseOurAdOrTip");
-        for (int i = 0; i < 10 && play.Game.MenuManager.MenuState != CMenuManager.eMenuState.MENU_FRONTEND; i++)
-        {
-            play.Do(play.Game.MenuManager.menuEnd.EndState == CMenuEnd.eEndState.END_CRATE ? "CMenuCrateReveal.btnTakeRewards" : "CMenuEndUnlock.btnOk");
-        }
+        play.EndScreens(play.Do("CMenuAd.btnCloseOurAdOrTip"));
     }
 
     static bool finished(Play play) { return play.Game.MenuManager.MenuState == CMenuManager.eMenuState.MENU_END; }
