@@ -65,7 +65,7 @@ public class GameHost
         { "CMenuEntrySpot.CityContentPanels", 3 },
         { "CMenuEntrySpotItemButton.GoalTier01", 6 }, { "CMenuEntrySpotItemButton.GoalTier02", 6 }, { "CMenuEntrySpotItemButton.GoalTier03", 6 },
         { "CMenuControls.KicktrickTexts", 8 }, { "CMenuControls.KicktrickLocks", 8 }, { "CMenuControls.GrabsTexts", 8 }, { "CMenuControls.GrabsLocks", 8 },
-        { "CMenuControls.GrindsTexts", 9 }, { "CMenuControls.GrindsLocks", 9 }, { "CMenuControls.SlidesTexts", 8 }, { "CMenuControls.SlidesLocks", 8 },
+        { "CMenuControls.GrindsTexts", 8 }, { "CMenuControls.GrindsLocks", 8 }, { "CMenuControls.SlidesTexts", 8 }, { "CMenuControls.SlidesLocks", 8 },
         { "CMenuControls.FlipsTexts", 4 }, { "CMenuControls.FlipsLocks", 4 },
         { "CMenuRecords.CareerPipImages", 10 }, { "CMenuRecords.EndlessPipImages", 10 }, { "CMenuRecords.TricksPipImages", 10 },
         { "CMenuRecords.PerksPipImages", 10 }, { "CMenuRecords.GearPipImages", 10 }, { "CMenuRecords.GapsPipImages", 10 },
@@ -74,8 +74,35 @@ public class GameHost
         { "CMenuRunStats.goalItems", 3 }, { "CMenuRunStats.BuyGoalItemsFx", 3 }, { "CMenuRunStats.NewGoalItemFx", 3 }, { "CMenuEntryUpsell.*", 4 },
     };
 
+    // Panels that the code shows and hides, and the texts and buttons they hold ("Class.panel" -> fields of Class; for arrays,
+    // each element under the same element of the panels).
+    static readonly Dictionary<string, string> panels = new Dictionary<string, string> {
+        { "CMenuHeader.panelScore", "Score Distance" },
+        { "CMenuAd.TipsPanel", "TipText" }, { "CMenuAd.OurAdPanel", "OurAdSkipText OurAdSkipButton" }, { "CMenuAd.OurAdSponsorAd", "OurAdSponsorAdSkipButton" },
+        { "CMenuAd.SpecialOfferPanel", "SpecialOfferHeader SpecialOfferUpsell SpecialOfferName SpecialOfferDescription SpecialOfferCost" },
+        { "CMenuMain.RewardPanel", "RewardItemText" }, { "CMenuMain.CrateNotification", "CrateNotificationText" },
+        { "CMenuMain.ShopNotification", "ShopNotificationText" }, { "CMenuMain.EndlessButtonLockedPanel", "EndlessButtonUnlockRequirmentText" },
+        { "CMenuMain.EndlessButtonUnlockedPanel", "EndlessButtonProgressText EndlessButtonProgressionText" },
+        { "CMenuCrateMain.CrateTypeIcons", "CrateTypeAmountTexts" }, { "CMenuCrateReveal.CrateTypeIcons", "CrateTypeAmountTexts" },
+        { "CMenuIapDetail.GemCostPanel", "GemCostText" },
+        { "CMenuRunStats.GoalTierPanel", "GoalTierText" }, { "CMenuRunStats.TimeRemainingPanel", "TimeRemaining" },
+        { "CMenuRunStats.RecordsPanel", "HighScore CurrentScore HighCombo CurrentCombo" }, { "CMenuRunStats.RecordsDistancePanel", "HighDistance CurrentDistance" },
+        { "CMenuRunStats.TokensToNextEpicCratePanel", "TokensToNextEpicCrateText" }, { "CMenuRunStats.ButtonBailDrink", "BailContinueCost" },
+        { "CMenuRunStats.ButtonsBail", "ButtonBailTrainingDrink ButtonBailDrink ButtonBailAd" }, { "CMenuRunStats.RegenGoalsPanel", "RegenGoalsCostText RegenGoalsButton" },
+        { "CMenuEndUnlock.UnlockPanel", "UnlockButton" },
+        { "CMenuEntryUpsell.PermanentPerksPanel", "PermanentPerkButtons" }, { "CMenuEntryUpsell.PermanentPerkButtons", "PermanentPerkPurchaseButtons PermanentPerkWatchAdButtons" },
+        { "CMenuEntryUpsell.PermanentPerkPurchaseButtons", "PermanentPerkUseCosts" }, { "CMenuEntryUpsellItemButton.CostPanel", "PerkCost" },
+        { "CMenuDailyChallenge.TimerPanel", "TimerTimePrefix TimerTimeAmount" },
+        { "CMenuHud.TimeRemainingPanel", "TimeRemaining PlusTimeRemaining" }, { "CMenuHud.TurnaroundCooldownPanel", "TurnaroundCooldownTimer" },
+        { "CMenuHud.RecordsPanel", "HighScore HighCombo" }, { "CMenuHud.GotGoalPanel", "GotGoalText" },
+        { "CMenuHud.BailPanel", "BailContinueTrainingButton BailContinueAdButton" }, { "CMenuHud.BailContinuePanel", "BailContinueDrinkButton" },
+        { "CMenuHud.BalanceMeterPanel", "BalanceMeterPegRoot" }, { "CMenuHudTraining.BalanceMeterPanel", "BalanceMeterPegRoot" },
+    };
+
     public CGame Game { get; private set; }
     public GameObject Canvas { get; private set; }
+    // The roots of the UI, whose components' buttons can be tapped.
+    GameObject[] canvases;
 
     // Builds the scene objects inactive, fills what the scene file would set, then wakes them as a scene load does.
     public void Build()
@@ -114,6 +141,11 @@ public class GameHost
             if (tab != null) { Placeholders.Under["CMenuRecords." + f.Name] = tab; }
         }
         Placeholders.Under["CMenuRecords.GapsContent"] = "panelGaps";
+        foreach (var p in panels)
+        {
+            string[] panel = p.Key.Split('.');
+            foreach (string f in p.Value.Split(' ')) { Placeholders.Under[panel[0] + "." + f] = panel[1]; }
+        }
         foreach (string c in new[] { "Kicktrick", "Grabs", "Grinds", "Slides", "Flips" })
         {
             Placeholders.Under["CMenuControls." + c + "Texts"] = Placeholders.Under["CMenuControls." + c + "Locks"] = (c == "Kicktrick" ? "Kicktricks" : c) + "Panel";
@@ -166,6 +198,7 @@ public class GameHost
         menus.CanvasHud = root("CanvasHud");
         menus.CanvasHeader = root("CanvasHeader");
         foreach (string x in new[] { "Hud", "Header" }) { Placeholders.Under["CMenuManager.xForm" + x] = "Canvas" + x; }
+        canvases = new[] { Canvas, menus.CanvasHud, menus.CanvasHeader };
         // The skater's body and its board and pickup colliders, so that the level's triggers reach them.
         Placeholders.Carries["CSkater.boardCollider"] = new[] { typeof(BoxCollider) };
         Placeholders.Carries["CSkater.pickupCollider"] = new[] { typeof(BoxCollider) };
@@ -247,6 +280,12 @@ public class GameHost
         TMPro.TMP_Text tmp = t.gameObject.GetComponent<TMPro.TMP_Text>();
         string text = tmp ? tmp.text : null;
         if (!string.IsNullOrEmpty(text)) { lines.Add(path(t) + ": " + text.Replace("\n", " / ").Replace("\t", "")); }
+        // The balance meter's peg is art, not text: what a person reads off it is its lean.
+        if (t.gameObject.name == "BalanceMeterPegRoot")
+        {
+            float z = t.rotation.eulerAngles.z > 180f ? t.rotation.eulerAngles.z - 360f : t.rotation.eulerAngles.z;
+            lines.Add(path(t) + ": leans " + Math.Abs(Math.Round(z)) + "° " + (z > 0 ? "left" : "right"));
+        }
         for (int i = 0; i < t.childCount; i++) { texts(t.GetChild(i), lines); }
     }
 
@@ -275,6 +314,10 @@ public class GameHost
             case "touch": hold(num(w[1]), num(w[2]), num(w[1]), num(w[2]), w.Length > 3 ? num(w[3]) : 0.1f, 1); break;
             case "swipe": hold(num(w[1]), num(w[2]), num(w[3]), num(w[4]), 0.15f, 1, w.Length > 5 ? num(w[5]) : 0f); break;
             case "swipe2": hold(num(w[1]), num(w[2]), num(w[3]), num(w[4]), 0.15f, 2, w.Length > 5 ? num(w[5]) : 0f); break;
+            // A finger that stays down across actions until it is lifted.
+            case "down": down(num(w[1]), num(w[2]), 1); break;
+            case "move": move(num(w[1]), num(w[2]), Math.Max(1, (int)((w.Length > 3 ? num(w[3]) : 0.1f) / EngineLoop.FrameStep))); break;
+            case "up": up(); break;
             default:
                 string error = call(w);
                 if (error != null) { return error; }
@@ -286,26 +329,45 @@ public class GameHost
 
     static float num(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
-    // Touches for the Rewired touch stand-in: down at (x1,y1), moving to (x2,y2) over the hold, resting there rest seconds, then lifted.
-    static void hold(float x1, float y1, float x2, float y2, float seconds, int fingers, float rest = 0f)
+    // The fingers on the screen for the Rewired touch stand-in, from down to up, and where the first one is (others stand 40 to its right).
+    int fingers;
+    Vector2 at;
+
+    // Puts the fingers at a point in a phase for one frame; a lift stays on screen until a physics step has read it (the game
+    // reads touches in FixedUpdate). Between frames the fingers rest there.
+    void press(Vector2 to, TouchPhase phase)
     {
-        int frames = Math.Max(2, (int)(seconds / EngineLoop.FrameStep)), end = frames + (int)(rest / EngineLoop.FrameStep);
-        for (int i = 0; i <= end; i++)
-        {
-            float k = Math.Min(1f, (float)i / frames);
-            TouchPhase phase = i == 0 ? TouchPhase.Began : (i == end ? TouchPhase.Ended : (k < 1f ? TouchPhase.Moved : TouchPhase.Stationary));
-            var touches = new Touch[fingers];
-            for (int f = 0; f < fingers; f++)
-            {
-                touches[f] = new Touch { fingerId = f, phase = phase, position = new Vector2(x1 + (x2 - x1) * k + 40 * f, y1 + (y2 - y1) * k) };
-            }
-            ReInput.touch.SetTouches(touches);
-            // The game reads touches in FixedUpdate: the lift stays on screen until a physics step has read it.
-            int steps = EngineLoop.FixedSteps;
-            do { EngineLoop.Step(); } while (phase == TouchPhase.Ended && EngineLoop.FixedSteps == steps);
-        }
-        ReInput.touch.SetTouches();
-        EngineLoop.Step();
+        at = to;
+        ReInput.touch.SetTouches(touches(phase));
+        int steps = EngineLoop.FixedSteps;
+        do { EngineLoop.Step(); } while (phase == TouchPhase.Ended && EngineLoop.FixedSteps == steps);
+        ReInput.touch.SetTouches(phase == TouchPhase.Ended ? new Touch[0] : touches(TouchPhase.Stationary));
+        if (phase == TouchPhase.Ended) { fingers = 0; EngineLoop.Step(); }
+    }
+
+    Touch[] touches(TouchPhase phase)
+    {
+        return Enumerable.Range(0, fingers).Select(f => new Touch { fingerId = f, phase = phase, position = new Vector2(at.x + 40 * f, at.y) }).ToArray();
+    }
+
+    void down(float x, float y, int n) { fingers = n; press(new Vector2(x, y), TouchPhase.Began); }
+
+    // Moves the fingers on to (x,y) over the given frames.
+    void move(float x, float y, int frames)
+    {
+        Vector2 from = at;
+        for (int i = 1; i <= frames; i++) { press(new Vector2(from.x + (x - from.x) * i / frames, from.y + (y - from.y) * i / frames), TouchPhase.Moved); }
+    }
+
+    void up() { if (fingers > 0) { press(at, TouchPhase.Ended); } }
+
+    // A whole touch: down at (x1,y1), moving to (x2,y2) over the hold, resting there rest seconds, then lifted.
+    void hold(float x1, float y1, float x2, float y2, float seconds, int n, float rest = 0f)
+    {
+        down(x1, y1, n);
+        move(x2, y2, Math.Max(2, (int)(seconds / EngineLoop.FrameStep)) - 1);
+        EngineLoop.RunFrames((int)(rest / EngineLoop.FrameStep));
+        up();
     }
 
     // "Class.method args": what a tap on a button wired to that handler does — the public method on the active instance.
@@ -319,31 +381,86 @@ public class GameHost
         if (hash >= 0) { index = int.Parse(className.Substring(hash + 1)); className = className.Substring(0, hash); }
         Type type = typeof(CGame).Assembly.GetType(className);
         if (type == null) { return "no class " + className; }
-        List<Component> active = EngineLoop.AllObjects.Where(g => g.activeInHierarchy).Select(g => g.GetComponent(type)).Where(c => c).ToList();
+        // Only a button can be tapped: a handler (btn…) of a UI component, or one of the handlers that the code names otherwise.
+        bool named = otherHandlers.Contains(className + "." + methodName);
+        if (!named && !methodName.StartsWith("btn")) { return "no button calls " + w[0]; }
+        List<Component> active = (named ? EngineLoop.AllObjects.Where(g => g.activeInHierarchy).Select(g => g.GetComponent(type)).Where(c => c) : ui(type)).ToList();
         if (active.Count <= index) { return "no active " + className; }
         MethodInfo m = type.GetMethods(BindingFlags.Public | BindingFlags.Instance).FirstOrDefault(x => x.Name == methodName && x.GetParameters().Length == w.Length - 1);
         if (m == null) { return "no method " + w[0] + " with " + (w.Length - 1) + " arguments"; }
         ParameterInfo[] ps = m.GetParameters();
         object[] args = new object[ps.Length];
         string button;
-        if (buttons.TryGetValue(className + "." + methodName, out button))
+        if (buttons.TryGetValue(className + "." + methodName + (w.Length > 1 ? " " + w[1] : ""), out button) || buttons.TryGetValue(className + "." + methodName, out button))
         {
-            // A button object (GameObject) is tapped only while shown, a Selectable only while interactable too.
-            object b = type.GetField(button).GetValue(active[index]);
-            if (!(b as GameObject ?? ((Component)b).gameObject).activeInHierarchy) { return button + " is not shown"; }
-            if (b is UnityEngine.UI.Selectable && !((UnityEngine.UI.Selectable)b).interactable) { return button + " is not interactable"; }
+            // The handler's button (or any one of its buttons, "A|B") must be tappable.
+            string[] refusals = button.Split('|').Select(b => refusal(b, type, active[index], w)).ToArray();
+            if (refusals.All(r => r != null)) { return string.Join(", ", refusals); }
         }
         for (int i = 0; i < ps.Length; i++) { args[i] = argument(ps[i].ParameterType, w[i + 1]); tap(args[i] as UnityEngine.UI.Toggle, active[index]); }
         m.Invoke(active[index], args);
         return null;
     }
 
-    // Handlers whose button the code makes interactable or not: a tap on a button that is not interactable does nothing.
+    // The active instances of a UI component.
+    IEnumerable<Component> ui(Type type)
+    {
+        return EngineLoop.AllObjects.Where(g => g.activeInHierarchy && canvases.Contains(rootOf(g.transform))).Select(g => g.GetComponent(type)).Where(c => c);
+    }
+
+    static GameObject rootOf(Transform t) { return t.parent == null ? t.gameObject : rootOf(t.parent); }
+
+    // Why a button can't be tapped, or null: a button object (GameObject) is tapped only while shown, a Selectable (its own, or
+    // the object's) only while interactable too. "Field" is a field of the handler's class, "Class.Field" one of that class's
+    // active instance, and "Field[]" the element of an array that the handler's argument picks.
+    string refusal(string button, Type type, Component owner, string[] w)
+    {
+        int dot = button.IndexOf('.');
+        if (dot > 0)
+        {
+            type = typeof(CGame).Assembly.GetType(button.Substring(0, dot));
+            owner = ui(type).FirstOrDefault();
+            button = button.Substring(dot + 1);
+        }
+        string field = button.TrimEnd('[', ']');
+        object b = owner ? type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(owner) : null;
+        if (b is Array) { b = ((Array)b).GetValue(int.Parse(w[1])); }
+        GameObject go = b as GameObject ?? (b as Component ? ((Component)b).gameObject : null);
+        if (!go || !go.activeInHierarchy) { return button + " is not shown"; }
+        UnityEngine.UI.Selectable s = b as UnityEngine.UI.Selectable ?? go.GetComponent<UnityEngine.UI.Selectable>();
+        return s && !s.interactable ? button + " is not interactable" : null;
+    }
+
+    // The handlers that the code does not name btn…: the language toggles', the daily challenge's shop and back buttons, the
+    // purchase status's close button, and the splash popup's two answers, which its buttons call on the save manager.
+    static readonly HashSet<string> otherHandlers = new HashSet<string> { "CMenuSettings.ChangeLanguage", "CMenuDailyChallenge.Shop",
+        "CMenuDailyChallenge.Back", "CMenuIapStatus.Hide", "CSaveManager.CloudPromptResponseCreateNew", "CSaveManager.CloudPromptResponseUseSaved" };
+
+    // Handlers whose button the code shows, hides or makes interactable or not ("Class.method arg" where it depends on the argument).
     static readonly Dictionary<string, string> buttons = new Dictionary<string, string> { { "CMenuMain.btnEndless", "EndlessButton" },
         { "CMenuEntrySpotItemButton.btnPurchase", "PurchaseButton" }, { "CMenuEntrySpotItemButton.btnPurchaseReward", "RewardPurchaseButton" },
         { "CMenuEntrySpotItemButton.btnSelect", "SelectButton" }, { "CMenuGoalsItem.btnBuy", "BuyButton" },
         { "CMenuEntryCareerCameras.btnNext", "NextButton" }, { "CMenuHudTraining.btnOk", "PopupPanel" }, { "CMenuHudTraining.btnHelp", "Header" },
-        { "CMenuHud.btnBailContinueAd", "BailContinueAdButton" }, { "CMenuHud.btnGetRewards", "GetRewardsButton" }, { "CMenuHud.btnTransfer", "TransferButton" } };
+        { "CMenuHud.btnBailContinueAd", "BailContinueAdButton" }, { "CMenuHud.btnGetRewards", "GetRewardsButton" },
+        { "CMenuHud.btnTransfer", "TransferButton|CMenuHudTraining.TransferButton" },
+        { "CMenuHud.btnBailContinue", "BailContinueTrainingButton|BailContinueDrinkButton" },
+        { "CMenuEntryUpsellItemButton.btnPurchase", "PurchaseButton" }, { "CMenuEntryUpsellItemButton.btnWatchAd", "WatchAdButton" },
+        { "CMenuEntryUpsell.btnBuyPermanentPerk", "PermanentPerkPurchaseButtons[]" }, { "CMenuEntryUpsell.btnWatchAdPermanentPerk", "PermanentPerkWatchAdButtons[]" },
+        { "CMenuFooter.btnOk", "okButton" }, { "CMenuFooter.btnRespin True", "upsellRespinButton" },
+        { "CMenuDailyChallenge.btnToday", "DayPanels[]" },
+        { "CMenuAd.btnCloseOurAdOrTip", "TipsPanel|ReviewPanel|OurAdSkipButton|OurAdSponsorAdSkipButton" }, { "CMenuAd.btnReviewUs", "ReviewPanel" },
+        { "CMenuAd.btnBuySpecialOffer", "RemoveAdsPanel|SpecialOfferPanel" }, { "CMenuAd.btnCloseSpecialOffer", "RemoveAdsPanel|SpecialOfferPanel" },
+        { "CMenuHeader.btnSettings", "panelSettings" }, { "CMenuHeader.btnBack", "panelBack|panelBackPlay" }, { "CMenuHeader.btnPause", "panelPause" },
+        { "CMenuHeader.btnFacebook", "panelSocial" }, { "CMenuHeader.btnTwitter", "panelSocial" }, { "CMenuHeader.btnDiscord", "panelSocial" },
+        { "CMenuHeader.btnInstagram", "panelSocial" }, { "CMenuHeader.btnEpicSkater", "panelSocial" },
+        { "CMenuEndUnlock.btnOk", "UnlockButton" }, { "CMenuCrateMain.btnRewards", "CrateRewardsButton" },
+        { "CMenuIapStatus.Hide", "CloseButton" }, { "CMenuSettings.btnRestorePurchases", "RestorePurchasesButton" },
+        { "CSaveManager.CloudPromptResponseCreateNew", "CMenuSplash.popupButtons" }, { "CSaveManager.CloudPromptResponseUseSaved", "CMenuSplash.popupButtons" },
+        { "CMenuRunStats.btnOk", "ButtonsEntry" }, { "CMenuRunStats.btnSetCareerTier", "SetCareerTierButtons" },
+        { "CMenuRunStats.btnEndRun", "ButtonsPause|ButtonsBail" }, { "CMenuRunStats.btnSettings", "ButtonsPause" }, { "CMenuRunStats.btnControls", "ButtonsPause" },
+        { "CMenuRunStats.btnCancelEndRun", "ConfirmQuit" }, { "CMenuRunStats.btnConfirmEndRun", "ConfirmQuit" },
+        { "CMenuRunStats.btnContinue", "ButtonBailTrainingDrink|ButtonBailDrink" }, { "CMenuRunStats.btnWatchAd", "ButtonBailAd" },
+        { "CMenuRunStats.btnBuyRegenEndlessGoals", "RegenGoalsPanel" }, { "CMenuRunStats.btnWatchAdRegenEndlessGoals", "RegenGoalsButton" } };
 
     // A tap on a toggle switches it before its handler runs; in a set of toggles (a Toggle[] field of the handler's class, as the
     // language toggles) the tapped one goes on and the others off.

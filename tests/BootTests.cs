@@ -16,6 +16,13 @@ public class BootTests
     }
 
     [Fact]
+    public void ATypedLineReachesOnlyWhatAButtonCalls()
+    {
+        Play play = new Play();
+        Assert.Equal("no button calls CInventoryManager.AddGems", play.Do("CInventoryManager.AddGems 999"));
+    }
+
+    [Fact]
     public void AskingForTheCloudSaveFailsWhileNotSignedIn()
     {
         Play play = new Play();

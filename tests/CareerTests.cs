@@ -26,7 +26,7 @@ public class CareerTests
     static string spots(Play play, int city)
     {
         play.Do("CMenuMain.btnCareer");
-        play.Do("CMenuRunStats.Back");
+        play.Do("CMenuHeader.btnBack");
         play.Do("CMenuEntrySpot.btnSelectCity " + city);
         return play.Screen();
     }
@@ -56,7 +56,7 @@ public class CareerTests
     {
         Play play = Career(6);   // pays Advanced Training and Main Street (3 each); Skate Plaza needs 6 more
         Assert.Contains("Title: Training : Basic Training - Get Ready!", play.Do("CMenuMain.btnCareer"));
-        string training = play.Do("CMenuRunStats.Back");
+        string training = play.Do("CMenuHeader.btnBack");
         Assert.Contains("CityMenus0/CityContentPanels0/ItemButtonPrefab(Clone)/NameText: Advanced Training", training);
         Assert.DoesNotContain("Main Street", training);
 
@@ -69,8 +69,8 @@ public class CareerTests
 
         Assert.Equal("SelectButton is not shown", play.Do("CMenuEntrySpotItemButton#1.btnSelect"));
         Assert.Contains("Title: Streets : Main Street - Get Ready!", play.Do("CMenuEntrySpotItemButton.btnSelect"));
-        play.Do("CMenuRunStats.Back");
-        Assert.Contains("CareerButtonProgressText: 0/6", play.Do("CMenuEntrySpot.Back"));
+        play.Do("CMenuHeader.btnBack");
+        Assert.Contains("CareerButtonProgressText: 0/6", play.Do("CMenuHeader.btnBack"));
     }
 
     [Fact]
@@ -97,7 +97,7 @@ public class CareerTests
         Assert.False(play.Game.CareerManager.Cities[2].Spots[0].Purchased);
         Assert.Equal(500, (int)play.Game.SaveManager.Save.Coins);
         play.Do("CMenuIapDetail.btnHide");
-        play.Do("CMenuEntrySpot.Back");
+        play.Do("CMenuHeader.btnBack");
 
         Play next = new Play(play.SaveFolder);
         CSaveSpot mainStreet = next.Game.SaveManager.Save.Spots["career_streets_1"], plaza = next.Game.SaveManager.Save.Spots["career_streets_2"];
@@ -141,7 +141,7 @@ public class CareerTests
         skate(play, 0);
         play.Do("CMenuHeader.btnPause");
         play.Do("CMenuGoalsItem#2.btnBuy");
-        play.Do("CMenuRunStats.Back");
+        play.Do("CMenuHeader.btnBack");
         play.Do("swipe 300 300 700 300");
         Assert.True(play.Host.RunUntil(() => finished(play), 70f));
         play.Do("wait 2");
@@ -200,7 +200,7 @@ public class CareerTests
         Assert.Contains("GoalItems2/Description: Collect 20 Coins", skate(play, 0));
         CGoal coins = play.Game.GoalManager.activeGoals[2];
         Assert.True(play.Host.RunUntil(() => coins.Completed, 40f));
-        Assert.Contains("pfbHud(Clone)/GotGoalText: 1/3", play.Screen());
+        Assert.Contains("pfbHud(Clone)/GotGoalPanel/GotGoalText: 1/3", play.Screen());
         Assert.DoesNotContain("GoalItems2/Progress", play.Screen());
         Assert.False(play.Game.GoalManager.activeGoals[1].Completed);
         Assert.True(play.Host.RunUntil(() => finished(play), 40f));

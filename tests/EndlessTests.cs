@@ -78,6 +78,7 @@ public class EndlessTests
         string shown = play.Do("CMenuEntryUpsellItemButton.btnPurchase");
         Assert.Contains("txtCoins: 2,900", shown);
         Assert.NotEqual(-1, (int)play.Game.PerksManager.ActivePerks[0]);
+        Assert.Equal("PurchaseButton is not interactable", play.Do("CMenuEntryUpsellItemButton.btnPurchase"));
         Assert.Contains("txtCoins: 2,400", play.Do("CMenuFooter.btnRespin False"));
         play.Do("CMenuEntryUpsellItemButton#1.btnPurchase");
         play.Do("CMenuEntryUpsellItemButton#2.btnPurchase");
@@ -157,7 +158,7 @@ public class EndlessTests
         Assert.True(play.Host.RunUntil(() => play.Game.MenuManager.menuHud.HudState == CMenuHud.eHudState.HUD_OPEN, 10));
         play.Do("CMenuHeader.btnPause");
         play.Do("CMenuGoalsItem.btnBuy");
-        play.Do("CMenuRunStats.Back");
+        play.Do("CMenuHeader.btnBack");
         int tier = Math.Min(endless.TierNumber, 3);
         string shown = EndRun(play);
         int tokens = play.Game.SaveManager.Save.EndlessChecks;

@@ -44,6 +44,7 @@ public class FrontEndTests
         Assert.Matches("DailyChallengeTimerAmount: \\d\\d:\\d\\d:\\d\\d", main);
 
         Assert.Contains("panelOverall/CareerText: Career: 0%", play.Do("CMenuMain.btnRecords"));
+        Assert.Equal("panelSettings is not shown", play.Do("CMenuHeader.btnSettings"));
         Assert.Contains("CareerButtonProgressText: 0/3", play.Do("CMenuHeader.btnBack"));
         Assert.Contains("txtMenuTitle: Settings", play.Do("CMenuHeader.btnSettings"));
         Assert.Contains("CareerButtonProgressText: 0/3", play.Do("CMenuHeader.btnBack"));
@@ -85,7 +86,7 @@ public class FrontEndTests
     public void SettingsTogglesAndQualityChangeTheGameAndAreSaved()
     {
         Play play = FrontEnd();
-        play.Do("CMenuMain.Settings");
+        play.Do("CMenuHeader.btnSettings");
         play.Do("CMenuSettings.btnToggleMusic musicToggle");
         play.Do("CMenuSettings.btnToggleSfx sfxToggle");
         play.Do("CMenuSettings.btnToggleAmbience ambienceToggle");
@@ -105,7 +106,7 @@ public class FrontEndTests
     public void ALanguageToggleTranslatesTheSettingsAndTheNextStartComesUpInIt()
     {
         Play play = FrontEnd();
-        play.Do("CMenuMain.Settings");
+        play.Do("CMenuHeader.btnSettings");
         string shown = play.Do("CMenuSettings.ChangeLanguage toggle_german");
         Assert.Contains("Settings(Clone)/Music: Musik", shown);
         Assert.Contains("txtMenuTitle: Einstellungen", shown);
@@ -113,7 +114,7 @@ public class FrontEndTests
 
         Play next = CloseAd(new Play(play.SaveFolder));
         Assert.Equal(CLanguageManager.eLocLanguages.LANG_GERMAN, next.Game.LanguageManager.CurrentLanguage);
-        Assert.Contains("Settings(Clone)/Quality: Qualität", next.Do("CMenuMain.Settings"));
+        Assert.Contains("Settings(Clone)/Quality: Qualität", next.Do("CMenuHeader.btnSettings"));
         Assert.Contains("Settings(Clone)/Quality: Quality", next.Do("CMenuSettings.ChangeLanguage toggle_english"));
     }
 
@@ -121,7 +122,7 @@ public class FrontEndTests
     public void ALanguageToggleOfAnUnknownNameChangesNothing()
     {
         Play play = FrontEnd();
-        play.Do("CMenuMain.Settings");
+        play.Do("CMenuHeader.btnSettings");
         play.Do("CMenuSettings.ChangeLanguage toggle_french");
         new GameObject("toggle_klingon").AddComponent<UnityEngine.UI.Toggle>();
         Assert.Equal("", play.Do("CMenuSettings.ChangeLanguage toggle_klingon"));
@@ -170,7 +171,9 @@ public class FrontEndTests
         Assert.Contains("KicktricksPanel/KicktrickLocks4: Locked", kicks);
         Assert.DoesNotContain("txtCoins", play.Screen());
 
-        Assert.Contains("GrindsPanel/GrindsTexts4: 50-50", play.Do("CMenuControls.btnSelectCategory 2"));
+        string grinds = play.Do("CMenuControls.btnSelectCategory 2");
+        Assert.Contains("GrindsPanel/GrindsTexts4: 50-50", grinds);
+        Assert.DoesNotContain("GrindsLocks8", grinds);
         Assert.DoesNotContain("KicktrickTexts", play.Screen());
         play.Do("CMenuControls.btnCloseControls");
         Assert.DoesNotContain("GrindsTexts", play.Screen());

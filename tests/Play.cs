@@ -61,7 +61,9 @@ public class Play
             bool end = menus.MenuState == CMenuManager.eMenuState.MENU_END, pause = menus.MenuState == CMenuManager.eMenuState.MENU_PAUSE;
             bool crate = (end && menus.menuEnd.EndState == CMenuEnd.eEndState.END_CRATE) || (pause && menus.menuPause.PauseState == CMenuPause.ePauseState.PAUSE_CRATE);
             if (!crate && !(end && menus.menuEnd.EndState == CMenuEnd.eEndState.END_UNLOCK) && !(pause && menus.menuPause.PauseState == CMenuPause.ePauseState.PAUSE_UNLOCK)) { break; }
-            shown += Do(crate ? "CMenuCrateReveal.btnTakeRewards" : "CMenuEndUnlock.btnOk");
+            // Once the unlocks are done the screen goes dark for a moment and takes no tap, then moves on.
+            string tapped = Do(crate ? "CMenuCrateReveal.btnTakeRewards" : "CMenuEndUnlock.btnOk");
+            shown += tapped.EndsWith("is not shown") ? Do("wait 1") : tapped;
         }
         return shown;
     }

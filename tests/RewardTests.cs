@@ -32,7 +32,7 @@ public class RewardTests
         Assert.Contains("CrateTypeText: Epic Crate", play.Do("CMenuMain.btnCrates"));
         play.Do("CMenuCrateMain.btnRewards");
         Assert.Equal(CMenuCrate.eState.REWARDS, menuCrate.State);
-        play.Do("CMenuCrateRewards.Back");
+        play.Do("CMenuHeader.btnBack");
         Assert.Equal(CMenuCrate.eState.MAIN, menuCrate.State);
 
         var got = new List<CReward>();
@@ -156,10 +156,11 @@ public class RewardTests
         Assert.Contains("DayPanelAmounts1: X2", shown);
         Assert.Contains("TimerTimePrefix: Expires:", shown);
         Assert.Contains("TimerTimeAmount: 01:59:", shown);
+        Assert.Equal("DayPanels[] is not interactable", play.Do("CMenuDailyChallenge.btnToday 1"));
 
         play.Do("CMenuDailyChallenge.Shop");
         Assert.Equal(CMenuFrontEnd.eFrontEndState.FRONTEND_SHOP, play.Game.MenuManager.menuFrontEnd.FrontEndState);
-        play.Do("CMenuShop.BackFrontEnd");
+        play.Do("CMenuHeader.btnBack");
         play.Do("CMenuMain.btnDaily");
         play.Do("CMenuDailyChallenge.Back");
         Assert.Equal(CMenuFrontEnd.eFrontEndState.FRONTEND_MAIN, play.Game.MenuManager.menuFrontEnd.FrontEndState);
@@ -199,7 +200,7 @@ public class RewardTests
         Assert.True(play.Host.RunUntil(() => play.Game.MenuManager.menuFrontEnd.FrontEndState == CMenuFrontEnd.eFrontEndState.FRONTEND_SHOP, 5));
         // The run's end saved its achievement counts; the records show them (the sign-in stand-in took no report).
         Assert.Equal(1, (int)save.CompletedDailyChallenges);
-        play.Do("CMenuShop.BackFrontEnd");
+        play.Do("CMenuHeader.btnBack");
         play.Do("CMenuMain.btnRecords");
         Assert.Contains("DailyChallengeText: Daily Challenges: 1", play.Do("CMenuRecords.btnAchievements"));
     }

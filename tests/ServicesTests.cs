@@ -16,13 +16,12 @@ public class ServicesTests
         return log.ToString();
     }
 
-    // The front end with the boot ad closed.
-    static Play atMainMenu()
+    // The front end's ad comes up again (the test's own set-up: the front end shows it on its way back from a screen).
+    static string frontEndAd(Play play)
     {
-        Play play = Play.AtFrontEnd();
-        play.Do("CMenuAd.btnCloseOurAdOrTip");
-        play.Do("CMenuAd.btnCloseSpecialOffer");
-        return play;
+        play.Game.MenuManager.menuFrontEnd.SetState(CMenuFrontEnd.eFrontEndState.FRONTEND_AD);
+        play.Do("wait 1");
+        return play.Screen();
     }
 
     // A training run under way (a first start goes straight into it).
@@ -55,13 +54,14 @@ public class ServicesTests
         Play play = Play.AtFrontEnd();
         CMenuAd ad = play.Game.MenuManager.menuAd;
         Assert.Contains("OurAdSkipText: 5", play.Screen());
-        Assert.False(ad.OurAdSkipButton.interactable);
+        Assert.Contains("OurAdSkipButton is not interactable", play.Do("CMenuAd.btnCloseOurAdOrTip"));
 
         Assert.Contains("OurAdSkipText: Skip", play.Do("wait 5"));
         Assert.True(ad.OurAdSkipButton.interactable);
 
         play.Do("CMenuAd.btnCloseOurAdOrTip");
         Assert.True(ad.RemoveAdsPanel.activeInHierarchy);
+        Assert.DoesNotContain("OurAdSkipText", play.Screen());
         Assert.Contains("StatusText: Payment Declined", play.Do("CMenuAd.btnBuySpecialOffer"));
         Assert.False(play.Game.SaveManager.Save.RemovedAds);
 
@@ -96,7 +96,7 @@ public class ServicesTests
         // An endless run with 4 saved tokens and a goal bought: a reward waits, so the cash-in button shows.
         Play play = Play.AtMenu(save => { Play.OpenStreets(save); save.EndlessChecks = 4; save.Drinks = 1; save.EarnedEpicCrates = 5; });
         foreach (string a in new[] { "CMenuMain.btnEndless", "CMenuRunStats.btnOk",
-            "CMenuFooter.btnOk", "wait 3", "CMenuHeader.btnPause", "CMenuGoalsItem.btnBuy", "CMenuRunStats.Back", "wait 3" }) { play.Do(a); }
+            "CMenuFooter.btnOk", "wait 3", "CMenuHeader.btnPause", "CMenuGoalsItem.btnBuy", "CMenuHeader.btnBack", "wait 3" }) { play.Do(a); }
 
         CMenuAd ad = play.Game.MenuManager.menuAd;
         Assert.Contains("OurAdSkipText: ", play.Do("CMenuHud.btnGetRewards"));
@@ -145,12 +145,12 @@ public class ServicesTests
     [Fact]
     public void WithAdsRemovedTheFrontEndAdIsTheSpecialOfferOrNothing()
     {
-        Play play = atMainMenu();
+        Play play = Play.AtMenu();
         CMenuAd ad = play.Game.MenuManager.menuAd;
         play.Game.SaveManager.Save.RemovedAds = true;
 
         adSettings(play.Game, 1, 5, 25, 100);
-        Assert.Contains("SpecialOfferHeader: Looks like you could use some more", play.Do("CMenuFrontEnd.SetState FRONTEND_AD"));
+        Assert.Contains("SpecialOfferHeader: Looks like you could use some more", frontEndAd(play));
         Assert.False(ad.OurAdPanel.activeInHierarchy);
         Assert.Contains("StatusText: Payment Declined", play.Do("CMenuAd.btnBuySpecialOffer"));
         Assert.False(ad.SpecialOfferPurchased.activeInHierarchy);
@@ -158,7 +158,7 @@ public class ServicesTests
         Assert.Equal(CMenuFrontEnd.eFrontEndState.FRONTEND_MAIN, play.Game.MenuManager.menuFrontEnd.FrontEndState);
 
         adSettings(play.Game, 1, 5, 25, 0);
-        play.Do("CMenuFrontEnd.SetState FRONTEND_AD");
+        frontEndAd(play);
         Assert.Equal(CMenuAd.eAdState.AD_OFF, ad.AdState);
         Assert.Equal(CMenuFrontEnd.eFrontEndState.FRONTEND_MAIN, play.Game.MenuManager.menuFrontEnd.FrontEndState);
     }
@@ -167,6 +167,9 @@ public class ServicesTests
     public void ReviewUsOpensTheStoreLinkAndSavesThatTheReviewWasDone()
     {
         Play play = Play.AtFrontEnd();
+        Assert.Equal("ReviewPanel is not shown", play.Do("CMenuAd.btnReviewUs"));
+        // The review request comes up at random after a finished career spot; the test shows it itself.
+        play.Game.MenuManager.menuAd.ReviewPanel.SetActive(true);
         string log = logged(() => play.Do("CMenuAd.btnReviewUs"));
         Assert.Contains("OpenURL: https://play.google.com/store/apps/details?id=", log);
         Assert.True(play.Game.SaveManager.Save.CompletedReview);
@@ -175,7 +178,7 @@ public class ServicesTests
     [Fact]
     public void TheAdThresholdCountsEpicCratesEarned()
     {
-        Play play = atMainMenu();
+        Play play = Play.AtMenu();
         CGame game = play.Game;
         // Rewards.xml: a tip below 1 epic crate, a 25% roll below 5, an ad from 5 on.
         game.SaveManager.Save.EarnedEpicCrates = 0;
@@ -193,7 +196,7 @@ public class ServicesTests
     [Fact]
     public void TheEndAdIsSwappedForOursAfterAShortRunOrAWatchedRewardAdUnlessAGoalWasBought()
     {
-        Play play = atMainMenu();
+        Play play = Play.AtMenu();
         CGame game = play.Game;
         game.SetMinimumTimeForAdStart();
         play.Do("wait 20");
@@ -232,7 +235,9 @@ public class ServicesTests
     public void ACloudLoadWhileNotSignedInFailsAndANewLocalSaveIsUsed()
     {
         Play play = new Play();
-        Assert.Contains("popupText: Not Logged Into Google Play.", play.Do("CSaveManager.DoCloudAction LOAD"));
+        play.Game.SaveManager.DoCloudAction(CSaveManager.eCloudAction.LOAD);
+        play.Do("wait 1");
+        Assert.Contains("popupText: Not Logged Into Google Play.", play.Screen());
 
         play.Do("CSaveManager.CloudPromptResponseCreateNew");
         Assert.True(play.Host.RunUntil(() => play.Game.GameState == CGame.eGameState.GAME_MENU, 60f));

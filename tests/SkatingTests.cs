@@ -12,7 +12,7 @@ public class SkatingTests
     static Play mainStreet(Action<CSave> edit)
     {
         Play play = player(edit);
-        foreach (string line in new[] { "CMenuMain.btnCareer", "CMenuRunStats.Back", "CMenuEntrySpot.btnSelectCity 1",
+        foreach (string line in new[] { "CMenuMain.btnCareer", "CMenuHeader.btnBack", "CMenuEntrySpot.btnSelectCity 1",
             "CMenuEntrySpotItemButton.btnPurchase", "CMenuEntrySpotItemButton.btnSelect", "CMenuRunStats.btnOk", "CMenuFooter.btnOk" }) { play.Do(line); }
         rolling(play);
         return play;
@@ -134,9 +134,9 @@ public class SkatingTests
         play.Do("CMenuRunStats.btnCancelEndRun");
         Assert.False(stats.ConfirmQuit.activeSelf);
         play.Do("CMenuRunStats.btnRetry");
-        Assert.Contains("UnlockTypeName: New High Score", play.Do("CMenuAd.btnCloseOurAdOrTip"));
-        play.Do("CMenuEndUnlock.btnOk");
-        play.Do("CMenuEndUnlock.btnOk");
+        Assert.Contains("UnlockTypeName: New High Score", play.EndScreens(play.Do("CMenuAd.btnCloseOurAdOrTip")));
+        // The retry deals the perks again: their OK shows once the cards are down.
+        play.Do("wait 1");
         play.Do("CMenuFooter.btnOk");
         rolling(play);
         Assert.Equal(0, (int)play.Game.ScoreManager.Score);
@@ -150,7 +150,7 @@ public class SkatingTests
         foreach (string line in new[] { "CMenuMain.btnEndless", "CMenuRunStats.btnOk", "CMenuFooter.btnOk" }) { play.Do(line); }
         rolling(play);
         Assert.StartsWith("GetRewardsButton is not shown", play.Do("CMenuHud.btnGetRewards"));
-        foreach (string line in new[] { "CMenuHeader.btnPause", "CMenuGoalsItem.btnBuy", "CMenuRunStats.Back" }) { play.Do(line); }
+        foreach (string line in new[] { "CMenuHeader.btnPause", "CMenuGoalsItem.btnBuy", "CMenuHeader.btnBack" }) { play.Do(line); }
         rolling(play);
         play.Do("CMenuHud.btnGetRewards");
         string unlocks = play.Do("CMenuAd.btnCloseOurAdOrTip");
@@ -265,6 +265,28 @@ public class SkatingTests
         Assert.Equal((before + 112) * 3, (int)score.Score);
         Assert.Contains("LandedGradeText: 3x Combo!", play.Screen());
         Assert.Equal(1, (int)score.Multiplier);
+    }
+
+    [Fact]
+    public void AFingerKeptDownAndMovedAgainstTheBalanceMetersLeanHoldsTheManual()
+    {
+        Play play = mainStreet(s => { });
+        at(play, 5);
+        play.Do("touch 500 500 0.2");
+        play.Do("wait 0.1");
+        play.Do("down 500 500");
+        play.Do("move 500 200 0.15");
+        seen(play, "BalanceMeterPegRoot: leans");
+        // Twelve seconds on the manual, the finger moved right while the peg leans left and left while it leans right.
+        float x = 500;
+        for (int i = 0; i < 40; i++)
+        {
+            x += play.Screen().Contains("° left") ? 30 : -30;
+            play.Do("move " + x + " 200");
+            play.Do("wait 0.2");
+        }
+        Assert.Contains("ActiveTrick: Manual", play.Screen());
+        play.Do("up");
     }
 
     [Fact]
