@@ -1,5 +1,5 @@
 // Stands in for the Rewired input SDK: touches and mouse set by the host, one player whose custom "Touch" controller
-// turns element states into action events through the input configuration below.
+// turns element states into action events through the game's input map.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -16,20 +16,8 @@ namespace Rewired
 
     public static class ReInput
     {
-        /// <summary>The game's input configuration: which controller element drives which action.</summary>
-        internal static readonly Dictionary<string, string> ActionOfElement = new Dictionary<string, string>
-        {
-            { "Screen", "Ollie" },
-            { "SwipeNorth", "TrickNorth" },
-            { "SwipeNorthEast", "TrickNorthEast" },
-            { "SwipeEast", "TrickEast" },
-            { "SwipeSouthEast", "TrickSouthEast" },
-            { "SwipeSouth", "TrickSouth" },
-            { "SwipeSouthWest", "TrickSouthWest" },
-            { "SwipeWest", "TrickWest" },
-            { "SwipeNorthWest", "TrickNorthWest" },
-            // "DoubleScreen" drives no action: no action name pairs with it, and CTouchController never lets it go but in ClearAll.
-        };
+        /// <summary>The game's input map, from its settings: which controller element drives which action.</summary>
+        internal static readonly Dictionary<string, string> ActionOfElement = Resources.ProjectSettings("input");
 
         public static bool isReady => true;
         public static PlayerHelper players { get; private set; } = new PlayerHelper();

@@ -192,15 +192,17 @@ namespace UnityEngine
 
     public struct LayerMask
     {
-        // Unity's built-in layer and the user layer that src names.
-        static readonly Dictionary<string, int> layers = new Dictionary<string, int> { { "Default", 0 }, { "skaterCollision", 8 } };
+        // The project's own layers, from its settings.
+        static readonly Dictionary<string, string> layers = Resources.ProjectSettings("layer");
 
         public int value;
 
         public static int NameToLayer(string layerName)
         {
-            int layer;
-            return layers.TryGetValue(layerName, out layer) ? layer : -1;
+            string layer;
+            // Unity's built-in layer.
+            if (layerName == "Default") { return 0; }
+            return layers.TryGetValue(layerName, out layer) ? int.Parse(layer) : -1;
         }
 
         public static implicit operator int(LayerMask mask) { return mask.value; }

@@ -45,6 +45,18 @@ namespace UnityEngine
 
         internal static void clear() { cache.Clear(); }
 
+        // The project's settings of that kind (Resources/ProjectSettings.txt, "kind name value" a line): name -> value.
+        internal static Dictionary<string, string> ProjectSettings(string kind)
+        {
+            Dictionary<string, string> settings = new Dictionary<string, string>();
+            foreach (string line in File.ReadAllLines(Path.Combine(root, "ProjectSettings.txt")))
+            {
+                string[] words = line.Split(' ');
+                if (words[0] == kind) { settings[words[1]] = words[2]; }
+            }
+            return settings;
+        }
+
         // Resources/<path>.<any extension>.
         static TextAsset loadText(string path)
         {
