@@ -1,6 +1,5 @@
-// Stands in for the anti-cheat kit (CodeStage.AntiCheat): the Obscured types are plain value wrappers here, ObscuredPrefs a key-value store.
+// Stands in for the anti-cheat kit (CodeStage.AntiCheat): the Obscured types are plain value wrappers here, ObscuredPrefs holds nothing.
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace CodeStage.AntiCheat.ObscuredTypes
@@ -102,12 +101,10 @@ namespace CodeStage.AntiCheat.ObscuredTypes
         public override string ToString() => value.ToString();
     }
 
-    /// <summary>Player prefs store; held in memory here.</summary>
+    /// <summary>Player prefs store: the game only clears it (its save is a file of its own), so it holds nothing here.</summary>
     public static class ObscuredPrefs
     {
-        private static readonly Dictionary<string, object> values = new Dictionary<string, object>();
-
-        public static void DeleteAll() => values.Clear();
+        public static void DeleteAll() { }
     }
 }
 

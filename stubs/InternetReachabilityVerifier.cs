@@ -1,4 +1,4 @@
-// Stands in for the InternetReachabilityVerifier plugin: reports no verified network unless a test sets `status`.
+// Stands in for the InternetReachabilityVerifier plugin: reports no verified network.
 public class InternetReachabilityVerifier
 {
     public enum Status
@@ -11,5 +11,5 @@ public class InternetReachabilityVerifier
 
     public static InternetReachabilityVerifier Instance => instance ?? (instance = new InternetReachabilityVerifier());
 
-    public Status status { get; set; } = Status.Offline;
+    public Status status { get { return Status.Offline; } }
 }

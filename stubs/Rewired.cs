@@ -1,4 +1,4 @@
-// Stands in for the Rewired input SDK: touches and mouse set by the host, one player whose custom "Touch" controller
+// Stands in for the Rewired input SDK: touches set by the host, no mouse, one player whose custom "Touch" controller
 // turns element states into action events through the game's input map.
 using System;
 using System.Collections.Generic;
@@ -33,7 +33,6 @@ namespace Rewired
 
         private static void update()
         {
-            controllers.Mouse.Update();
             players.player.Update();
         }
 
@@ -62,23 +61,14 @@ namespace Rewired
         }
     }
 
+    // No mouse on a phone: no button is ever down.
     public class Mouse
     {
-        private readonly bool[] held = new bool[3], now = new bool[3], before = new bool[3];
-
         public Vector2 screenPosition { get; set; }
 
-        public bool GetButton(int button) => now[button];
-        public bool GetButtonDown(int button) => now[button] && !before[button];
-        public bool GetButtonUp(int button) => !now[button] && before[button];
-
-        /// <summary>Host side: press or release a button; the next frame sees it.</summary>
-        public void SetButton(int button, bool down) => held[button] = down;
-
-        internal void Update()
-        {
-            for (int i = 0; i < held.Length; i++) { before[i] = now[i]; now[i] = held[i]; }
-        }
+        public bool GetButton(int button) => false;
+        public bool GetButtonDown(int button) => false;
+        public bool GetButtonUp(int button) => false;
     }
 
     public class CustomController

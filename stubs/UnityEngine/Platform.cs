@@ -6,15 +6,15 @@ namespace UnityEngine
 {
     public static class Screen
     {
-        // A landscape phone; a test may set another.
-        public static int width { get; set; } = 1920;
-        public static int height { get; set; } = 1080;
+        // A landscape phone.
+        public static int width { get { return 1920; } }
+        public static int height { get { return 1080; } }
     }
 
     public static class SystemInfo
     {
-        // Megabytes; a test may set another.
-        public static int systemMemorySize { get; set; } = 4096;
+        // Megabytes.
+        public static int systemMemorySize { get { return 4096; } }
     }
 
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
