@@ -80,6 +80,9 @@ namespace UnityEngine.Purchasing
     {
         private static bool approveNext;
 
+        // A new game starts without an approval that a test of the last one did not use.
+        static UnityPurchasing() { EngineLoop.OnReset += () => approveNext = false; }
+
         /// <summary>For tests only: the next InitiatePurchase succeeds instead of being declined.</summary>
         public static void ApproveNextPurchaseForTest() => approveNext = true;
 
