@@ -1,8 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// Keeps the current ambience profile (lighting, fog and post-processing per place). The layer
-/// profiles come first, in CEndlessManager.eLayer order, so SetLayer uses the layer's number.
+/// Takes the ambience profile asked for (lighting, fog and post-processing per place). The layer
+/// profiles come first, in CEndlessManager.eLayer order, so SetLayer uses the layer's number. The
+/// look is left to the renderer, so nothing here keeps it.
 /// </summary>
 public class CAmbienceManager : MonoBehaviour {
 
@@ -17,17 +18,8 @@ public class CAmbienceManager : MonoBehaviour {
 		AMBIENCE_SKATESHOP
 	}
 
-	[HideInInspector]
-	public AmbienceProfiles CurrentProfile;
-	[HideInInspector]
-	public bool PostProcessingOn;
-
-	private CGame game;
-
 	public void Initialize( CGame _game )
 	{
-		game = _game;
-		CurrentProfile = AmbienceProfiles.AMBIENCE_SKATESHOP;
 	}
 
 	public void SetLayer( CEndlessManager.eLayer layer )
@@ -37,11 +29,9 @@ public class CAmbienceManager : MonoBehaviour {
 
 	public void SetProfile( int profile )
 	{
-		CurrentProfile = (AmbienceProfiles)profile;
 	}
 
 	public void TogglePostProcessing( bool on )
 	{
-		PostProcessingOn = on;
 	}
 }

@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Keeps the current skybox. Skybox triggers ask for a texture, at once or blended; the look
-/// itself is left to the renderer.
+/// Takes the skybox that skybox triggers ask for, at once or blended. The look is left to the
+/// renderer, so nothing here keeps it.
 /// </summary>
 public class CSkyboxManager : MonoBehaviour {
 
@@ -18,16 +18,8 @@ public class CSkyboxManager : MonoBehaviour {
 
 	public SkyboxTexture StartSkybox = SkyboxTexture.STREETS;
 
-	[HideInInspector]
-	public SkyboxTexture CurrentSkybox;
-	[HideInInspector]
-	public bool BlendingIn;
-
-	private CGame game;
-
 	public void Initialize( CGame _game )
 	{
-		game = _game;
 	}
 
 	public void PostInitialize()
@@ -37,7 +29,5 @@ public class CSkyboxManager : MonoBehaviour {
 
 	public void SetSkybox( SkyboxTexture skybox, bool immediate )
 	{
-		CurrentSkybox = skybox;
-		BlendingIn = !immediate;
 	}
 }
