@@ -48,32 +48,32 @@ public class CRewardManager : MonoBehaviour
     [HideInInspector] public int NumDrinksSpawned;
     #endregion
 
-    public List<CReward> CrateRewards { get; private set; }
-    public CReward[] DailyChallengeRewards { get; private set; }
-    public List<CAchievement> Achievements { get; private set; }
+    [HideInInspector] public List<CReward> CrateRewards;
+    [HideInInspector] public CReward[] DailyChallengeRewards;
+    [HideInInspector] public List<CAchievement> Achievements;
 
-    public string CommonCrateName { get; private set; }
-    public string RareCrateName { get; private set; }
-    public string EpicCrateName { get; private set; }
-    public int TokensToNextEpicCrate { get; private set; }
-    public int HudTokensToNextCrate { get; private set; }
-    public string TokensToNExtEpicCrateString { get; private set; }
+    [HideInInspector] public string CommonCrateName;
+    [HideInInspector] public string RareCrateName;
+    [HideInInspector] public string EpicCrateName;
+    [HideInInspector] public int TokensToNextEpicCrate;
+    [HideInInspector] public int HudTokensToNextCrate;
+    [HideInInspector] public string TokensToNExtEpicCrateString;
 
-    public ObscuredInt CoinPickupBaseValue { get; private set; }
-    public ObscuredInt EpicCoinPickupBaseValue { get; private set; }
-    public int MaxCratePickupsThisRun { get; private set; }
-    public int CratePickupsOpenedThisRun { get; private set; }
-    public int TotalCratesAcquiredThisRun { get; private set; }
-    public bool GotDrinkThisRun { get; private set; }
-    public bool GotAllLettersThisRun { get; private set; }
+    [HideInInspector] public ObscuredInt CoinPickupBaseValue;
+    [HideInInspector] public ObscuredInt EpicCoinPickupBaseValue;
+    [HideInInspector] public int MaxCratePickupsThisRun;
+    [HideInInspector] public int CratePickupsOpenedThisRun;
+    [HideInInspector] public int TotalCratesAcquiredThisRun;
+    [HideInInspector] public bool GotDrinkThisRun;
+    [HideInInspector] public bool GotAllLettersThisRun;
 
-    public ObscuredFloat ChanceOfSpecialClothing { get; private set; }
-    public ObscuredFloat ChanceOfSpecialTricks { get; private set; }
-    public ObscuredFloat ChanceOfSpecialTrickUpgrades { get; private set; }
-    public ObscuredFloat ChanceOfSpecialPerkUpgrades { get; private set; }
-    public ObscuredFloat ChanceOfEpicSpecialFromRareCrate { get; private set; }
-    public ObscuredFloat ChanceOfEpicSpecialFromCommonCrate { get; private set; }
-    public ObscuredFloat ChanceOfRareSpecialFromCommonCrate { get; private set; }
+    [HideInInspector] public ObscuredFloat ChanceOfSpecialClothing;
+    [HideInInspector] public ObscuredFloat ChanceOfSpecialTricks;
+    [HideInInspector] public ObscuredFloat ChanceOfSpecialTrickUpgrades;
+    [HideInInspector] public ObscuredFloat ChanceOfSpecialPerkUpgrades;
+    [HideInInspector] public ObscuredFloat ChanceOfEpicSpecialFromRareCrate;
+    [HideInInspector] public ObscuredFloat ChanceOfEpicSpecialFromCommonCrate;
+    [HideInInspector] public ObscuredFloat ChanceOfRareSpecialFromCommonCrate;
 
     public int CratesPickedUp { get { return cratePickups.Count; } }
     public eRewardType BestCratePickup
@@ -463,46 +463,83 @@ public class CRewardManager : MonoBehaviour
         game.MenuManager.menuFrontEnd.menuRecords.UpdateAchievements();
     }
 
-    public ObscuredInt GetSavedAchievementCount(int index) { return savedAchievementCount(index); }
-    public void SaveAchievementCount(int index, ObscuredInt count) { savedAchievementCount(index) = count; }
-
-    ref ObscuredInt savedAchievementCount(int index)
+    public ObscuredInt GetSavedAchievementCount(int index)
     {
         CSave save = game.SaveManager.Save;
         switch ((CAchievement.eType)index)
         {
-            case CAchievement.eType.GOALS: return ref save.CompletedGoals;
-            case CAchievement.eType.DAILYCHALLENGES: return ref save.CompletedDailyChallenges;
-            case CAchievement.eType.GAPS: return ref save.CompletedGaps;
-            case CAchievement.eType.RAMPSSMASHED: return ref save.RampsSmashed;
-            case CAchievement.eType.CAMERASSMASHED: return ref save.CamerasSmashed;
-            case CAchievement.eType.DONUTSSMASHED: return ref save.DonutsSmashed;
-            case CAchievement.eType.GRATESSMASHED: return ref save.GratesSmashed;
-            case CAchievement.eType.PEDESTRIANSSTOKED: return ref save.PedestriansStoked;
-            case CAchievement.eType.BIRDSSTARTLED: return ref save.BirdsStartled;
-            case CAchievement.eType.OLLIES: return ref save.Ollies;
-            case CAchievement.eType.WALLPLANTS: return ref save.Wallplants;
-            case CAchievement.eType.VERTAIRS: return ref save.VertAirs;
-            case CAchievement.eType.TRANSFERS: return ref save.Transfers;
-            case CAchievement.eType.SPINS: return ref save.Spins;
-            case CAchievement.eType.FLIPS: return ref save.Flips;
-            case CAchievement.eType.ROLLS: return ref save.Rolls;
-            case CAchievement.eType.FLIPTRICKS: return ref save.Fliptricks;
-            case CAchievement.eType.MANUALS: return ref save.Manuals;
-            case CAchievement.eType.MANUALDISTANCE: return ref save.ManualDistance;
-            case CAchievement.eType.NOSEMANUALS: return ref save.NoseManuals;
-            case CAchievement.eType.NOSEMANUALDISTANCE: return ref save.NoseManualDistance;
-            case CAchievement.eType.GRINDS: return ref save.Grinds;
-            case CAchievement.eType.GRINDDISTANCE: return ref save.GrindDistance;
-            case CAchievement.eType.SLIDES: return ref save.Slides;
-            case CAchievement.eType.SLIDEDISTANCE: return ref save.SlideDistance;
-            case CAchievement.eType.GRABS: return ref save.Grabs;
-            case CAchievement.eType.BAILS: return ref save.Bails;
-            case CAchievement.eType.EPICCRATES: return ref save.EarnedEpicCrates;
-            case CAchievement.eType.RARECRATES: return ref save.EarnedRareCrates;
-            case CAchievement.eType.COMMONCRATES: return ref save.EarnedCommonCrates;
-            case CAchievement.eType.DRINKS: return ref save.EarnedDrinks;
-            default: return ref save.EarnedCoins;
+            case CAchievement.eType.GOALS: return save.CompletedGoals;
+            case CAchievement.eType.DAILYCHALLENGES: return save.CompletedDailyChallenges;
+            case CAchievement.eType.GAPS: return save.CompletedGaps;
+            case CAchievement.eType.RAMPSSMASHED: return save.RampsSmashed;
+            case CAchievement.eType.CAMERASSMASHED: return save.CamerasSmashed;
+            case CAchievement.eType.DONUTSSMASHED: return save.DonutsSmashed;
+            case CAchievement.eType.GRATESSMASHED: return save.GratesSmashed;
+            case CAchievement.eType.PEDESTRIANSSTOKED: return save.PedestriansStoked;
+            case CAchievement.eType.BIRDSSTARTLED: return save.BirdsStartled;
+            case CAchievement.eType.OLLIES: return save.Ollies;
+            case CAchievement.eType.WALLPLANTS: return save.Wallplants;
+            case CAchievement.eType.VERTAIRS: return save.VertAirs;
+            case CAchievement.eType.TRANSFERS: return save.Transfers;
+            case CAchievement.eType.SPINS: return save.Spins;
+            case CAchievement.eType.FLIPS: return save.Flips;
+            case CAchievement.eType.ROLLS: return save.Rolls;
+            case CAchievement.eType.FLIPTRICKS: return save.Fliptricks;
+            case CAchievement.eType.MANUALS: return save.Manuals;
+            case CAchievement.eType.MANUALDISTANCE: return save.ManualDistance;
+            case CAchievement.eType.NOSEMANUALS: return save.NoseManuals;
+            case CAchievement.eType.NOSEMANUALDISTANCE: return save.NoseManualDistance;
+            case CAchievement.eType.GRINDS: return save.Grinds;
+            case CAchievement.eType.GRINDDISTANCE: return save.GrindDistance;
+            case CAchievement.eType.SLIDES: return save.Slides;
+            case CAchievement.eType.SLIDEDISTANCE: return save.SlideDistance;
+            case CAchievement.eType.GRABS: return save.Grabs;
+            case CAchievement.eType.BAILS: return save.Bails;
+            case CAchievement.eType.EPICCRATES: return save.EarnedEpicCrates;
+            case CAchievement.eType.RARECRATES: return save.EarnedRareCrates;
+            case CAchievement.eType.COMMONCRATES: return save.EarnedCommonCrates;
+            case CAchievement.eType.DRINKS: return save.EarnedDrinks;
+            default: return save.EarnedCoins;
+        }
+    }
+
+    public void SaveAchievementCount(int index, ObscuredInt count)
+    {
+        CSave save = game.SaveManager.Save;
+        switch ((CAchievement.eType)index)
+        {
+            case CAchievement.eType.GOALS: save.CompletedGoals = count; break;
+            case CAchievement.eType.DAILYCHALLENGES: save.CompletedDailyChallenges = count; break;
+            case CAchievement.eType.GAPS: save.CompletedGaps = count; break;
+            case CAchievement.eType.RAMPSSMASHED: save.RampsSmashed = count; break;
+            case CAchievement.eType.CAMERASSMASHED: save.CamerasSmashed = count; break;
+            case CAchievement.eType.DONUTSSMASHED: save.DonutsSmashed = count; break;
+            case CAchievement.eType.GRATESSMASHED: save.GratesSmashed = count; break;
+            case CAchievement.eType.PEDESTRIANSSTOKED: save.PedestriansStoked = count; break;
+            case CAchievement.eType.BIRDSSTARTLED: save.BirdsStartled = count; break;
+            case CAchievement.eType.OLLIES: save.Ollies = count; break;
+            case CAchievement.eType.WALLPLANTS: save.Wallplants = count; break;
+            case CAchievement.eType.VERTAIRS: save.VertAirs = count; break;
+            case CAchievement.eType.TRANSFERS: save.Transfers = count; break;
+            case CAchievement.eType.SPINS: save.Spins = count; break;
+            case CAchievement.eType.FLIPS: save.Flips = count; break;
+            case CAchievement.eType.ROLLS: save.Rolls = count; break;
+            case CAchievement.eType.FLIPTRICKS: save.Fliptricks = count; break;
+            case CAchievement.eType.MANUALS: save.Manuals = count; break;
+            case CAchievement.eType.MANUALDISTANCE: save.ManualDistance = count; break;
+            case CAchievement.eType.NOSEMANUALS: save.NoseManuals = count; break;
+            case CAchievement.eType.NOSEMANUALDISTANCE: save.NoseManualDistance = count; break;
+            case CAchievement.eType.GRINDS: save.Grinds = count; break;
+            case CAchievement.eType.GRINDDISTANCE: save.GrindDistance = count; break;
+            case CAchievement.eType.SLIDES: save.Slides = count; break;
+            case CAchievement.eType.SLIDEDISTANCE: save.SlideDistance = count; break;
+            case CAchievement.eType.GRABS: save.Grabs = count; break;
+            case CAchievement.eType.BAILS: save.Bails = count; break;
+            case CAchievement.eType.EPICCRATES: save.EarnedEpicCrates = count; break;
+            case CAchievement.eType.RARECRATES: save.EarnedRareCrates = count; break;
+            case CAchievement.eType.COMMONCRATES: save.EarnedCommonCrates = count; break;
+            case CAchievement.eType.DRINKS: save.EarnedDrinks = count; break;
+            default: save.EarnedCoins = count; break;
         }
     }
 
