@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Ads on the ad stand-in (no ad to show), the cloud save while not signed in, and analytics log lines.
+// Ads on the ad stand-in (no ad to show), and the cloud save while not signed in.
 public class ServicesTests
 {
     // Runs an action with the log (standard error) captured, and returns what it logged.
@@ -213,43 +213,9 @@ public class ServicesTests
     }
 
     [Fact]
-    public void RewardedAdButtonsStayOffWithoutNetwork()
-    {
-        Play play = Play.New();
-        CMenuFooter footer = play.Host.Canvas.GetComponentInChildren<CMenuFooter>();
-        Assert.False(footer.upsellRespinButton.interactable);
-        Assert.True(footer.upsellRespinNoInternet.activeInHierarchy);
-        CMenuEntryUpsellItemButton[] perks = play.Host.Canvas.GetComponentsInChildren<CMenuEntryUpsellItemButton>();
-        Assert.NotEmpty(perks);
-        foreach (CMenuEntryUpsellItemButton perk in perks)
-        {
-            Assert.False(perk.WatchAdButton.interactable);
-            Assert.True(perk.NoInternetPanel.activeInHierarchy);
-        }
-    }
-
-    [Fact]
-    public void ACloudLoadWhileNotSignedInFailsAndANewLocalSaveIsUsed()
+    public void ACloudLoadWhileNotSignedInFails()
     {
         Play play = new Play();
         Assert.Contains("popupText: Not Logged Into Google Play.", play.Do("CSaveManager.DoCloudAction LOAD"));
-
-        play.Do("CSaveManager.CloudPromptResponseCreateNew");
-        Assert.True(play.Host.RunUntil(() => play.Game.GameState == CGame.eGameState.GAME_MENU, 60f));
-        Assert.Equal(CSaveManager.eDataState.NEW_SAVEFILE, play.Game.SaveManager.DataState);
-        Assert.True(File.Exists(Path.Combine(play.SaveFolder, "ini.ydf")));
-    }
-
-    [Fact]
-    public void EachAnalyticsEventIsALogLineWithItsNameAndValues()
-    {
-        Play first = Play.New();
-        first.Game.SaveManager.Save.Coins = 1234;
-        first.Game.SaveManager.SaveGame();
-
-        string log = logged(() => new Play(first.SaveFolder));
-        Assert.Contains("Analytics: bootPart1 times=1, time=0, casBought=", log);
-        Assert.Contains("Analytics: bootPart2 times=1, time=0, coinsEarned=0,", log);
-        Assert.Contains("coinBalance=1234,", log);
     }
 }

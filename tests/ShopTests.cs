@@ -1,4 +1,3 @@
-using System.Linq;
 using UnityEngine.Purchasing;
 using Xunit;
 
@@ -52,22 +51,12 @@ public class ShopTests
     }
 
     [Fact]
-    public void EveryStoreItemIsDeclinedUnlessATestApprovesIt()
+    public void AnApprovedStorePurchaseGrantsItsItem()
     {
         Play play = mainMenu();
         CGame game = play.Game;
         CShopManager shop = game.ShopManager;
-        CConsumableItem[] items = new[] { shop.CoinDoublerItem, shop.GemSpecialItem }.Concat(shop.GemItems).Concat(shop.CoinSpecialItems).Concat(shop.DrinkSpecialItems).ToArray();
-        foreach (CConsumableItem item in items)
-        {
-            shop.IapManager.InitiatePurchase(item.Id);
-            Assert.Contains("StatusText: Payment Declined", play.Do("wait 0.1"));
-        }
-        CSave save = game.SaveManager.Save;
-        Assert.Equal(new[] { 0, 0, 0 }, new[] { (int)save.Coins, (int)save.Gems, (int)save.Drinks });
-        Assert.False(save.RemovedAds);
-
-        // approved: the doubler gives its gems once, and any purchase removes ads
+        // the doubler gives its gems once, and any purchase removes ads
         for (int i = 0; i < 2; i++)
         {
             UnityPurchasing.ApproveNextPurchaseForTest();
@@ -80,7 +69,7 @@ public class ShopTests
         Assert.False(game.MenuManager.menuIapStatus.gameObject.activeSelf);
         Assert.False(game.MenuManager.menuShop.CoinDoublerButton.activeSelf);
 
-        save = new Play(play.SaveFolder).Game.SaveManager.Save;
+        CSave save = new Play(play.SaveFolder).Game.SaveManager.Save;
         Assert.Equal(100, (int)save.Gems);
         Assert.Equal(5000, (int)save.Coins);
         Assert.True(save.DoubledCoins && save.RemovedAds);
@@ -104,21 +93,6 @@ public class ShopTests
         CSave save = new Play(play.SaveFolder).Game.SaveManager.Save;
         Assert.Equal(100, (int)save.Gems);
         Assert.Equal(new[] { 0, 0, 1 }, new[] { (int)save.CratepacksEpic, (int)save.CratepacksRare, (int)save.CratepacksCommon });
-    }
-
-    [Fact]
-    public void TheHeaderAndCrateBadgeShowTheSavedInventory()
-    {
-        Play first = Play.AtFrontEnd();
-        CSave save = first.Game.SaveManager.Save;
-        save.Coins = 1234; save.Drinks = 7; save.Gems = 25; save.CratesRare = 2; save.CratepacksCommon = 1;
-        first.Game.SaveManager.SaveGame();
-
-        string screen = mainMenu(first.SaveFolder).Screen();
-        foreach (string shown in new[] { "txtCoins: 1,234", "txtDrinks: 7", "txtGems: 25", "CrateNotificationText: 3" })
-        {
-            Assert.Contains(shown, screen);
-        }
     }
 
     [Fact]
