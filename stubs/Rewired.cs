@@ -1,5 +1,5 @@
-// Stands in for the Rewired input SDK: touches and mouse set by the host, one player whose custom "Touch" controller
-// turns element states into action events through the input configuration below.
+// Stands in for the Rewired input SDK: touches set by the host, no mouse, one player whose custom "Touch" controller
+// turns element states into action events through the game's input map.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -16,20 +16,8 @@ namespace Rewired
 
     public static class ReInput
     {
-        /// <summary>The game's input configuration: which controller element drives which action.</summary>
-        internal static readonly Dictionary<string, string> ActionOfElement = new Dictionary<string, string>
-        {
-            { "Screen", "Ollie" },
-            { "SwipeNorth", "TrickNorth" },
-            { "SwipeNorthEast", "TrickNorthEast" },
-            { "SwipeEast", "TrickEast" },
-            { "SwipeSouthEast", "TrickSouthEast" },
-            { "SwipeSouth", "TrickSouth" },
-            { "SwipeSouthWest", "TrickSouthWest" },
-            { "SwipeWest", "TrickWest" },
-            { "SwipeNorthWest", "TrickNorthWest" },
-            // "DoubleScreen" drives no action: no action name pairs with it, and CTouchController never lets it go but in ClearAll.
-        };
+        /// <summary>The game's input map, from its settings: which controller element drives which action.</summary>
+        internal static readonly Dictionary<string, string> ActionOfElement = Resources.ProjectSettings("input");
 
         public static bool isReady => true;
         public static PlayerHelper players { get; private set; } = new PlayerHelper();
@@ -45,7 +33,6 @@ namespace Rewired
 
         private static void update()
         {
-            controllers.Mouse.Update();
             players.player.Update();
         }
 
@@ -74,23 +61,14 @@ namespace Rewired
         }
     }
 
+    // No mouse on a phone: no button is ever down.
     public class Mouse
     {
-        private readonly bool[] held = new bool[3], now = new bool[3], before = new bool[3];
-
         public Vector2 screenPosition { get; set; }
 
-        public bool GetButton(int button) => now[button];
-        public bool GetButtonDown(int button) => now[button] && !before[button];
-        public bool GetButtonUp(int button) => !now[button] && before[button];
-
-        /// <summary>Host side: press or release a button; the next frame sees it.</summary>
-        public void SetButton(int button, bool down) => held[button] = down;
-
-        internal void Update()
-        {
-            for (int i = 0; i < held.Length; i++) { before[i] = now[i]; now[i] = held[i]; }
-        }
+        public bool GetButton(int button) => false;
+        public bool GetButtonDown(int button) => false;
+        public bool GetButtonUp(int button) => false;
     }
 
     public class CustomController
