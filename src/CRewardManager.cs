@@ -135,6 +135,7 @@ public class CRewardManager : MonoBehaviour
             unlock.Text = "Challenge " + ((int)TodayIndex + 1);
             addUnlock(unlock);
             IncrementAchievement(CAchievement.eType.DAILYCHALLENGES);
+            game.GoalManager.OnCompleteDailyChallenge();
             game.SaveManager.Save.DailyUnlock = DateTime.Now.AddHours(dailyUnlockHours);
         }
     }

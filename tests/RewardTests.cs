@@ -168,9 +168,12 @@ public class RewardTests
     [Fact]
     public void TheLastLetterFoundInARunGivesTodaysRewardOnceAndCountsInTheRecords()
     {
-        Play play = AtMenu(save => { Play.OpenStreets(save); save.DailyLetter = 4; });
+        Play play = AtMenu(save => { Play.OpenStreets(save); save.DailyLetter = 4; save.Coins = 99999; });
         CSave save = play.Game.SaveManager.Save;
         play.Do("CMenuMain.btnEndless");
+        // New goals bought until one is "Do Daily Challenge", which the run's end completes.
+        List<CGoal> goals = play.Game.GoalManager.EndlessGoals;
+        while (!goals.Any(g => g.GoalType == CGoalManager.eGoalType.GOAL_DODAILYCHALLENGE)) { play.Do("CMenuRunStats.btnBuyRegenEndlessGoals"); }
         play.Do("CMenuRunStats.btnOk");
         play.Do("CMenuFooter.btnOk");
         Assert.True(play.Host.RunUntil(() => play.Game.skater.SkaterState == CSkater.eSkaterState.SKATER_ROLLING, 20));
@@ -183,6 +186,7 @@ public class RewardTests
         play.Do("CMenuRunStats.btnConfirmEndRun");
         string shown = play.EndScreens(play.Do("CMenuAd.btnCloseOurAdOrTip"));
         Assert.Contains("UnlockTypeName: Beat Daily Challenge\nCanvas/menuEnd/xFormUnlock/pfbUnlock(Clone)/UnlockItemName: Challenge 1", shown);
+        Assert.True(goals.Single(g => g.GoalType == CGoalManager.eGoalType.GOAL_DODAILYCHALLENGE).Completed);
         Assert.Contains("DayPanelTitles0: Take", play.Screen());
 
         // A second tap before the screen closes is refused: one common crate, which opens at once.
