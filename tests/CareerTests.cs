@@ -258,5 +258,14 @@ public class CareerTests
         Assert.Equal(CSkater.eSkaterState.SKATER_ROLLING, play.Game.skater.SkaterState);
         Assert.Equal(0, (int)play.Game.SaveManager.Save.Drinks);
         Assert.Contains("HeaderTitle: Max Ollies / 0/3", play.Screen());
+
+        // The Transfer lesson: up a vert wall past its lip, Transfer levels the skater out over the wall and it rolls on.
+        play.Game.MenuManager.menuHud.menuHudTraining.SetState(CMenuHudTraining.eState.TRANSFER_INSTRUCTION);
+        play.Do("CMenuHudTraining.btnOk");
+        CSkater skater = play.Game.skater;
+        Assert.True(play.Host.RunUntil(() => skater.SkaterState == CSkater.eSkaterState.SKATER_VERT && skater.xForm.position.y > 2.1f, 60f));
+        Assert.Contains("HeaderTitle: Transfers / 1/3", play.Do("CMenuHud.btnTransfer"));
+        Assert.True(play.Host.RunUntil(() => skater.SkaterState == CSkater.eSkaterState.SKATER_ROLLING, 5f));
+        Assert.Equal(1, (int)skater.HorizontalDirection);
     }
 }
