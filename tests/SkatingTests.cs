@@ -225,7 +225,7 @@ public class SkatingTests
     [Fact]
     public void AnOllieGrowsWithTheCrouchHeldUpToTheBigOllie()
     {
-        Play play = mainStreet(s => { });
+        Play play = mainStreet(s => { for (int i = 0; i < 6; i++) { s.Spots["career_streets_1"].Goals[i] = true; } });
         CSkater skater = play.Game.skater;
         at(play, 3);
         float[] force = new float[3], apex = new float[3];
@@ -242,6 +242,14 @@ public class SkatingTests
         Assert.InRange(force[1], 11.5f, 12f);
         Assert.Equal(14.5f, force[2]);
         Assert.True(apex[0] < apex[1] && apex[1] < apex[2]);
+
+        // The full ollie on flat ground falls short of the third tier's "Jump up 4 meters"; released on the kicker it makes it.
+        CGoal jump = play.Game.GoalManager.activeGoals[1];
+        Assert.False(jump.Completed);
+        at(play, 176);
+        play.Do("touch 500 500 1.6");
+        ollied(play);
+        Assert.True(skater.Apex > 5f && jump.Completed);
     }
 
     [Fact]
