@@ -174,7 +174,7 @@ public class RewardTests
         play.Do("CMenuMain.btnEndless");
         // New goals bought until one is "Do Daily Challenge", which the run's end completes.
         List<CGoal> goals = play.Game.GoalManager.EndlessGoals;
-        while (!goals.Any(g => g.GoalType == CGoalManager.eGoalType.GOAL_DODAILYCHALLENGE)) { play.Do("CMenuRunStats.btnBuyRegenEndlessGoals"); }
+        for (int i = 0; i < 100 && !goals.Any(g => g.GoalType == CGoalManager.eGoalType.GOAL_DODAILYCHALLENGE); i++) { play.Do("CMenuRunStats.btnBuyRegenEndlessGoals"); }
         play.Do("CMenuRunStats.btnOk");
         play.Do("CMenuFooter.btnOk");
         Assert.True(play.Host.RunUntil(() => play.Game.skater.SkaterState == CSkater.eSkaterState.SKATER_ROLLING, 20));
