@@ -384,7 +384,7 @@ public class GameHost
         // Only a button can be tapped: a handler (btn…) of a UI component, or one of the handlers that the code names otherwise.
         bool named = otherHandlers.Contains(className + "." + methodName);
         if (!named && !methodName.StartsWith("btn")) { return "no button calls " + w[0]; }
-        List<Component> active = (named ? EngineLoop.AllObjects.Where(g => g.activeInHierarchy).Select(g => g.GetComponent(type)).Where(c => c) : ui(type)).ToList();
+        List<Component> active = instances(type, !named).ToList();
         if (active.Count <= index) { return "no active " + className; }
         MethodInfo m = type.GetMethods(BindingFlags.Public | BindingFlags.Instance).FirstOrDefault(x => x.Name == methodName && x.GetParameters().Length == w.Length - 1);
         if (m == null) { return "no method " + w[0] + " with " + (w.Length - 1) + " arguments"; }
@@ -402,10 +402,10 @@ public class GameHost
         return null;
     }
 
-    // The active instances of a UI component.
-    IEnumerable<Component> ui(Type type)
+    // The active instances of a component, or of a UI component (one under the canvases).
+    IEnumerable<Component> instances(Type type, bool ui)
     {
-        return EngineLoop.AllObjects.Where(g => g.activeInHierarchy && canvases.Contains(rootOf(g.transform))).Select(g => g.GetComponent(type)).Where(c => c);
+        return EngineLoop.AllObjects.Where(g => g.activeInHierarchy && (!ui || canvases.Contains(rootOf(g.transform)))).Select(g => g.GetComponent(type)).Where(c => c);
     }
 
     static GameObject rootOf(Transform t) { return t.parent == null ? t.gameObject : rootOf(t.parent); }
@@ -419,7 +419,7 @@ public class GameHost
         if (dot > 0)
         {
             type = typeof(CGame).Assembly.GetType(button.Substring(0, dot));
-            owner = ui(type).FirstOrDefault();
+            owner = instances(type, true).FirstOrDefault();
             button = button.Substring(dot + 1);
         }
         string field = button.TrimEnd('[', ']');
