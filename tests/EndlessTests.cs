@@ -195,9 +195,12 @@ public class EndlessTests
 
         // A layer-up piece comes at random; a quick ollie as it starts reaches the boost at any tier's speed.
         Assert.True(play.Host.RunUntil(() => endless.currentPiece.name.Contains("LU_"), 900));
+        Transform layerUp = endless.currentPiece.transform;
         play.Do("touch 500 500 0.1");
         Assert.True(play.Host.RunUntil(() => endless.CurrentLayer == CEndlessManager.eLayer.STREETS && skater.SkaterState == CSkater.eSkaterState.SKATER_ROLLING, 20));
+        // The boost carries the skater over the piece's own upper ground (its last 10), where it lands.
         Assert.Equal(10f, skater.xForm.position.y);
+        Assert.InRange(skater.xForm.position.x - layerUp.position.x, 30f, 40f);
     }
 
     [Fact]
