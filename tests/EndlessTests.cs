@@ -36,6 +36,15 @@ public class EndlessTests
         return play.Do("CMenuAd.btnCloseOurAdOrTip");
     }
 
+    // A piece of a tier comes as a layer piece only by chance; here each of that tier's pieces (but the tier transition) is its
+    // layer piece, so the run meets one at once.
+    static void PiecesOfTheTierAreItsLayerPieces(CEndlessManager endless, CEndlessManager.eLayer layer, int tier)
+    {
+        CEndlessManager.CPiecePrefabTier pool = endless.PiecePrefabLayers[(int)layer].Tiers[tier - 1];
+        pool.normal.Clear();
+        pool.normal.AddRange(pool.layerDown.Concat(pool.layerUp));
+    }
+
     static List<CEndlessPiece> pieces(Play play)
     {
         return play.Game.LevelRoot.GetComponentsInChildren<CEndlessPiece>().OrderBy(p => p.transform.position.x).ToList();
@@ -142,6 +151,7 @@ public class EndlessTests
     {
         Play play = Riding(s => { s.EndlessChecks = 4; s.Drinks = 1; });
         CEndlessManager endless = play.Game.EndlessManager;
+        PiecesOfTheTierAreItsLayerPieces(endless, CEndlessManager.eLayer.STREETS, 2);
         Assert.True(play.Host.RunUntil(() => endless.TierNumber == 2, 120));
         // The first tier's pieces are dropped; the second tier streams on from the transition piece.
         CEndlessPiece transition = endless.currentPiece;
@@ -149,8 +159,8 @@ public class EndlessTests
         Assert.All(pieces(play), p => Assert.True(p.transform.position.x >= transition.transform.position.x));
         Assert.Equal(1, (int)play.Game.skater.SpeedIndex);
 
-        // A layer-down piece comes at random: the skater falls through it into the Subways and rides on there.
-        Assert.True(play.Host.RunUntil(() => endless.CurrentLayer == CEndlessManager.eLayer.SUBWAYS, 900));
+        // The first piece after the transition is a layer-down piece: the skater falls through it into the Subways and rides on there.
+        Assert.True(play.Host.RunUntil(() => endless.CurrentLayer == CEndlessManager.eLayer.SUBWAYS, 30));
         Assert.True(play.Host.RunUntil(() => endless.currentPiece.layer == CEndlessManager.eLayer.SUBWAYS, 30));
         Assert.Equal(-10f, play.Game.skater.xForm.position.y);
 
@@ -187,20 +197,59 @@ public class EndlessTests
         play.Do("CMenuMain.btnEndless");
         play.Do("CMenuRunStats.btnOk");
         play.Do("CMenuEntryUpsell.btnBuyPermanentPerk 3");
-        Assert.Contains("LocationText: Subways: Tier One", play.Do("CMenuFooter.btnOk"));
         CEndlessManager endless = play.Game.EndlessManager;
+        PiecesOfTheTierAreItsLayerPieces(endless, CEndlessManager.eLayer.SUBWAYS, 1);
+        Assert.Contains("LocationText: Subways: Tier One", play.Do("CMenuFooter.btnOk"));
         CSkater skater = play.Game.skater;
         Assert.True(play.Host.RunUntil(() => skater.SkaterState == CSkater.eSkaterState.SKATER_ROLLING, 20));
         Assert.StartsWith("endless_Subways_T0", pieces(play)[0].name);
 
-        // A layer-up piece comes at random; a quick ollie as it starts reaches the boost at any tier's speed.
-        Assert.True(play.Host.RunUntil(() => endless.currentPiece.name.Contains("LU_"), 900));
+        // The first piece after the skate shop is a layer-up piece; a quick ollie as it starts reaches the boost.
+        Assert.True(play.Host.RunUntil(() => endless.currentPiece.name.Contains("LU_"), 20));
         Transform layerUp = endless.currentPiece.transform;
         play.Do("touch 500 500 0.1");
         Assert.True(play.Host.RunUntil(() => endless.CurrentLayer == CEndlessManager.eLayer.STREETS && skater.SkaterState == CSkater.eSkaterState.SKATER_ROLLING, 20));
         // The boost carries the skater over the piece's own upper ground (its last 10), where it lands.
         Assert.Equal(10f, skater.xForm.position.y);
         Assert.InRange(skater.xForm.position.x - layerUp.position.x, 30f, 40f);
+    }
+
+    [Fact]
+    public void GoingLeftInTheSubwaysAnOllieIntoTheLayerBoostLiftsTheSkaterOntoTheStreetsOnTheLeft()
+    {
+        Play play = EndlessOpen(s => s.Coins = 750);
+        play.Do("CMenuMain.btnEndless");
+        play.Do("CMenuRunStats.btnOk");
+        play.Do("CMenuEntryUpsell.btnBuyPermanentPerk 3");
+        CEndlessManager endless = play.Game.EndlessManager;
+        PiecesOfTheTierAreItsLayerPieces(endless, CEndlessManager.eLayer.SUBWAYS, 1);
+        play.Do("CMenuFooter.btnOk");
+        CSkater skater = play.Game.skater;
+        // Rolling, the skater passes under the first layer-up piece's boost; on the next piece it turns around.
+        Assert.True(play.Host.RunUntil(() => skater.xForm.position.x > 45f && play.Game.MenuManager.menuHud.HudState == CMenuHud.eHudState.HUD_OPEN, 20));
+        Assert.Equal(CEndlessManager.eLayer.SUBWAYS, endless.CurrentLayer);
+        play.Do("CMenuHud.btnTransfer");
+        Transform layerUp = pieces(play).First(p => p.name.Contains("LU_") && p.transform.position.x == 0f).transform;
+        Assert.True(play.Host.RunUntil(() => skater.xForm.position.x - layerUp.position.x < 20f, 10));
+        play.Do("touch 500 500 0.1");
+        // The boost carries the skater to the Streets ground left of the piece, 10 up.
+        Assert.True(play.Host.RunUntil(() => endless.CurrentLayer == CEndlessManager.eLayer.STREETS && skater.SkaterState == CSkater.eSkaterState.SKATER_ROLLING, 20));
+        Assert.Equal(10f, skater.xForm.position.y);
+        Assert.True(skater.xForm.position.x < layerUp.position.x);
+    }
+
+    [Fact]
+    public void TurnedAroundTheSkaterRidesBackToTheSkateShopsWallAndOnToTheRight()
+    {
+        Play play = Riding();
+        CSkater skater = play.Game.skater;
+        Assert.True(play.Host.RunUntil(() => play.Game.MenuManager.menuHud.HudState == CMenuHud.eHudState.HUD_OPEN, 10));
+        play.Do("CMenuHud.btnTransfer");
+        Assert.Equal(-1, (int)skater.HorizontalDirection);
+        // The shop is the last piece on the left: its wall sends the skater back, rolling on its ground.
+        Assert.True(play.Host.RunUntil(() => skater.HorizontalDirection > 0 && skater.SkaterState == CSkater.eSkaterState.SKATER_ROLLING, 20));
+        Assert.Equal(0f, skater.xForm.position.y);
+        Assert.InRange(skater.xForm.position.x, -40f, 0f);
     }
 
     [Fact]
