@@ -45,6 +45,19 @@ public class EndlessTests
         pool.normal.AddRange(pool.layerDown.Concat(pool.layerUp));
     }
 
+    // Endless started in the Subways (the permanent perk that starts there), each piece of its first tier a layer-up piece;
+    // shown is what the start of the loading showed.
+    static Play FromTheSubwaysAmongLayerUpPieces(out string shown)
+    {
+        Play play = EndlessOpen(s => s.Coins = 750);
+        play.Do("CMenuMain.btnEndless");
+        play.Do("CMenuRunStats.btnOk");
+        play.Do("CMenuEntryUpsell.btnBuyPermanentPerk 3");
+        PiecesOfTheTierAreItsLayerPieces(play.Game.EndlessManager, CEndlessManager.eLayer.SUBWAYS, 1);
+        shown = play.Do("CMenuFooter.btnOk");
+        return play;
+    }
+
     static List<CEndlessPiece> pieces(Play play)
     {
         return play.Game.LevelRoot.GetComponentsInChildren<CEndlessPiece>().OrderBy(p => p.transform.position.x).ToList();
@@ -193,13 +206,10 @@ public class EndlessTests
     [Fact]
     public void FromTheSubwaysStartAnOllieIntoTheLayerBoostLiftsTheSkaterIntoTheStreets()
     {
-        Play play = EndlessOpen(s => s.Coins = 750);
-        play.Do("CMenuMain.btnEndless");
-        play.Do("CMenuRunStats.btnOk");
-        play.Do("CMenuEntryUpsell.btnBuyPermanentPerk 3");
+        string shown;
+        Play play = FromTheSubwaysAmongLayerUpPieces(out shown);
+        Assert.Contains("LocationText: Subways: Tier One", shown);
         CEndlessManager endless = play.Game.EndlessManager;
-        PiecesOfTheTierAreItsLayerPieces(endless, CEndlessManager.eLayer.SUBWAYS, 1);
-        Assert.Contains("LocationText: Subways: Tier One", play.Do("CMenuFooter.btnOk"));
         CSkater skater = play.Game.skater;
         Assert.True(play.Host.RunUntil(() => skater.SkaterState == CSkater.eSkaterState.SKATER_ROLLING, 20));
         Assert.StartsWith("endless_Subways_T0", pieces(play)[0].name);
@@ -217,13 +227,9 @@ public class EndlessTests
     [Fact]
     public void GoingLeftInTheSubwaysAnOllieIntoTheLayerBoostLiftsTheSkaterOntoTheStreetsOnTheLeft()
     {
-        Play play = EndlessOpen(s => s.Coins = 750);
-        play.Do("CMenuMain.btnEndless");
-        play.Do("CMenuRunStats.btnOk");
-        play.Do("CMenuEntryUpsell.btnBuyPermanentPerk 3");
+        string shown;
+        Play play = FromTheSubwaysAmongLayerUpPieces(out shown);
         CEndlessManager endless = play.Game.EndlessManager;
-        PiecesOfTheTierAreItsLayerPieces(endless, CEndlessManager.eLayer.SUBWAYS, 1);
-        play.Do("CMenuFooter.btnOk");
         CSkater skater = play.Game.skater;
         // Rolling, the skater passes under the first layer-up piece's boost; on the next piece it turns around.
         Assert.True(play.Host.RunUntil(() => skater.xForm.position.x > 45f && play.Game.MenuManager.menuHud.HudState == CMenuHud.eHudState.HUD_OPEN, 20));
