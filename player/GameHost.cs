@@ -165,8 +165,8 @@ public class GameHost
         Placeholders.Carries["CMenuHud.TrainingPanel"] = new[] { typeof(CMenuHudTraining) };
         Placeholders.Carries["CMenuHud.HudSwipeArrowXform"] = new[] { typeof(UnityEngine.UI.Image) };
         Placeholders.Carries["CMenuHud.HudActions"] = new[] { typeof(RectTransform) };
-        // The HUD's panels hold their texts: the combo under the gameplay panel; the bail's reason, combo, cost and countdown under the bail panel.
-        foreach (string f in new[] { "Multiplier", "MultiplierX", "BaseScore", "ActiveTrick", "TrickLog", "HudActions" }) { Placeholders.Under["CMenuHud." + f] = "GameplayPanel"; }
+        // The HUD's panels hold their texts: the combo and the transfer button under the gameplay panel; the bail's reason, combo, cost and countdown under the bail panel.
+        foreach (string f in new[] { "Multiplier", "MultiplierX", "BaseScore", "ActiveTrick", "TrickLog", "HudActions", "TransferButton" }) { Placeholders.Under["CMenuHud." + f] = "GameplayPanel"; }
         foreach (string f in new[] { "BailText", "BailComboPanel", "BailContinuePanel" }) { Placeholders.Under["CMenuHud." + f] = "BailPanel"; }
         Placeholders.Under["CMenuHud.BailComboText"] = "BailComboPanel";
         Placeholders.Under["CMenuHud.BailContinueCostText"] = Placeholders.Under["CMenuHud.BailCountdownText"] = "BailContinuePanel";

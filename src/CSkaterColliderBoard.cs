@@ -69,13 +69,15 @@ public class CSkaterColliderBoard : MonoBehaviour {
 		if( tierTransition != null )
 			game.EndlessManager.AdvanceTier( tierTransition.tierDivision );
 
-		// Loading starts on the trigger placed before the load; the one after it has nothing to do.
+		// A layer's loading starts on the trigger placed before the load; the one after it has nothing to do.
 		CTriggerLayerUI layerUI = obj.GetComponent<CTriggerLayerUI>();
 		if( layerUI != null && layerUI.LoadingPhase == CTriggerLayerUI.eLoadingPhase.PRE_LOAD )
 			game.MenuManager.menuHud.BeginStreamLoading( layerUI, null );
 
+		// A tier's PRE_LOAD trigger stands left of its tier trigger and its POST_LOAD one right of it:
+		// the load begins on the one met first, PRE_LOAD going right and POST_LOAD going left.
 		CTriggerTierUI tierUI = obj.GetComponent<CTriggerTierUI>();
-		if( tierUI != null && tierUI.LoadingPhase == CTriggerTierUI.eLoadingPhase.PRE_LOAD )
+		if( tierUI != null && ( tierUI.LoadingPhase == CTriggerTierUI.eLoadingPhase.PRE_LOAD ) == ( skater.HorizontalDirection > 0 ) )
 			game.MenuManager.menuHud.BeginStreamLoading( null, tierUI );
 
 		CTriggerSound sound = obj.GetComponent<CTriggerSound>();

@@ -259,6 +259,39 @@ public class EndlessTests
     }
 
     [Fact]
+    public void RidingLeftAcrossATierTransitionTheLoadBeginsBeforeItAndTheHudComesBackAfterIt()
+    {
+        Play play = Riding();
+        CEndlessManager endless = play.Game.EndlessManager;
+        CMenuHud hud = play.Game.MenuManager.menuHud;
+        Assert.True(play.Host.RunUntil(() => endless.TierNumber == 2 && hud.HudState == CMenuHud.eHudState.HUD_OPEN, 120));
+        float transition = endless.currentPiece.transform.position.x;
+        // Turned a second later, the skater meets the loading trigger right of the tier trigger first.
+        play.Do("wait 1");
+        play.Do("CMenuHud.btnTransfer");
+        Assert.True(play.Host.RunUntil(() => hud.HudState == CMenuHud.eHudState.HUD_TIERLOADING_LOADING, 10));
+        Assert.Equal(1, endless.TierNumber);
+        // Past the loading trigger that stands left of the tier trigger, the header and the gameplay HUD stay open.
+        Assert.True(play.Host.RunUntil(() => play.Game.skater.xForm.position.x < transition + 10f, 10));
+        Assert.Equal(CMenuHud.eHudState.HUD_OPEN, hud.HudState);
+        Assert.True(hud.GameplayPanel.activeInHierarchy);
+        play.Do("CMenuHeader.btnPause");
+        Assert.Equal(CMenuManager.eMenuState.MENU_PAUSE, play.Game.MenuManager.MenuState);
+    }
+
+    [Fact]
+    public void ATurnaroundTappedWhileATiersLoadingShowsIsRefused()
+    {
+        Play play = Riding();
+        Assert.True(play.Host.RunUntil(() => play.Game.MenuManager.menuHud.HudState == CMenuHud.eHudState.HUD_TIERLOADING_LOADING, 120));
+        // The loading screen is up; the skater stands paused in the tier trigger.
+        play.Do("wait 0.1");
+        Assert.Equal(CMenuHud.eHudState.HUD_TIERLOADING_LOADING, play.Game.MenuManager.menuHud.HudState);
+        Assert.EndsWith("is not shown", play.Do("CMenuHud.btnTransfer"));
+        Assert.Equal(1, (int)play.Game.skater.HorizontalDirection);
+    }
+
+    [Fact]
     public void TokensSavedBeyondACrateBecomeEpicCratesAtTheNextStart()
     {
         Play first = Play.New();
