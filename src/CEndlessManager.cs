@@ -725,6 +725,7 @@ public class CEndlessManager: MonoBehaviour
 		if( newPiece == null )
 		{
 			Debug.Log("streamPiece(), failed to get piece.  pieceType: " + pieceType + ", layer: " + CurrentLayer +", tier: " + CurrentTier + ", location: " + location);
+			return currentPiece;
 		}
 
 		// move new piece relative to currentPiece via location and currentPiece exit height offset
