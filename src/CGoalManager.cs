@@ -368,7 +368,7 @@ public class CGoalManager : MonoBehaviour
 			if (game.GameMode == CGame.eGameMode.MODE_ENDLESS && newGoalTypes.Count > 0 && ((bool)list[k].Completed || (list[k].GoalType == eGoalType.GOAL_SCORE && game.MenuManager.MenuState == CMenuManager.eMenuState.MENU_ENTRY)))
 			{
 				CGoalType cGoalType2 = null;
-				while (cGoalType2 == null)
+				while (cGoalType2 == null && newGoalTypes.Count > 0)
 				{
 					int num3 = UnityEngine.Random.Range(0, newGoalTypes.Count);
 					cGoalType2 = newGoalTypes[num3];
@@ -399,8 +399,11 @@ public class CGoalManager : MonoBehaviour
 						newGoalTypes.RemoveAt(num3);
 					}
 				}
-				list[k] = makeEndlessGoal(cGoalType2);
-				list[k].Index = k;
+				if (cGoalType2 != null)
+				{
+					list[k] = makeEndlessGoal(cGoalType2);
+					list[k].Index = k;
+				}
 			}
 			// gap is cleared on every fresh start, but a continue keeps a gap that was half
 			// crossed.
@@ -1585,13 +1588,13 @@ public class CGoalManager : MonoBehaviour
 			CGoalType cGoalType = null;
 			// Draws until an acceptable template is found. Every draw removes the template from
 			// the list, so each template is used at most once per call.
-			while (cGoalType == null)
+			while (cGoalType == null && newGoalTypes.Count > 0)
 			{
 				int index = UnityEngine.Random.Range(0, newGoalTypes.Count);
 				cGoalType = newGoalTypes[index];
 				// Only one of the use-drink, use-perk and buy-goal kinds may appear among the
 				// chosen goals; a second one is discarded. If only such templates remain, the list
-				// empties and the Random.Range(0, 0) index throws on access.
+				// empties and the slot is left out.
 				if (cGoalType.GoalType == eGoalType.GOAL_USEDRINK || cGoalType.GoalType == eGoalType.GOAL_USEPERK || cGoalType.GoalType == eGoalType.GOAL_BUYGOAL)
 				{
 					for (int j = 0; j < EndlessGoals.Count; j++)
@@ -1609,6 +1612,10 @@ public class CGoalManager : MonoBehaviour
 				{
 					newGoalTypes.RemoveAt(index);
 				}
+			}
+			if (cGoalType == null)
+			{
+				continue;
 			}
 			// Index records the slot so the goal can be matched back to its HUD item and saved
 			// data.
