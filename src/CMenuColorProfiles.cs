@@ -23,6 +23,7 @@ public class CMenuColorProfiles : MonoBehaviour
     for (int profileCount = 0; profileCount < Profiles.childCount; ++profileCount)
     {
       string activeProfileName = string.Empty;
+      Dictionary<string, Color> activeProfileColors = null;
       Transform profile = Profiles.GetChild(profileCount);
 
       for (int profileChild = 0; profileChild < profile.childCount; ++profileChild)
@@ -31,7 +32,7 @@ public class CMenuColorProfiles : MonoBehaviour
         TMPro.TextMeshProUGUI profileChildTMP = profileChildTransform.GetComponent<TMPro.TextMeshProUGUI>();
 
         // Children before the first text child are skipped; once a name is set, every later child
-        // adds another entry under that same name, so a second swatch group would throw.
+        // adds its shades to the entry under that same name.
         if (activeProfileName == string.Empty && profileChildTMP != null)
         {
           // Set profile name
@@ -40,7 +41,12 @@ public class CMenuColorProfiles : MonoBehaviour
         else if (activeProfileName != string.Empty)
         {
           // Set profile colors
-          Dictionary<string, Color> profileColorStrength = new Dictionary<string, Color>();
+          if (activeProfileColors == null)
+          {
+            activeProfileColors = new Dictionary<string, Color>();
+            game.ColorProfiles.Add(activeProfileName, activeProfileColors);
+          }
+          Dictionary<string, Color> profileColorStrength = activeProfileColors;
           
           for (int colorStrength = 0; colorStrength < profileChildTransform.childCount; ++colorStrength)
           {
@@ -58,8 +64,6 @@ public class CMenuColorProfiles : MonoBehaviour
               }
             }
           }
-
-          game.ColorProfiles.Add(activeProfileName, profileColorStrength);
         }
       }
     }
