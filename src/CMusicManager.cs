@@ -104,6 +104,7 @@ public class CMusicManager : MonoBehaviour {
 
 		// Stopping by string name only affects coroutines that were started by string name.
 		StopCoroutine("DoFade");
+		mixToLoop = false;
 
 		for(int i = 0; i < audioSources.Length; i ++) {
 			if(audioSources[i].clip != null) {
@@ -221,7 +222,7 @@ public class CMusicManager : MonoBehaviour {
 		audioSources[nextSource].volume = 0;
         // With music off, both sources stay silent, but the indices below still swap so the next
         // transition uses the correct source.
-        if(musicOn) {
+        if(musicOn && !gameMusicPaused) {
             audioSources[currentSource].volume = maxVolume;
             
             while (Time.time < fadeEndTime) {
