@@ -379,6 +379,10 @@ public class CPedestrian : MonoBehaviour
 						
 						targetPos = waypoints[waypointIndex].position + verticalOffset;
 						targetVector = Vector3.Normalize(targetPos-xForm.position);
+						if(birdModel != null && !reacting)
+						{
+							targetVector *= -1f;
+						}
 					}
 					else
 					{
