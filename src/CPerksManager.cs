@@ -231,7 +231,7 @@ public class CPerksManager : MonoBehaviour
             CProgressionManager.eUnlockGroup[] unlockGroups = new CProgressionManager.eUnlockGroup[(int)eMaxUpgrades.MAX];
 
             useCosts[0] = System.Convert.ToInt32(perkDef.Attribute("useCost").Value);
-            buffs[0] = (float)System.Convert.ToDouble(perkDef.Attribute("buff").Value);
+            buffs[0] = (float)System.Convert.ToDouble(perkDef.Attribute("buff").Value, System.Globalization.CultureInfo.InvariantCulture);
             // The base level is owned from the start, so it has no purchase cost and counts as
             // equipped.
             purchaseCosts[0] = 0;
@@ -242,7 +242,7 @@ public class CPerksManager : MonoBehaviour
             foreach (var upgradeDef in upgradeDefinitions)
             {
                 useCosts[upgradeIndex] = System.Convert.ToInt32(upgradeDef.Attribute("useCost").Value);
-                buffs[upgradeIndex] = (float)System.Convert.ToDouble(upgradeDef.Attribute("buff").Value);
+                buffs[upgradeIndex] = (float)System.Convert.ToDouble(upgradeDef.Attribute("buff").Value, System.Globalization.CultureInfo.InvariantCulture);
                 purchaseCosts[upgradeIndex] = System.Convert.ToInt32(upgradeDef.Attribute("purchaseCost").Value);
                 // Any unlockGroup value other than "early" counts as MASS.
                 unlockGroups[upgradeIndex] = CProgressionManager.eUnlockGroup.MASS;
@@ -258,7 +258,7 @@ public class CPerksManager : MonoBehaviour
                 getPerkType(perkDef.Attribute("type").Value.ToLower()),
                 perkDef.Attribute("name").Value,
                 perkDef.Attribute("description").Value,
-                (float)System.Convert.ToDouble(perkDef.Attribute("weight").Value),
+                (float)System.Convert.ToDouble(perkDef.Attribute("weight").Value, System.Globalization.CultureInfo.InvariantCulture),
                 useCosts,        //unlocked per run
                 buffs,      //unlocked per run
                 purchaseCosts,   //unlocked per career

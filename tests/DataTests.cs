@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using System.Xml;
 using Xunit;
@@ -22,5 +23,20 @@ public class DataTests
         // Without a DisposeTempDoc between them, each read still gets its own file.
         Assert.Equal(new[] { "actions", "camera", "career", "cas", "endless", "data", "perks", "rewards", "shop" }, roots);
         xml.DisposeTempDoc();
+    }
+
+    // A phone set to a language that writes decimals with a comma reads the data's "0.45" as 0.45 too, not as 45.
+    [Fact]
+    public void TheDataNumbersReadTheSameUnderACommaDecimalLanguage()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        try { Assert.Equal(perkNumbers(CultureInfo.InvariantCulture), perkNumbers(new CultureInfo("de-DE"))); }
+        finally { CultureInfo.CurrentCulture = culture; }
+    }
+
+    static float[] perkNumbers(CultureInfo culture)
+    {
+        CultureInfo.CurrentCulture = culture;
+        return Play.New().Game.PerksManager.Perks.SelectMany(p => new float[] { p.Weight, p.Buff, p.NextBuff }).ToArray();
     }
 }
