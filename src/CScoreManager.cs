@@ -777,8 +777,8 @@ public class CScoreManager : MonoBehaviour
         }
 
         // This test happens before the multiplier changes below, and it needs the multiplier to be
-        // 0, which ClearAll and Land never set.
-        bool wasAirborne = baseScore == 0 && multiplier == 0 && (game.skater.SkaterState == CSkater.eSkaterState.SKATER_ROLLING ||
+        // at its reset value of 1, as ClearAll and Land leave it.
+        bool wasAirborne = baseScore == 0 && multiplier <= 1 && (game.skater.SkaterState == CSkater.eSkaterState.SKATER_ROLLING ||
             game.skater.SkaterState == CSkater.eSkaterState.SKATER_CROUCHED);
 
         if (activeTrick.Length == 0)
