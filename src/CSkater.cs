@@ -3393,7 +3393,7 @@ public class CSkater : MonoBehaviour {
                     flipAction = CSkaterActionManager.eSkaterAction.ACTION_BACKFLIP;
                 } else {
                     endingDistance = 360 + startingAngle;
-                    startingDistance = (startingAngle > endingDistance) ? startingAngle : endingDistance;
+                    startingDistance = (-startingAngle < endingDistance) ? -startingAngle : endingDistance;
                     flipAction = CSkaterActionManager.eSkaterAction.ACTION_FRONTFLIP;
                 }
 
@@ -3421,7 +3421,7 @@ public class CSkater : MonoBehaviour {
                         rollAction = CSkaterActionManager.eSkaterAction.ACTION_BACKROLL;
                     } else {
                         endingDistance = 360 + startingAngle;
-                        startingDistance = (startingAngle > endingDistance) ? startingAngle : endingDistance;
+                        startingDistance = (-startingAngle < endingDistance) ? -startingAngle : endingDistance;
                         rollAction = CSkaterActionManager.eSkaterAction.ACTION_FRONTROLL;
                     }
 
