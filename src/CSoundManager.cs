@@ -2241,7 +2241,7 @@ public class CSoundManager : MonoBehaviour
 
             // The first idle source wins, so low indices fill first. The status check lets only
             // one source be claimed per call.
-            if ((status < 0) && (!audioSources[i].isPlaying))
+            if ((status < 0) && (!audioSources[i].isPlaying) && (!pausedSources.Contains(audioSources[i])))
             {
                 audioSources[i].clip = clip;
                 // timeSamples is reset so a reused source starts from the beginning and not from
