@@ -99,8 +99,8 @@ public class CTouchController : MonoBehaviour
     public int GetCompassDirectionIndex()
     {
 
-        // With two differing directions the two indices are averaged and truncated, e.g. E (4) and
-        // N (6) give 5 (NE), while W (0) and NW (7) give 3 (SE).
+        // With two differing directions the two indices are averaged around the compass and
+        // truncated, e.g. E (4) and N (6) give 5 (NE), while W (0) and NW (7) give 7 (NW).
         if (touchData[0].swipeDirection == compassDir.NONE && touchData[1].swipeDirection == compassDir.NONE)
             return (int)compassDir.NONE;
 
@@ -114,7 +114,8 @@ public class CTouchController : MonoBehaviour
             return (int)touchData[0].swipeDirection;
 
         else
-            return (int)(((int)touchData[0].swipeDirection + (int)touchData[1].swipeDirection) / 2.0f);
+            return (int)(((int)touchData[0].swipeDirection + (int)touchData[1].swipeDirection +
+                (Mathf.Abs((int)touchData[0].swipeDirection - (int)touchData[1].swipeDirection) > 4 ? 8 : 0)) / 2.0f) % 8;
     }
 
     /// <summary>
@@ -153,7 +154,7 @@ public class CTouchController : MonoBehaviour
     }
 
     /// <summary>
-    /// Releases whichever Screen button matches how many fingers are down and resets every swipe
+    /// Releases the Screen button, and DoubleScreen too with both fingers down, and resets every swipe
     /// button to true, then frees both slots and the per-swipe flags.
     /// </summary>
     public void ClearAll()
@@ -164,6 +165,7 @@ public class CTouchController : MonoBehaviour
         {
             buttonsCleared = true;
             controller.SetButtonValue("DoubleScreen", false);
+            controller.SetButtonValue("Screen", false);
         }
         else if (touchData[0].touching == true || touchData[1].touching == true)
         {
@@ -397,6 +399,13 @@ public class CTouchController : MonoBehaviour
                 if (touchData[index].swipeDirection != compassDir.NONE) {
                     trickedThisSwipe = true;
                 }
+            }
+
+            // Another finger is still down, so only the two-finger press ends
+            if ( touchData[ 1 - index ].touching == true )
+            {
+                controller.SetButtonValue( "DoubleScreen", false );
+                controller.SetButtonValue( "Screen", true );
             }
         }
         
