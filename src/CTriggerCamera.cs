@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 public class CTriggerCamera : MonoBehaviour
@@ -58,9 +59,9 @@ public class CTriggerCamera : MonoBehaviour
             if ( pos.Length == 3 )
             {
                 LeftPos = new Vector3(
-                    (float)Convert.ToDouble(pos[0]),
-                    (float)Convert.ToDouble(pos[1]),
-                    (float)Convert.ToDouble(pos[2]) );
+                    (float)Convert.ToDouble(pos[0], CultureInfo.InvariantCulture),
+                    (float)Convert.ToDouble(pos[1], CultureInfo.InvariantCulture),
+                    (float)Convert.ToDouble(pos[2], CultureInfo.InvariantCulture) );
             }
         }
 
@@ -71,10 +72,10 @@ public class CTriggerCamera : MonoBehaviour
             if ( rot.Length == 4 )
             {
                 LeftRot = new Quaternion(
-                    (float)Convert.ToDouble(rot[0]),
-                    (float)Convert.ToDouble(rot[1]),
-                    (float)Convert.ToDouble(rot[2]),
-                    (float)Convert.ToDouble(rot[3]) );
+                    (float)Convert.ToDouble(rot[0], CultureInfo.InvariantCulture),
+                    (float)Convert.ToDouble(rot[1], CultureInfo.InvariantCulture),
+                    (float)Convert.ToDouble(rot[2], CultureInfo.InvariantCulture),
+                    (float)Convert.ToDouble(rot[3], CultureInfo.InvariantCulture) );
             }
         }
 
@@ -85,9 +86,9 @@ public class CTriggerCamera : MonoBehaviour
             if ( pos.Length == 3 )
             {
                 RightPos = new Vector3(
-                    (float)Convert.ToDouble(pos[0]),
-                    (float)Convert.ToDouble(pos[1]),
-                    (float)Convert.ToDouble(pos[2]) );
+                    (float)Convert.ToDouble(pos[0], CultureInfo.InvariantCulture),
+                    (float)Convert.ToDouble(pos[1], CultureInfo.InvariantCulture),
+                    (float)Convert.ToDouble(pos[2], CultureInfo.InvariantCulture) );
             }
         }
 
@@ -98,10 +99,10 @@ public class CTriggerCamera : MonoBehaviour
             if ( rot.Length == 4 )
             {
                 RightRot = new Quaternion(
-                    (float)Convert.ToDouble(rot[0]),
-                    (float)Convert.ToDouble(rot[1]),
-                    (float)Convert.ToDouble(rot[2]),
-                    (float)Convert.ToDouble(rot[3]) );
+                    (float)Convert.ToDouble(rot[0], CultureInfo.InvariantCulture),
+                    (float)Convert.ToDouble(rot[1], CultureInfo.InvariantCulture),
+                    (float)Convert.ToDouble(rot[2], CultureInfo.InvariantCulture),
+                    (float)Convert.ToDouble(rot[3], CultureInfo.InvariantCulture) );
             }
         }
     }
