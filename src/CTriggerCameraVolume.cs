@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 public class CTriggerCameraVolume : MonoBehaviour 
@@ -62,9 +63,9 @@ public class CTriggerCameraVolume : MonoBehaviour
             if ( pos.Length == 3 )
             {
                 InsidePos = new Vector3(
-                    (float)Convert.ToDouble( pos[ 0 ] ),
-                    (float)Convert.ToDouble( pos[ 1 ] ),
-                    (float)Convert.ToDouble( pos[ 2 ] ) );
+                    (float)Convert.ToDouble( pos[ 0 ], CultureInfo.InvariantCulture ),
+                    (float)Convert.ToDouble( pos[ 1 ], CultureInfo.InvariantCulture ),
+                    (float)Convert.ToDouble( pos[ 2 ], CultureInfo.InvariantCulture ) );
             }
         }
 
@@ -75,10 +76,10 @@ public class CTriggerCameraVolume : MonoBehaviour
             if ( rot.Length == 4 )
             {
                 InsideRot = new Quaternion(
-                    (float)Convert.ToDouble( rot[ 0 ] ),
-                    (float)Convert.ToDouble( rot[ 1 ] ),
-                    (float)Convert.ToDouble( rot[ 2 ] ),
-                    (float)Convert.ToDouble( rot[ 3 ] ) );
+                    (float)Convert.ToDouble( rot[ 0 ], CultureInfo.InvariantCulture ),
+                    (float)Convert.ToDouble( rot[ 1 ], CultureInfo.InvariantCulture ),
+                    (float)Convert.ToDouble( rot[ 2 ], CultureInfo.InvariantCulture ),
+                    (float)Convert.ToDouble( rot[ 3 ], CultureInfo.InvariantCulture ) );
             }
         }
 
@@ -89,9 +90,9 @@ public class CTriggerCameraVolume : MonoBehaviour
             if ( pos.Length == 3 )
             {
                 OutsidePos = new Vector3(
-                    (float)Convert.ToDouble( pos[ 0 ] ),
-                    (float)Convert.ToDouble( pos[ 1 ] ),
-                    (float)Convert.ToDouble( pos[ 2 ] ) );
+                    (float)Convert.ToDouble( pos[ 0 ], CultureInfo.InvariantCulture ),
+                    (float)Convert.ToDouble( pos[ 1 ], CultureInfo.InvariantCulture ),
+                    (float)Convert.ToDouble( pos[ 2 ], CultureInfo.InvariantCulture ) );
             }
         }
 
@@ -102,10 +103,10 @@ public class CTriggerCameraVolume : MonoBehaviour
             if ( rot.Length == 4 )
             {
                 OutsideRot = new Quaternion(
-                    (float)Convert.ToDouble( rot[ 0 ] ),
-                    (float)Convert.ToDouble( rot[ 1 ] ),
-                    (float)Convert.ToDouble( rot[ 2 ] ),
-                    (float)Convert.ToDouble( rot[ 3 ] ) );
+                    (float)Convert.ToDouble( rot[ 0 ], CultureInfo.InvariantCulture ),
+                    (float)Convert.ToDouble( rot[ 1 ], CultureInfo.InvariantCulture ),
+                    (float)Convert.ToDouble( rot[ 2 ], CultureInfo.InvariantCulture ),
+                    (float)Convert.ToDouble( rot[ 3 ], CultureInfo.InvariantCulture ) );
             }
         }
     }
