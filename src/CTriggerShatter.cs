@@ -180,8 +180,9 @@ public class CTriggerShatter : MonoBehaviour {
 
 				for( int i = 0; i < orderedElements.Count; ++i )
 				{
-					// Every element's ObjectToHide is read here, so each chain element needs one.
-					float currentDist = Vector3.Distance( orderedElements[i].ObjectToHide.transform.position, game.skater.xForm.position );
+					// Effect-only elements have no ObjectToHide, so their effect's position is used.
+					Transform elementXForm = orderedElements[i].ObjectToHide != null ? orderedElements[i].ObjectToHide.transform : orderedElements[i].EffectsToPlay.transform;
+					float currentDist = Vector3.Distance( elementXForm.position, game.skater.xForm.position );
 					if( currentDist < minDist )
 					{
 						minDist = currentDist;
