@@ -47,9 +47,9 @@ public class csaveCas
     }
     public void PostLoad()
     {
-        // The stored ticks come back as a UTC DateTime, while the constructor's DateTime.Now is
-        // local time, so the value's Kind changes after a save and load.
-        DailyUnlock = DateTime.FromFileTimeUtc(DailyUnlockTicks);
+        // The stored ticks come back as a local DateTime, matching the constructor's DateTime.Now,
+        // so the value's Kind stays the same after a save and load.
+        DailyUnlock = DateTime.FromFileTime(DailyUnlockTicks);
         // Only pairs up to the shorter list are rebuilt, and extra entries in the longer list are
         // dropped.
         for (int i = 0; i < Math.Min(stringList.Count, intList.Count); i++)
