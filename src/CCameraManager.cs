@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Xml.Linq;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.PostProcessing;
 
@@ -586,15 +587,15 @@ public class CCameraManager : MonoBehaviour
 	{
 		CCameraNode cCameraNode = new CCameraNode();
 		string[] array = _pos.Split(',');
-		cCameraNode.Position = new Vector3((float)System.Convert.ToDouble(array[0]), (float)System.Convert.ToDouble(array[1]), (float)System.Convert.ToDouble(array[2]));
+		cCameraNode.Position = new Vector3((float)System.Convert.ToDouble(array[0], CultureInfo.InvariantCulture), (float)System.Convert.ToDouble(array[1], CultureInfo.InvariantCulture), (float)System.Convert.ToDouble(array[2], CultureInfo.InvariantCulture));
 		string[] array2 = _rot.Split(',');
 		if (array2.Length == 4)
 		{
-			cCameraNode.Rotation = new Quaternion((float)System.Convert.ToDouble(array2[0]), (float)System.Convert.ToDouble(array2[1]), (float)System.Convert.ToDouble(array2[2]), (float)System.Convert.ToDouble(array2[3]));
+			cCameraNode.Rotation = new Quaternion((float)System.Convert.ToDouble(array2[0], CultureInfo.InvariantCulture), (float)System.Convert.ToDouble(array2[1], CultureInfo.InvariantCulture), (float)System.Convert.ToDouble(array2[2], CultureInfo.InvariantCulture), (float)System.Convert.ToDouble(array2[3], CultureInfo.InvariantCulture));
 		}
 		else if (array2.Length == 3)
 		{
-			Vector3 euler = new Vector3((float)System.Convert.ToDouble(array2[0]), (float)System.Convert.ToDouble(array2[1]), (float)System.Convert.ToDouble(array2[2]));
+			Vector3 euler = new Vector3((float)System.Convert.ToDouble(array2[0], CultureInfo.InvariantCulture), (float)System.Convert.ToDouble(array2[1], CultureInfo.InvariantCulture), (float)System.Convert.ToDouble(array2[2], CultureInfo.InvariantCulture));
 			cCameraNode.Rotation = Quaternion.Euler(euler);
 			Debug.Log(cCameraNode.Rotation.ToString());
 		}
@@ -616,9 +617,9 @@ public class CCameraManager : MonoBehaviour
 		XDocument doc = XDocument.Load(xmlReader);
 		XElement xelement = doc.Element("camera");
 		XElement xelement2 = xelement.Element("settings");
-		transitionTime = (float)System.Convert.ToDouble(xelement2.Attribute("transitionTime").Value);
-		bailTransitionTime = (float)System.Convert.ToDouble(xelement2.Attribute("bailTransitionTime").Value);
-		verticalLag = (float)System.Convert.ToDouble(xelement2.Attribute("verticalLag").Value);
+		transitionTime = (float)System.Convert.ToDouble(xelement2.Attribute("transitionTime").Value, CultureInfo.InvariantCulture);
+		bailTransitionTime = (float)System.Convert.ToDouble(xelement2.Attribute("bailTransitionTime").Value, CultureInfo.InvariantCulture);
+		verticalLag = (float)System.Convert.ToDouble(xelement2.Attribute("verticalLag").Value, CultureInfo.InvariantCulture);
 		XElement xelement3 = xelement.Element("qualitySettings");
 		loadSetting(xelement3.Element("low"));
 		loadSetting(xelement3.Element("medium"));
@@ -824,11 +825,11 @@ public class CCameraManager : MonoBehaviour
 		cQualitySettingsProfile.shadowCascades = System.Convert.ToInt32(settingsNode.Attribute("shadowCascades").Value);
 		// This needs at least three comma-separated numbers.
 		string[] array = settingsNode.Attribute("shadowCascade4Split").Value.Split(',');
-		cQualitySettingsProfile.shadowCascade4Split = new Vector3((float)System.Convert.ToDouble(array[0]), (float)System.Convert.ToDouble(array[1]), (float)System.Convert.ToDouble(array[2]));
-		cQualitySettingsProfile.shadowCascade2Split = (float)System.Convert.ToDouble(settingsNode.Attribute("shadowCascade2Split").Value);
+		cQualitySettingsProfile.shadowCascade4Split = new Vector3((float)System.Convert.ToDouble(array[0], CultureInfo.InvariantCulture), (float)System.Convert.ToDouble(array[1], CultureInfo.InvariantCulture), (float)System.Convert.ToDouble(array[2], CultureInfo.InvariantCulture));
+		cQualitySettingsProfile.shadowCascade2Split = (float)System.Convert.ToDouble(settingsNode.Attribute("shadowCascade2Split").Value, CultureInfo.InvariantCulture);
 		cQualitySettingsProfile.blendWeights = (BlendWeights)System.Convert.ToInt32(settingsNode.Attribute("blendWeights").Value);
 		cQualitySettingsProfile.vSyncCount = System.Convert.ToInt32(settingsNode.Attribute("vSyncCount").Value);
-		cQualitySettingsProfile.lodBias = (float)System.Convert.ToDouble(settingsNode.Attribute("lodBias").Value);
+		cQualitySettingsProfile.lodBias = (float)System.Convert.ToDouble(settingsNode.Attribute("lodBias").Value, CultureInfo.InvariantCulture);
 		cQualitySettingsProfile.particleRaycastBudget = System.Convert.ToInt32(settingsNode.Attribute("particleRaycastBudget").Value);
 		qualitySettingsProfiles.Add(cQualitySettingsProfile);
 	}

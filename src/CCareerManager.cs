@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System; // convert
 using System.Xml; // For Xml.File
 using System.Xml.Linq; // XML Linq
+using System.Globalization;
 using CodeStage.AntiCheat.ObscuredTypes;
 
 #region CCareerManager
@@ -342,7 +343,7 @@ public class CCareerManager : MonoBehaviour
     // settings
     XElement settings = root.Element("settings");
     numCities = Convert.ToInt32(settings.Attribute("numCities").Value);
-    drinkRestoreTime = (float)Convert.ToDouble(settings.Attribute("drinkRestoreTime").Value);
+    drinkRestoreTime = (float)Convert.ToDouble(settings.Attribute("drinkRestoreTime").Value, CultureInfo.InvariantCulture);
     streetsCrateReward = Convert.ToInt32(settings.Attribute("streetsCrateReward").Value);
     subwaysCrateReward = Convert.ToInt32(settings.Attribute("subwaysCrateReward").Value);
     rooftopsCrateReward = Convert.ToInt32(settings.Attribute("rooftopsCrateReward").Value);
@@ -428,9 +429,9 @@ public class CCareerManager : MonoBehaviour
         // load time limits
         XElement countElement = currentSpotElement.Element("timeLimits");
         // There are exactly three time limits, one for each goal tier.
-        spotGoals.TimeLimit.Add((float)Convert.ToDouble(countElement.Attribute("time01").Value));
-        spotGoals.TimeLimit.Add((float)Convert.ToDouble(countElement.Attribute("time02").Value));
-        spotGoals.TimeLimit.Add((float)Convert.ToDouble(countElement.Attribute("time03").Value));
+        spotGoals.TimeLimit.Add((float)Convert.ToDouble(countElement.Attribute("time01").Value, CultureInfo.InvariantCulture));
+        spotGoals.TimeLimit.Add((float)Convert.ToDouble(countElement.Attribute("time02").Value, CultureInfo.InvariantCulture));
+        spotGoals.TimeLimit.Add((float)Convert.ToDouble(countElement.Attribute("time03").Value, CultureInfo.InvariantCulture));
 
         // There is one camera list for each of the three tiers.
         spot.TierCameras.Add(new List<CCareerCamera>());
@@ -444,13 +445,13 @@ public class CCareerManager : MonoBehaviour
           {
             XElement e = cameraElement.Current;
             CCareerCamera cam = new CCareerCamera();
-            cam.TransitionTime = (float)Convert.ToDouble(e.Attribute("transitionTime").Value);
-            cam.DelayTime = (float)Convert.ToDouble(e.Attribute("delayTime").Value);
+            cam.TransitionTime = (float)Convert.ToDouble(e.Attribute("transitionTime").Value, CultureInfo.InvariantCulture);
+            cam.DelayTime = (float)Convert.ToDouble(e.Attribute("delayTime").Value, CultureInfo.InvariantCulture);
             cam.Text = e.Attribute("text").Value;
             string[] pos = e.Attribute("position").Value.Split(',');
-            cam.Position = new Vector3((float)Convert.ToDouble(pos[0]),(float)Convert.ToDouble(pos[1]),(float)Convert.ToDouble(pos[2]));
+            cam.Position = new Vector3((float)Convert.ToDouble(pos[0], CultureInfo.InvariantCulture),(float)Convert.ToDouble(pos[1], CultureInfo.InvariantCulture),(float)Convert.ToDouble(pos[2], CultureInfo.InvariantCulture));
             string[] rot = e.Attribute("rotation").Value.Split(',');
-            cam.Rotation = new Quaternion((float)Convert.ToDouble(rot[0]),(float)Convert.ToDouble(rot[1]),(float)Convert.ToDouble(rot[2]),(float)Convert.ToDouble(rot[3]));
+            cam.Rotation = new Quaternion((float)Convert.ToDouble(rot[0], CultureInfo.InvariantCulture),(float)Convert.ToDouble(rot[1], CultureInfo.InvariantCulture),(float)Convert.ToDouble(rot[2], CultureInfo.InvariantCulture),(float)Convert.ToDouble(rot[3], CultureInfo.InvariantCulture));
 
             // The tier attribute is 1-based. Tier 1 goes into list 0, and a value outside 1 to 3
             // throws.

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Xml;
+using System.Globalization;
 using UnityEngine;
 using CodeStage.AntiCheat.ObscuredTypes;
 
@@ -233,7 +234,7 @@ public class CCasManager : MonoBehaviour
 
 						// color is "r,g,b" in 0..1
 						string[] rgb = xmlReader["color"].Split(',');
-						item.color = new Color((float)Convert.ToDouble(rgb[0]), (float)Convert.ToDouble(rgb[1]), (float)Convert.ToDouble(rgb[2]));
+						item.color = new Color((float)Convert.ToDouble(rgb[0], CultureInfo.InvariantCulture), (float)Convert.ToDouble(rgb[1], CultureInfo.InvariantCulture), (float)Convert.ToDouble(rgb[2], CultureInfo.InvariantCulture));
 
 						string costString = xmlReader["cost"];
 						item.Initialize(game, Convert.ToInt32(costString));

@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using System.Xml;
+using System.Globalization;
 using CodeStage.AntiCheat.ObscuredTypes;
 
 public class CEndlessManager: MonoBehaviour
@@ -1216,17 +1217,17 @@ public class CEndlessManager: MonoBehaviour
 						maxTierPiecesLow = System.Convert.ToInt32( reader[	"MaxPiecesPerTierLow"	] );
 						maxTierPiecesHigh = System.Convert.ToInt32( reader[	"MaxPiecesPerTierHigh"	] );
 
-						layerTransitionChances[0] = (float)System.Convert.ToDouble(	reader[	"SpaceTransitionChance"	] );
+						layerTransitionChances[0] = (float)System.Convert.ToDouble(	reader[	"SpaceTransitionChance"	], CultureInfo.InvariantCulture );
 						layerTransitionUpChances[0] = 0f;
-						layerTransitionChances[1] = (float)System.Convert.ToDouble(	reader[	"CloudsTransitionChance"	] );
-						layerTransitionUpChances[1] = (float)System.Convert.ToDouble(	reader[	"CloudsTransitionUpChance"	] );
-						layerTransitionChances[2] = (float)System.Convert.ToDouble(	reader[	"RooftopsTransitionChance"	] );
-						layerTransitionUpChances[2] = (float)System.Convert.ToDouble(	reader[	"RooftopsTransitionUpChance"	] );
-						layerTransitionChances[3] = (float)System.Convert.ToDouble(	reader[	"StreetsTransitionChance"	] );
-						layerTransitionUpChances[3] = (float)System.Convert.ToDouble(	reader[	"StreetsTransitionUpChance"	] );
-						layerTransitionChances[4] = (float)System.Convert.ToDouble(	reader[	"SubwaysTransitionChance"	] );
-						layerTransitionUpChances[4] = (float)System.Convert.ToDouble(	reader[	"SubwaysTransitionUpChance"	] );
-						layerTransitionChances[5] = (float)System.Convert.ToDouble(	reader[	"MinesTransitionChance"	] );
+						layerTransitionChances[1] = (float)System.Convert.ToDouble(	reader[	"CloudsTransitionChance"	], CultureInfo.InvariantCulture );
+						layerTransitionUpChances[1] = (float)System.Convert.ToDouble(	reader[	"CloudsTransitionUpChance"	], CultureInfo.InvariantCulture );
+						layerTransitionChances[2] = (float)System.Convert.ToDouble(	reader[	"RooftopsTransitionChance"	], CultureInfo.InvariantCulture );
+						layerTransitionUpChances[2] = (float)System.Convert.ToDouble(	reader[	"RooftopsTransitionUpChance"	], CultureInfo.InvariantCulture );
+						layerTransitionChances[3] = (float)System.Convert.ToDouble(	reader[	"StreetsTransitionChance"	], CultureInfo.InvariantCulture );
+						layerTransitionUpChances[3] = (float)System.Convert.ToDouble(	reader[	"StreetsTransitionUpChance"	], CultureInfo.InvariantCulture );
+						layerTransitionChances[4] = (float)System.Convert.ToDouble(	reader[	"SubwaysTransitionChance"	], CultureInfo.InvariantCulture );
+						layerTransitionUpChances[4] = (float)System.Convert.ToDouble(	reader[	"SubwaysTransitionUpChance"	], CultureInfo.InvariantCulture );
+						layerTransitionChances[5] = (float)System.Convert.ToDouble(	reader[	"MinesTransitionChance"	], CultureInfo.InvariantCulture );
 						layerTransitionUpChances[5] = 1f;
 						break;
 					case "piece":

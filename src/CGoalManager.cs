@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Xml;
 using System.Xml.Linq;
+using System.Globalization;
 using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 using UnityEngine.Analytics;
@@ -1839,7 +1840,7 @@ public class CGoalManager : MonoBehaviour
 			CGoalTypePool cGoalTypePool = new CGoalTypePool();
 			// Each pool covers an inclusive progression range taken from its min and max
 			// attributes.
-			cGoalTypePool.LevelRange = new Vector2((float)Convert.ToDouble(item.Attribute("min").Value), (float)Convert.ToDouble(item.Attribute("max").Value));
+			cGoalTypePool.LevelRange = new Vector2((float)Convert.ToDouble(item.Attribute("min").Value, CultureInfo.InvariantCulture), (float)Convert.ToDouble(item.Attribute("max").Value, CultureInfo.InvariantCulture));
 			cGoalTypePool.GoalTypes = new List<CGoalType>();
 			foreach (XElement item2 in item.Elements())
 			{
@@ -1871,29 +1872,29 @@ public class CGoalManager : MonoBehaviour
 		cGoalType.TimesRange = new Vector2(1f, 1f);
 		if (goalNode.Attribute("times_min") != null && goalNode.Attribute("times_max") != null)
 		{
-			cGoalType.TimesRange = new Vector2((float)Convert.ToDouble(goalNode.Attribute("times_min").Value), (float)Convert.ToDouble(goalNode.Attribute("times_max").Value));
+			cGoalType.TimesRange = new Vector2((float)Convert.ToDouble(goalNode.Attribute("times_min").Value, CultureInfo.InvariantCulture), (float)Convert.ToDouble(goalNode.Attribute("times_max").Value, CultureInfo.InvariantCulture));
 		}
 		cGoalType.AmountRange = new Vector2(0f, 0f);
 		if (goalNode.Attribute("amount_min") != null && goalNode.Attribute("amount_max") != null)
 		{
-			cGoalType.AmountRange = new Vector2((float)Convert.ToDouble(goalNode.Attribute("amount_min").Value), (float)Convert.ToDouble(goalNode.Attribute("amount_max").Value));
+			cGoalType.AmountRange = new Vector2((float)Convert.ToDouble(goalNode.Attribute("amount_min").Value, CultureInfo.InvariantCulture), (float)Convert.ToDouble(goalNode.Attribute("amount_max").Value, CultureInfo.InvariantCulture));
 		}
 		// A range of -1 means no range was given; makeEndlessGoal and the matching in OnBeginRun
 		// test x > 0 to tell the cases apart.
 		cGoalType.HeightRange = new Vector2(-1f, -1f);
 		if (goalNode.Attribute("height_min") != null && goalNode.Attribute("height_max") != null)
 		{
-			cGoalType.HeightRange = new Vector2((float)Convert.ToDouble(goalNode.Attribute("height_min").Value), (float)Convert.ToDouble(goalNode.Attribute("height_max").Value));
+			cGoalType.HeightRange = new Vector2((float)Convert.ToDouble(goalNode.Attribute("height_min").Value, CultureInfo.InvariantCulture), (float)Convert.ToDouble(goalNode.Attribute("height_max").Value, CultureInfo.InvariantCulture));
 		}
 		cGoalType.DistanceRange = new Vector2(-1f, -1f);
 		if (goalNode.Attribute("distance_min") != null && goalNode.Attribute("distance_max") != null)
 		{
-			cGoalType.DistanceRange = new Vector2((float)Convert.ToDouble(goalNode.Attribute("distance_min").Value), (float)Convert.ToDouble(goalNode.Attribute("distance_max").Value));
+			cGoalType.DistanceRange = new Vector2((float)Convert.ToDouble(goalNode.Attribute("distance_min").Value, CultureInfo.InvariantCulture), (float)Convert.ToDouble(goalNode.Attribute("distance_max").Value, CultureInfo.InvariantCulture));
 		}
 		cGoalType.TimeRange = new Vector2(-1f, -1f);
 		if (goalNode.Attribute("time_min") != null && goalNode.Attribute("time_max") != null)
 		{
-			cGoalType.TimeRange = new Vector2((float)Convert.ToDouble(goalNode.Attribute("time_min").Value), (float)Convert.ToDouble(goalNode.Attribute("time_max").Value));
+			cGoalType.TimeRange = new Vector2((float)Convert.ToDouble(goalNode.Attribute("time_min").Value, CultureInfo.InvariantCulture), (float)Convert.ToDouble(goalNode.Attribute("time_max").Value, CultureInfo.InvariantCulture));
 		}
 		cGoalType.InOneRun = false;
 		if (goalNode.Attribute("one_run") != null)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 using System.Xml.Linq;
+using System.Globalization;
 using UnityEngine;
 using CodeStage.AntiCheat.ObscuredTypes;
 using TMPro;
@@ -657,6 +658,6 @@ public class CRewardManager : MonoBehaviour
     }
 
     static int toInt(XElement e, string name) { return Convert.ToInt32(e.Attribute(name).Value); }
-    static float toFloat(XElement e, string name) { return (float)Convert.ToDouble(e.Attribute(name).Value); }
+    static float toFloat(XElement e, string name) { return (float)Convert.ToDouble(e.Attribute(name).Value, CultureInfo.InvariantCulture); }
     #endregion
 }

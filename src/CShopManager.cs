@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 using System.Xml.Serialization;
+using System.Globalization;
 
 using Rewired;
 
@@ -218,9 +219,9 @@ public class CShopManager : MonoBehaviour
                             consumable.DisplayCost = consumable.Cost.ToString();
                             consumable.Amount = Convert.ToInt32(reader["numCrates"]);
                             consumable.NumEpic = Convert.ToInt32(reader["numEpic"]);
-                            consumable.CrateChances.Add((float)Convert.ToDouble(reader["chanceEpic"]));
-                            consumable.CrateChances.Add((float)Convert.ToDouble(reader["chanceRare"]));
-                            consumable.CrateChances.Add((float)Convert.ToDouble(reader["chanceCommon"]));
+                            consumable.CrateChances.Add((float)Convert.ToDouble(reader["chanceEpic"], CultureInfo.InvariantCulture));
+                            consumable.CrateChances.Add((float)Convert.ToDouble(reader["chanceRare"], CultureInfo.InvariantCulture));
+                            consumable.CrateChances.Add((float)Convert.ToDouble(reader["chanceCommon"], CultureInfo.InvariantCulture));
                         }
                         else
                         {

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using System;
 using System.Xml;
+using System.Globalization;
 using CodeStage.AntiCheat.ObscuredTypes;
 using Random = UnityEngine.Random;
 
@@ -1044,24 +1045,24 @@ public class CSkaterActionManager : MonoBehaviour {
 			if (xmlReader.IsStartElement()) {
 				switch (xmlReader.Name) {
 					case "settings": {
-						airFlipTrickAnimOffset = (float)Convert.ToDouble(xmlReader["airFlipTrickAnimOffset"]);
+						airFlipTrickAnimOffset = (float)Convert.ToDouble(xmlReader["airFlipTrickAnimOffset"], CultureInfo.InvariantCulture);
 						
 						game.ScoreManager.SetScoreSettings(
 							Convert.ToInt32(xmlReader["grindSlideScorePerMeter"]), 
-							(float)Convert.ToDouble(xmlReader["grabScoreDelay"]), 
+							(float)Convert.ToDouble(xmlReader["grabScoreDelay"], CultureInfo.InvariantCulture), 
 							Convert.ToInt32(xmlReader["grabScorePerDelay"]),
-							(float)Convert.ToDouble(xmlReader["healTime"]),
-							(float)Convert.ToDouble(xmlReader["healthFactor1"]),
-							(float)Convert.ToDouble(xmlReader["healthFactor2"]),
-							(float)Convert.ToDouble(xmlReader["healthFactor3"]),
-							(float)Convert.ToDouble(xmlReader["healthFactor4"]),
-							(float)Convert.ToDouble(xmlReader["healthFactor5"])
+							(float)Convert.ToDouble(xmlReader["healTime"], CultureInfo.InvariantCulture),
+							(float)Convert.ToDouble(xmlReader["healthFactor1"], CultureInfo.InvariantCulture),
+							(float)Convert.ToDouble(xmlReader["healthFactor2"], CultureInfo.InvariantCulture),
+							(float)Convert.ToDouble(xmlReader["healthFactor3"], CultureInfo.InvariantCulture),
+							(float)Convert.ToDouble(xmlReader["healthFactor4"], CultureInfo.InvariantCulture),
+							(float)Convert.ToDouble(xmlReader["healthFactor5"], CultureInfo.InvariantCulture)
 						);
 						
-						flipRollSpeedMin = (float)Convert.ToDouble(xmlReader["flipRollSpeedMin"]);
-						flipRollSpeedMax = (float)Convert.ToDouble(xmlReader["flipRollSpeedMax"]);
+						flipRollSpeedMin = (float)Convert.ToDouble(xmlReader["flipRollSpeedMin"], CultureInfo.InvariantCulture);
+						flipRollSpeedMax = (float)Convert.ToDouble(xmlReader["flipRollSpeedMax"], CultureInfo.InvariantCulture);
 						
-						float maxUpgradeScoreFactor = (float)Convert.ToDouble(xmlReader["maxUpgradeScoreFactor"]);
+						float maxUpgradeScoreFactor = (float)Convert.ToDouble(xmlReader["maxUpgradeScoreFactor"], CultureInfo.InvariantCulture);
 						// Factors rise linearly from just above 1 up to maxUpgradeScoreFactor.
 						// With a maximum of 2.0, index 0 is 1.1, index 4 is 1.5 and index 9 is
 						// 2.0.
@@ -1116,8 +1117,8 @@ public class CSkaterActionManager : MonoBehaviour {
 							// Only purchasable flip and grab tricks read their own timing. Other
 							// purchasable tricks keep 0.
 							if (IsFlipTrick((eSkaterAction)i) || IsGrabTrick((eSkaterAction)i)) {
-								timeMin = (float)Convert.ToDouble(xmlReader["timeMin"]);
-								timeMax = (float)Convert.ToDouble(xmlReader["timeMax"]);
+								timeMin = (float)Convert.ToDouble(xmlReader["timeMin"], CultureInfo.InvariantCulture);
+								timeMax = (float)Convert.ToDouble(xmlReader["timeMax"], CultureInfo.InvariantCulture);
 							}
 						}
 						
