@@ -501,11 +501,11 @@ public class CSave
         CratesEpic = Math.Max(0, CratesEpic);
         CratesRare = Math.Max(0, CratesRare);
         CratesCommon = Math.Max(0, CratesCommon);
-        DailyUnlock = DateTime.FromFileTimeUtc(DailyUnlockTicks);
-        DailyExpire = DateTime.FromFileTimeUtc(DailyExpireTicks);
-        if((long)ReturnRewardDateShortTicks > 1) { ReturnRewardDateShort = DateTime.FromFileTimeUtc(ReturnRewardDateShortTicks); }
-        if((long)ReturnRewardDateMediumTicks > 1) { ReturnRewardDateMedium = DateTime.FromFileTimeUtc(ReturnRewardDateMediumTicks); }
-        if((long)ReturnRewardDateLongTicks > 1) { ReturnRewardDateLong = DateTime.FromFileTimeUtc(ReturnRewardDateLongTicks); }
+        DailyUnlock = DateTime.FromFileTime(DailyUnlockTicks);
+        DailyExpire = DateTime.FromFileTime(DailyExpireTicks);
+        if((long)ReturnRewardDateShortTicks > 1) { ReturnRewardDateShort = DateTime.FromFileTime(ReturnRewardDateShortTicks); }
+        if((long)ReturnRewardDateMediumTicks > 1) { ReturnRewardDateMedium = DateTime.FromFileTime(ReturnRewardDateMediumTicks); }
+        if((long)ReturnRewardDateLongTicks > 1) { ReturnRewardDateLong = DateTime.FromFileTime(ReturnRewardDateLongTicks); }
         int minGapIndex = Math.Min(gapKeys.Count, gapValues.Count);
         for(int i = 0; i < minGapIndex; i++) { Gaps.Add(gapKeys[i], gapValues[i]); }
         gapKeys.Clear();

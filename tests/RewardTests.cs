@@ -166,6 +166,17 @@ public class RewardTests
         Assert.Equal(CMenuFrontEnd.eFrontEndState.FRONTEND_MAIN, play.Game.MenuManager.menuFrontEnd.FrontEndState);
     }
 
+    // The saved dates come back in the phone's own time: nine hours ahead of UTC, today's challenge still expires in two hours.
+    [Fact]
+    public void TheDailyChallengesClockKeepsItsTimeThroughTheSaveAheadOfUtc()
+    {
+        string zone = Environment.GetEnvironmentVariable("TZ");
+        Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
+        TimeZoneInfo.ClearCachedData();
+        try { Assert.Contains("TimerTimeAmount: 01:59:", AtMenu(save => save.DailyExpire = DateTime.Now.AddHours(2)).Do("CMenuMain.btnDaily")); }
+        finally { Environment.SetEnvironmentVariable("TZ", zone); TimeZoneInfo.ClearCachedData(); }
+    }
+
     [Fact]
     public void TheLastLetterFoundInARunGivesTodaysRewardOnceAndCountsInTheRecords()
     {
