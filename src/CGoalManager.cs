@@ -156,32 +156,32 @@ public class CGoalManager : MonoBehaviour
 		activeGoals.Clear();
 		for (int i = 0; i < sourceGoals.Count; i++)
 		{
-			CGoal cGoal = new CGoal();
-			CGoal cGoal2 = sourceGoals[i];
-			cGoal.Completed = cGoal2.Completed;
-			cGoal.Purchased = cGoal2.Purchased;
-			cGoal.GoalType = cGoal2.GoalType;
-			cGoal.TrickName = cGoal2.TrickName;
-			cGoal.TrickType = cGoal2.TrickType;
-			cGoal.Description = cGoal2.Description;
-			cGoal.Times = cGoal2.Times;
-			cGoal.Amount = cGoal2.Amount;
-			cGoal.Height = cGoal2.Height;
-			cGoal.Distance = cGoal2.Distance;
-			cGoal.Time = cGoal2.Time;
-			cGoal.Index = cGoal2.Index;
-			cGoal.InOneRun = cGoal2.InOneRun;
-			cGoal.InOneCombo = cGoal2.InOneCombo;
-			cGoal.InOneJump = cGoal2.InOneJump;
-			cGoal.InOneBalance = cGoal2.InOneBalance;
-			cGoal.InOneGrab = cGoal2.InOneGrab;
-			cGoal.AndFinish = cGoal2.AndFinish;
-			cGoal.CurrentTimes = cGoal2.CurrentTimes;
-			cGoal.BalancePrevious = cGoal2.BalancePrevious;
-			cGoal.BalanceDistance = cGoal2.BalanceDistance;
-			cGoal.IntBalanceDistance = cGoal2.IntBalanceDistance;
-			cGoal.GrabTime = cGoal2.GrabTime;
-			activeGoals.Add(cGoal);
+			CGoal copy = new CGoal();
+			CGoal source = sourceGoals[i];
+			copy.Completed = source.Completed;
+			copy.Purchased = source.Purchased;
+			copy.GoalType = source.GoalType;
+			copy.TrickName = source.TrickName;
+			copy.TrickType = source.TrickType;
+			copy.Description = source.Description;
+			copy.Times = source.Times;
+			copy.Amount = source.Amount;
+			copy.Height = source.Height;
+			copy.Distance = source.Distance;
+			copy.Time = source.Time;
+			copy.Index = source.Index;
+			copy.InOneRun = source.InOneRun;
+			copy.InOneCombo = source.InOneCombo;
+			copy.InOneJump = source.InOneJump;
+			copy.InOneBalance = source.InOneBalance;
+			copy.InOneGrab = source.InOneGrab;
+			copy.AndFinish = source.AndFinish;
+			copy.CurrentTimes = source.CurrentTimes;
+			copy.BalancePrevious = source.BalancePrevious;
+			copy.BalanceDistance = source.BalanceDistance;
+			copy.IntBalanceDistance = source.IntBalanceDistance;
+			copy.GrabTime = source.GrabTime;
+			activeGoals.Add(copy);
 		}
 	}
 
@@ -191,66 +191,66 @@ public class CGoalManager : MonoBehaviour
 	/// </summary>
 	private void saveUpdatedGoals()
 	{
-		List<CGoal> list;
+		List<CGoal> storedGoals;
 		if (game.GameMode == CGame.eGameMode.MODE_CAREER)
 		{
 			int goalTier = (int)game.CareerManager.CurrentSpot.GoalTier;
-			list = CareerGoals[game.CareerManager.CurrentCityIndex].SpotGoals[game.CareerManager.CurrentSpotIndex].GoalTiers[goalTier];
+			storedGoals = CareerGoals[game.CareerManager.CurrentCityIndex].SpotGoals[game.CareerManager.CurrentSpotIndex].GoalTiers[goalTier];
 		}
 		else
 		{
-			list = EndlessGoals;
+			storedGoals = EndlessGoals;
 		}
 		GoalIndexesCompletedThisRun.Clear();
-		for (int i = 0; i < list.Count; i++)
+		for (int i = 0; i < storedGoals.Count; i++)
 		{
-			CGoal cGoal = list[i];
-			CGoal cGoal2 = activeGoals[i];
-			cGoal.GoalType = cGoal2.GoalType;
-			cGoal.TrickName = cGoal2.TrickName;
-			cGoal.TrickType = cGoal2.TrickType;
-			cGoal.Description = cGoal2.Description;
-			cGoal.Times = cGoal2.Times;
-			cGoal.Amount = cGoal2.Amount;
-			cGoal.Height = cGoal2.Height;
-			cGoal.Distance = cGoal2.Distance;
-			cGoal.Time = cGoal2.Time;
-			cGoal.Index = cGoal2.Index;
-			cGoal.InOneRun = cGoal2.InOneRun;
-			cGoal.InOneCombo = cGoal2.InOneCombo;
-			cGoal.InOneJump = cGoal2.InOneJump;
-			cGoal.InOneBalance = cGoal2.InOneBalance;
-			cGoal.InOneGrab = cGoal2.InOneGrab;
-			cGoal.AndFinish = cGoal2.AndFinish;
+			CGoal storedGoal = storedGoals[i];
+			CGoal activeGoal = activeGoals[i];
+			storedGoal.GoalType = activeGoal.GoalType;
+			storedGoal.TrickName = activeGoal.TrickName;
+			storedGoal.TrickType = activeGoal.TrickType;
+			storedGoal.Description = activeGoal.Description;
+			storedGoal.Times = activeGoal.Times;
+			storedGoal.Amount = activeGoal.Amount;
+			storedGoal.Height = activeGoal.Height;
+			storedGoal.Distance = activeGoal.Distance;
+			storedGoal.Time = activeGoal.Time;
+			storedGoal.Index = activeGoal.Index;
+			storedGoal.InOneRun = activeGoal.InOneRun;
+			storedGoal.InOneCombo = activeGoal.InOneCombo;
+			storedGoal.InOneJump = activeGoal.InOneJump;
+			storedGoal.InOneBalance = activeGoal.InOneBalance;
+			storedGoal.InOneGrab = activeGoal.InOneGrab;
+			storedGoal.AndFinish = activeGoal.AndFinish;
 			// The old flag is kept so that only goals newly completed in this run are recorded and
 			// set the one-off save flags.
-			bool completed = cGoal.Completed;
-			cGoal.Completed = cGoal2.Completed;
-			cGoal.Purchased = cGoal2.Purchased;
-			if (!completed && (bool)cGoal.Completed)
+			bool completed = storedGoal.Completed;
+			storedGoal.Completed = activeGoal.Completed;
+			storedGoal.Purchased = activeGoal.Purchased;
+			if (!completed && (bool)storedGoal.Completed)
 			{
 				if (game.GameMode == CGame.eGameMode.MODE_CAREER)
 				{
-					GoalIndexesCompletedThisRun.Add(cGoal.Index);
+					GoalIndexesCompletedThisRun.Add(storedGoal.Index);
 				}
-				if (cGoal.GoalType == eGoalType.GOAL_USEDRINK)
+				if (storedGoal.GoalType == eGoalType.GOAL_USEDRINK)
 				{
 					game.SaveManager.Save.CompletedUseDrink = true;
 				}
-				else if (cGoal.GoalType == eGoalType.GOAL_BUYGOAL)
+				else if (storedGoal.GoalType == eGoalType.GOAL_BUYGOAL)
 				{
 					game.SaveManager.Save.CompletedBuyGoal = true;
 				}
-				else if (cGoal.GoalType == eGoalType.GOAL_USEPERK)
+				else if (storedGoal.GoalType == eGoalType.GOAL_USEPERK)
 				{
 					game.SaveManager.Save.CompletedUsePerk = true;
 				}
 			}
-			cGoal.CurrentTimes = cGoal2.CurrentTimes;
-			cGoal.BalancePrevious = cGoal2.BalancePrevious;
-			cGoal.BalanceDistance = cGoal2.BalanceDistance;
-			cGoal.IntBalanceDistance = cGoal2.IntBalanceDistance;
-			cGoal.GrabTime = cGoal2.GrabTime;
+			storedGoal.CurrentTimes = activeGoal.CurrentTimes;
+			storedGoal.BalancePrevious = activeGoal.BalancePrevious;
+			storedGoal.BalanceDistance = activeGoal.BalanceDistance;
+			storedGoal.IntBalanceDistance = activeGoal.IntBalanceDistance;
+			storedGoal.GrabTime = activeGoal.GrabTime;
 		}
 		// Career check totals grow by the goals completed since the last begin-run, and a "+N!"
 		// unlock is queued. For example, two goals give "+2!".
@@ -278,18 +278,18 @@ public class CGoalManager : MonoBehaviour
 	{
 		// A continue through rewards, an ad or a drink counts as the same run, so whole-run totals
 		// and in-one-run progress are kept.
-		bool flag = game.ContinueContext == CGame.eContinueContext.GETREWARDS || game.ContinueContext == CGame.eContinueContext.AD || game.ContinueContext == CGame.eContinueContext.DRINK;
+		bool continuing = game.ContinueContext == CGame.eContinueContext.GETREWARDS || game.ContinueContext == CGame.eContinueContext.AD || game.ContinueContext == CGame.eContinueContext.DRINK;
 		gapsClearedThisRun = 0;
 		goalsCompletedThisRun = 0;
-		if (!flag)
+		if (!continuing)
 		{
 			goalsCompletedThisEntireRun = 0;
 		}
-		List<CGoal> list;
+		List<CGoal> goals;
 		if (game.GameMode == CGame.eGameMode.MODE_CAREER)
 		{
 			int goalTier = (int)game.CareerManager.CurrentSpot.GoalTier;
-			list = CareerGoals[game.CareerManager.CurrentCityIndex].SpotGoals[game.CareerManager.CurrentSpotIndex].GoalTiers[goalTier];
+			goals = CareerGoals[game.CareerManager.CurrentCityIndex].SpotGoals[game.CareerManager.CurrentSpotIndex].GoalTiers[goalTier];
 			// Ad and drink continues keep the remaining time; every other start resets it to the
 			// spot's limit for the current tier.
 			if (game.ContinueContext != CGame.eContinueContext.AD && game.ContinueContext != CGame.eContinueContext.DRINK)
@@ -306,132 +306,132 @@ public class CGoalManager : MonoBehaviour
 		}
 		else
 		{
-			list = EndlessGoals;
+			goals = EndlessGoals;
 		}
 		if (game.GameMode == CGame.eGameMode.MODE_ENDLESS)
 		{
-			bool flag2 = false;
-			for (int i = 0; i < list.Count; i++)
+			bool replaceGoals = false;
+			for (int i = 0; i < goals.Count; i++)
 			{
 				// On the entry menu a score goal is rerolled even when not completed, because its
 				// target depends on the score at the moment it was made.
-				if ((bool)list[i].Completed || (list[i].GoalType == eGoalType.GOAL_SCORE && game.MenuManager.MenuState == CMenuManager.eMenuState.MENU_ENTRY))
+				if ((bool)goals[i].Completed || (goals[i].GoalType == eGoalType.GOAL_SCORE && game.MenuManager.MenuState == CMenuManager.eMenuState.MENU_ENTRY))
 				{
-					flag2 = true;
+					replaceGoals = true;
 					break;
 				}
 			}
-			if (flag2)
+			if (replaceGoals)
 			{
 				// Rebuilds the candidate templates, then removes those matching goals that stay,
 				// so a replacement never repeats a kind already on screen.
 				getEndlessGoalTypesForPlayerLevel();
-				for (int j = 0; j < list.Count; j++)
+				for (int j = 0; j < goals.Count; j++)
 				{
-					CGoal cGoal = list[j];
-					if ((bool)cGoal.Completed)
+					CGoal keptGoal = goals[j];
+					if ((bool)keptGoal.Completed)
 					{
 						continue;
 					}
-					if (cGoal.GoalType == eGoalType.GOAL_TRICK)
+					if (keptGoal.GoalType == eGoalType.GOAL_TRICK)
 					{
-						for (int num = newGoalTypes.Count - 1; num >= 0; num--)
+						for (int typeIndex = newGoalTypes.Count - 1; typeIndex >= 0; typeIndex--)
 						{
-							CGoalType cGoalType = newGoalTypes[num];
+							CGoalType candidate = newGoalTypes[typeIndex];
 							// Trick templates are matched on trick type and on whether they carry
 							// a distance or a time. Because the checks are joined with OR, any one
 							// match removes the template.
-							if (cGoalType.GoalType == eGoalType.GOAL_TRICK && cGoalType.TrickType == cGoal.TrickType && ((cGoalType.DistanceRange.x <= 0f && (int)cGoal.Distance == 0) || (cGoalType.DistanceRange.x > 0f && (int)cGoal.Distance > 0) || (cGoalType.TimeRange.x <= 0f && (int)cGoal.Time == 0) || (cGoalType.TimeRange.x > 0f && (int)cGoal.Time > 0)))
+							if (candidate.GoalType == eGoalType.GOAL_TRICK && candidate.TrickType == keptGoal.TrickType && ((candidate.DistanceRange.x <= 0f && (int)keptGoal.Distance == 0) || (candidate.DistanceRange.x > 0f && (int)keptGoal.Distance > 0) || (candidate.TimeRange.x <= 0f && (int)keptGoal.Time == 0) || (candidate.TimeRange.x > 0f && (int)keptGoal.Time > 0)))
 							{
-								newGoalTypes.Remove(cGoalType);
+								newGoalTypes.Remove(candidate);
 							}
 						}
 						continue;
 					}
-					for (int num2 = newGoalTypes.Count - 1; num2 >= 0; num2--)
+					for (int typeIndex = newGoalTypes.Count - 1; typeIndex >= 0; typeIndex--)
 					{
-						if (newGoalTypes[num2].GoalType == eGoalType.GOAL_SCORE && cGoal.GoalType == eGoalType.GOAL_SCORE && game.MenuManager.MenuState == CMenuManager.eMenuState.MENU_ENTRY)
+						if (newGoalTypes[typeIndex].GoalType == eGoalType.GOAL_SCORE && keptGoal.GoalType == eGoalType.GOAL_SCORE && game.MenuManager.MenuState == CMenuManager.eMenuState.MENU_ENTRY)
 						{
 							continue;
 						}
-						if (newGoalTypes[num2].GoalType == cGoal.GoalType)
+						if (newGoalTypes[typeIndex].GoalType == keptGoal.GoalType)
 						{
-							newGoalTypes.Remove(newGoalTypes[num2]);
+							newGoalTypes.Remove(newGoalTypes[typeIndex]);
 						}
 					}
 				}
 			}
 		}
-		for (int k = 0; k < list.Count; k++)
+		for (int k = 0; k < goals.Count; k++)
 		{
 			// A slot is refilled only when candidates remain; otherwise the completed goal stays
 			// in place.
-			if (game.GameMode == CGame.eGameMode.MODE_ENDLESS && newGoalTypes.Count > 0 && ((bool)list[k].Completed || (list[k].GoalType == eGoalType.GOAL_SCORE && game.MenuManager.MenuState == CMenuManager.eMenuState.MENU_ENTRY)))
+			if (game.GameMode == CGame.eGameMode.MODE_ENDLESS && newGoalTypes.Count > 0 && ((bool)goals[k].Completed || (goals[k].GoalType == eGoalType.GOAL_SCORE && game.MenuManager.MenuState == CMenuManager.eMenuState.MENU_ENTRY)))
 			{
-				CGoalType cGoalType2 = null;
-				while (cGoalType2 == null && newGoalTypes.Count > 0)
+				CGoalType newGoalType = null;
+				while (newGoalType == null && newGoalTypes.Count > 0)
 				{
-					int num3 = UnityEngine.Random.Range(0, newGoalTypes.Count);
-					cGoalType2 = newGoalTypes[num3];
-					if (cGoalType2.GoalType == eGoalType.GOAL_USEDRINK || cGoalType2.GoalType == eGoalType.GOAL_USEPERK || cGoalType2.GoalType == eGoalType.GOAL_BUYGOAL)
+					int drawIndex = UnityEngine.Random.Range(0, newGoalTypes.Count);
+					newGoalType = newGoalTypes[drawIndex];
+					if (newGoalType.GoalType == eGoalType.GOAL_USEDRINK || newGoalType.GoalType == eGoalType.GOAL_USEPERK || newGoalType.GoalType == eGoalType.GOAL_BUYGOAL)
 					{
 						// Use-perk goals are dropped when continuing from rewards.
-						if (cGoalType2.GoalType == eGoalType.GOAL_USEPERK && game.ContinueContext == CGame.eContinueContext.GETREWARDS)
+						if (newGoalType.GoalType == eGoalType.GOAL_USEPERK && game.ContinueContext == CGame.eContinueContext.GETREWARDS)
 						{
-							newGoalTypes.RemoveAt(num3);
-							cGoalType2 = null;
+							newGoalTypes.RemoveAt(drawIndex);
+							newGoalType = null;
 							continue;
 						}
 						// The scan checks every slot in the list, including the one being
 						// replaced, for an existing one-off goal.
-						for (int l = 0; l < list.Count; l++)
+						for (int l = 0; l < goals.Count; l++)
 						{
-							CGoal cGoal2 = list[l];
-							if (cGoal2.GoalType == eGoalType.GOAL_USEDRINK || cGoal2.GoalType == eGoalType.GOAL_USEPERK || cGoal2.GoalType == eGoalType.GOAL_BUYGOAL)
+							CGoal otherGoal = goals[l];
+							if (otherGoal.GoalType == eGoalType.GOAL_USEDRINK || otherGoal.GoalType == eGoalType.GOAL_USEPERK || otherGoal.GoalType == eGoalType.GOAL_BUYGOAL)
 							{
-								newGoalTypes.RemoveAt(num3);
-								cGoalType2 = null;
+								newGoalTypes.RemoveAt(drawIndex);
+								newGoalType = null;
 								break;
 							}
 						}
 					}
-					if (cGoalType2 != null)
+					if (newGoalType != null)
 					{
-						newGoalTypes.RemoveAt(num3);
+						newGoalTypes.RemoveAt(drawIndex);
 					}
 				}
-				if (cGoalType2 != null)
+				if (newGoalType != null)
 				{
-					list[k] = makeEndlessGoal(cGoalType2);
-					list[k].Index = k;
+					goals[k] = makeEndlessGoal(newGoalType);
+					goals[k].Index = k;
 				}
 			}
 			// gap is cleared on every fresh start, but a continue keeps a gap that was half
 			// crossed.
-			if (!flag)
+			if (!continuing)
 			{
 				gap = null;
 			}
-			if (!list[k].Completed)
+			if (!goals[k].Completed)
 			{
 				// Counters reset on a fresh start for in-one-run goals, and always for combo and
 				// jump goals, since a continue breaks any combo or jump.
-				if ((!flag && list[k].InOneRun) || ((bool)list[k].InOneCombo || (bool)list[k].InOneJump))
+				if ((!continuing && goals[k].InOneRun) || ((bool)goals[k].InOneCombo || (bool)goals[k].InOneJump))
 				{
-					if (list[k].GoalType == eGoalType.GOAL_FINDCAREERPICKUP)
+					if (goals[k].GoalType == eGoalType.GOAL_FINDCAREERPICKUP)
 					{
 						// Stokens on the HUD are cleared together with the pickup counter, so the
 						// two stay in step.
 						game.MenuManager.menuHud.ClearStokens();
 					}
-					list[k].CurrentTimes = 0;
-					list[k].BalanceDistance = 0f;
-					list[k].IntBalanceDistance = 0;
-					list[k].GrabTime = 0f;
+					goals[k].CurrentTimes = 0;
+					goals[k].BalanceDistance = 0f;
+					goals[k].IntBalanceDistance = 0;
+					goals[k].GrabTime = 0f;
 				}
 			}
 		}
-		copyActiveGoals(list);
+		copyActiveGoals(goals);
 	}
 
 	public void OnApex(float apex)
@@ -771,12 +771,12 @@ public class CGoalManager : MonoBehaviour
 			// A named gap goal counts a trick only while a gap is open and no gap trick has been
 			// awarded for it yet. Plain trick goals count only when they have no distance and no
 			// time, since those are tracked by the balance and grab handlers.
-			bool flag = gap != null && cGoal.GoalType == eGoalType.GOAL_GAP && !gap.GotGapTrick && !string.Equals(cGoal.TrickName, string.Empty);
-			if (!flag && (cGoal.GoalType != eGoalType.GOAL_TRICK || (int)cGoal.Distance != 0 || (int)cGoal.Time != 0))
+			bool isGapTrick = gap != null && cGoal.GoalType == eGoalType.GOAL_GAP && !gap.GotGapTrick && !string.Equals(cGoal.TrickName, string.Empty);
+			if (!isGapTrick && (cGoal.GoalType != eGoalType.GOAL_TRICK || (int)cGoal.Distance != 0 || (int)cGoal.Time != 0))
 			{
 				continue;
 			}
-			bool flag2 = false;
+			bool matched = false;
 			// "any" matches by trick category. The special kinds have no case here, so they never
 			// match.
 			if (string.Equals(cGoal.TrickName.ToLower(), "any"))
@@ -784,41 +784,41 @@ public class CGoalManager : MonoBehaviour
 				switch (cGoal.TrickType)
 				{
 				case eTrickType.TRICK_MANUAL:
-					flag2 = game.SkaterActionManager.IsManualTrick(skaterAction.SkaterActionEnum);
+					matched = game.SkaterActionManager.IsManualTrick(skaterAction.SkaterActionEnum);
 					break;
 				case eTrickType.TRICK_GRIND:
-					flag2 = game.SkaterActionManager.IsGrindTrick(skaterAction.SkaterActionEnum);
+					matched = game.SkaterActionManager.IsGrindTrick(skaterAction.SkaterActionEnum);
 					break;
 				case eTrickType.TRICK_SLIDE:
-					flag2 = game.SkaterActionManager.IsSlideTrick(skaterAction.SkaterActionEnum);
+					matched = game.SkaterActionManager.IsSlideTrick(skaterAction.SkaterActionEnum);
 					break;
 				case eTrickType.TRICK_GRINDORSLIDE:
-					flag2 = game.SkaterActionManager.IsGrindTrick(skaterAction.SkaterActionEnum) || game.SkaterActionManager.IsSlideTrick(skaterAction.SkaterActionEnum);
+					matched = game.SkaterActionManager.IsGrindTrick(skaterAction.SkaterActionEnum) || game.SkaterActionManager.IsSlideTrick(skaterAction.SkaterActionEnum);
 					break;
 				case eTrickType.TRICK_FLIPTRICK:
-					flag2 = game.SkaterActionManager.IsFlipTrick(skaterAction.SkaterActionEnum);
+					matched = game.SkaterActionManager.IsFlipTrick(skaterAction.SkaterActionEnum);
 					break;
 				case eTrickType.TRICK_GRAB:
-					flag2 = game.SkaterActionManager.IsGrabTrick(skaterAction.SkaterActionEnum);
+					matched = game.SkaterActionManager.IsGrabTrick(skaterAction.SkaterActionEnum);
 					break;
 				case eTrickType.TRICK_SPIN:
-					flag2 = game.SkaterActionManager.IsSpin(skaterAction.SkaterActionEnum);
+					matched = game.SkaterActionManager.IsSpin(skaterAction.SkaterActionEnum);
 					break;
 				case eTrickType.TRICK_FLIP:
-					flag2 = game.SkaterActionManager.IsFlip(skaterAction.SkaterActionEnum);
+					matched = game.SkaterActionManager.IsFlip(skaterAction.SkaterActionEnum);
 					break;
 				case eTrickType.TRICK_ROLL:
-					flag2 = game.SkaterActionManager.IsRoll(skaterAction.SkaterActionEnum);
+					matched = game.SkaterActionManager.IsRoll(skaterAction.SkaterActionEnum);
 					break;
 				}
 			}
 			else
 			{
-				flag2 = string.Equals(cGoal.TrickName.ToLower(), skaterAction.DisplayName.ToLower());
+				matched = string.Equals(cGoal.TrickName.ToLower(), skaterAction.DisplayName.ToLower());
 			}
-			if (flag2)
+			if (matched)
 			{
-				onGotObjective(cGoal, flag, i);
+				onGotObjective(cGoal, isGapTrick, i);
 			}
 		}
 	}
@@ -1200,7 +1200,7 @@ public class CGoalManager : MonoBehaviour
 		{
 			goal.Purchased = true;
 			game.SetPurchasedGoal();
-			string strParam = default(string);
+			string strParam;
 			if (game.GameMode == CGame.eGameMode.MODE_CAREER)
 			{
 				// Career purchases are also written to the spot's save, indexed by the goal's
@@ -1212,22 +1212,19 @@ public class CGoalManager : MonoBehaviour
 				stringBuilder.Append("_");
 				// The analytics key uses a one-based spot and tier but a zero-based city; for
 				// example city 0, spot 1, tier 0 gives "c_0_2_1".
-				int num = game.CareerManager.CurrentSpotIndex + 1;
-				stringBuilder.Append(num);
+				stringBuilder.Append(game.CareerManager.CurrentSpotIndex + 1);
 				stringBuilder.Append("_");
-				int num2 = (int)(game.CareerManager.CurrentSpot.GoalTier + 1);
-				stringBuilder.Append(num2);
+				stringBuilder.Append(game.CareerManager.CurrentSpot.GoalTier + 1);
 				strParam = stringBuilder.ToString();
 			}
 			else
 			{
-				StringBuilder stringBuilder2 = new StringBuilder();
-				stringBuilder2.Append("e_");
-				stringBuilder2.Append(game.EndlessManager.TierNumber);
-				stringBuilder2.Append("_");
-				int num3 = (int)(game.GoalManager.EndlessGoalTier + 1);
-				stringBuilder2.Append(num3);
-				strParam = stringBuilder2.ToString();
+				StringBuilder stringBuilder = new StringBuilder();
+				stringBuilder.Append("e_");
+				stringBuilder.Append(game.EndlessManager.TierNumber);
+				stringBuilder.Append("_");
+				stringBuilder.Append(game.GoalManager.EndlessGoalTier + 1);
+				strParam = stringBuilder.ToString();
 			}
 			Analytics.CustomEvent("boughtGoal", new Dictionary<string, object>
 			{
@@ -1475,8 +1472,7 @@ public class CGoalManager : MonoBehaviour
 			stringBuilder.Append("Score ");
 			// The "0,0" format groups thousands, but values under 10 are padded to two digits,
 			// e.g. 5 becomes "05".
-			string text2 = $"{goal.Amount:0,0}";
-			stringBuilder.Append(text2);
+			stringBuilder.Append($"{goal.Amount:0,0}");
 			stringBuilder.Append(" Points");
 			if ((int)goal.Times > 1)
 			{
@@ -1489,8 +1485,7 @@ public class CGoalManager : MonoBehaviour
 		else if (goal.GoalType == eGoalType.GOAL_COMBO)
 		{
 			stringBuilder.Append("Land ");
-			string text3 = $"{goal.Amount:0,0}";
-			stringBuilder.Append(text3);
+			stringBuilder.Append($"{goal.Amount:0,0}");
 			stringBuilder.Append(" point Combo");
 			if ((int)goal.Times > 1)
 			{
@@ -1600,8 +1595,8 @@ public class CGoalManager : MonoBehaviour
 				{
 					for (int j = 0; j < EndlessGoals.Count; j++)
 					{
-						CGoal cGoal = EndlessGoals[j];
-						if (cGoal.GoalType == eGoalType.GOAL_USEDRINK || cGoal.GoalType == eGoalType.GOAL_USEPERK || cGoal.GoalType == eGoalType.GOAL_BUYGOAL)
+						CGoal chosenGoal = EndlessGoals[j];
+						if (chosenGoal.GoalType == eGoalType.GOAL_USEDRINK || chosenGoal.GoalType == eGoalType.GOAL_USEPERK || chosenGoal.GoalType == eGoalType.GOAL_BUYGOAL)
 						{
 							newGoalTypes.RemoveAt(index);
 							cGoalType = null;
@@ -1620,9 +1615,9 @@ public class CGoalManager : MonoBehaviour
 			}
 			// Index records the slot so the goal can be matched back to its HUD item and saved
 			// data.
-			CGoal cGoal2 = makeEndlessGoal(cGoalType);
-			cGoal2.Index = i;
-			EndlessGoals.Add(cGoal2);
+			CGoal newGoal = makeEndlessGoal(cGoalType);
+			newGoal.Index = i;
+			EndlessGoals.Add(newGoal);
 		}
 	}
 
