@@ -580,7 +580,7 @@ public class CCameraManager : MonoBehaviour
 	/// <summary>
 	/// Position must have three comma-separated numbers. Rotation is read as a quaternion (x,y,z,w)
 	/// when it has four parts and as Euler degrees when it has three. Any other count leaves the
-	/// rotation at default(Quaternion), which is all zeros, not identity. Parsing uses the current
+	/// rotation at default(Quaternion), which is all zeros, not identity. Parsing uses the invariant
 	/// culture.
 	/// </summary>
 	private CCameraNode createCamNode(string _pos, string _rot)
