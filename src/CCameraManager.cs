@@ -489,18 +489,18 @@ public class CCameraManager : MonoBehaviour
 		// Sets the move duration. An explicit time from SetState wins over the XML default. A
 		// walldrop window cuts it to 20% and a wallplant window to 50% of TransitionTime, both
 		// overriding the explicit time. Example: with a 2s default, a walldrop gives 0.4s.
-		float num = TransitionTime;
+		float moveTime = TransitionTime;
 		if (overrideMoveTime > 0f)
 		{
-			num = overrideMoveTime;
+			moveTime = overrideMoveTime;
 		}
 		if (Time.time < walldropUpdateEndTime)
 		{
-			num = TransitionTime * 0.2f;
+			moveTime = TransitionTime * 0.2f;
 		}
 		else if (Time.time < wallplantUpdateEndTime)
 		{
-			num = TransitionTime * 0.5f;
+			moveTime = TransitionTime * 0.5f;
 		}
 		if (!atDestination)
 		{
@@ -532,7 +532,7 @@ public class CCameraManager : MonoBehaviour
 			else
 			{
 				currentTransitionLerpTime += Time.fixedDeltaTime;
-				if (currentTransitionLerpTime > num)
+				if (currentTransitionLerpTime > moveTime)
 				{
 					atDestination = true;
 					overrideMoveTime = -1f;
@@ -544,11 +544,11 @@ public class CCameraManager : MonoBehaviour
 				}
 				else
 				{
-					float percent2 = getModifiedPercent(currentTransitionLerpTime / num, MoveFunction);
-					CameraTransform.localPosition = Vector3.Lerp(startPosition, endPosition, percent2);
+					float percent = getModifiedPercent(currentTransitionLerpTime / moveTime, MoveFunction);
+					CameraTransform.localPosition = Vector3.Lerp(startPosition, endPosition, percent);
 					if (!lookAtSkater)
 					{
-						CameraTransform.localRotation = Quaternion.Lerp(startRotation, endRotation, percent2);
+						CameraTransform.localRotation = Quaternion.Lerp(startRotation, endRotation, percent);
 					}
 				}
 			}
@@ -585,21 +585,21 @@ public class CCameraManager : MonoBehaviour
 	/// </summary>
 	private CCameraNode createCamNode(string _pos, string _rot)
 	{
-		CCameraNode cCameraNode = new CCameraNode();
-		string[] array = _pos.Split(',');
-		cCameraNode.Position = new Vector3((float)System.Convert.ToDouble(array[0], CultureInfo.InvariantCulture), (float)System.Convert.ToDouble(array[1], CultureInfo.InvariantCulture), (float)System.Convert.ToDouble(array[2], CultureInfo.InvariantCulture));
-		string[] array2 = _rot.Split(',');
-		if (array2.Length == 4)
+		CCameraNode node = new CCameraNode();
+		string[] position = _pos.Split(',');
+		node.Position = new Vector3((float)System.Convert.ToDouble(position[0], CultureInfo.InvariantCulture), (float)System.Convert.ToDouble(position[1], CultureInfo.InvariantCulture), (float)System.Convert.ToDouble(position[2], CultureInfo.InvariantCulture));
+		string[] rotation = _rot.Split(',');
+		if (rotation.Length == 4)
 		{
-			cCameraNode.Rotation = new Quaternion((float)System.Convert.ToDouble(array2[0], CultureInfo.InvariantCulture), (float)System.Convert.ToDouble(array2[1], CultureInfo.InvariantCulture), (float)System.Convert.ToDouble(array2[2], CultureInfo.InvariantCulture), (float)System.Convert.ToDouble(array2[3], CultureInfo.InvariantCulture));
+			node.Rotation = new Quaternion((float)System.Convert.ToDouble(rotation[0], CultureInfo.InvariantCulture), (float)System.Convert.ToDouble(rotation[1], CultureInfo.InvariantCulture), (float)System.Convert.ToDouble(rotation[2], CultureInfo.InvariantCulture), (float)System.Convert.ToDouble(rotation[3], CultureInfo.InvariantCulture));
 		}
-		else if (array2.Length == 3)
+		else if (rotation.Length == 3)
 		{
-			Vector3 euler = new Vector3((float)System.Convert.ToDouble(array2[0], CultureInfo.InvariantCulture), (float)System.Convert.ToDouble(array2[1], CultureInfo.InvariantCulture), (float)System.Convert.ToDouble(array2[2], CultureInfo.InvariantCulture));
-			cCameraNode.Rotation = Quaternion.Euler(euler);
-			Debug.Log(cCameraNode.Rotation.ToString());
+			Vector3 euler = new Vector3((float)System.Convert.ToDouble(rotation[0], CultureInfo.InvariantCulture), (float)System.Convert.ToDouble(rotation[1], CultureInfo.InvariantCulture), (float)System.Convert.ToDouble(rotation[2], CultureInfo.InvariantCulture));
+			node.Rotation = Quaternion.Euler(euler);
+			Debug.Log(node.Rotation.ToString());
 		}
-		return cCameraNode;
+		return node;
 	}
 
 	/// <summary>
@@ -615,92 +615,92 @@ public class CCameraManager : MonoBehaviour
 		OverrideNode = new CCameraNode();
 		System.Xml.XmlReader xmlReader = game.XmlManager.GetXmlReader(CXmlManager.eFile.Camera);
 		XDocument doc = XDocument.Load(xmlReader);
-		XElement xelement = doc.Element("camera");
-		XElement xelement2 = xelement.Element("settings");
-		transitionTime = (float)System.Convert.ToDouble(xelement2.Attribute("transitionTime").Value, CultureInfo.InvariantCulture);
-		bailTransitionTime = (float)System.Convert.ToDouble(xelement2.Attribute("bailTransitionTime").Value, CultureInfo.InvariantCulture);
-		verticalLag = (float)System.Convert.ToDouble(xelement2.Attribute("verticalLag").Value, CultureInfo.InvariantCulture);
-		XElement xelement3 = xelement.Element("qualitySettings");
-		loadSetting(xelement3.Element("low"));
-		loadSetting(xelement3.Element("medium"));
-		loadSetting(xelement3.Element("high"));
-		loadSetting(xelement3.Element("max"));
-		using (IEnumerator<XElement> enumerator = xelement.Element("specialNodes").Elements().GetEnumerator())
+		XElement camera = doc.Element("camera");
+		XElement settings = camera.Element("settings");
+		transitionTime = (float)System.Convert.ToDouble(settings.Attribute("transitionTime").Value, CultureInfo.InvariantCulture);
+		bailTransitionTime = (float)System.Convert.ToDouble(settings.Attribute("bailTransitionTime").Value, CultureInfo.InvariantCulture);
+		verticalLag = (float)System.Convert.ToDouble(settings.Attribute("verticalLag").Value, CultureInfo.InvariantCulture);
+		XElement qualitySettings = camera.Element("qualitySettings");
+		loadSetting(qualitySettings.Element("low"));
+		loadSetting(qualitySettings.Element("medium"));
+		loadSetting(qualitySettings.Element("high"));
+		loadSetting(qualitySettings.Element("max"));
+		using (IEnumerator<XElement> enumerator = camera.Element("specialNodes").Elements().GetEnumerator())
 		{
 			while (enumerator.MoveNext())
 			{
-				XElement xelement4 = enumerator.Current;
-				string value = xelement4.Attribute("type").Value;
-				if (string.Equals(value, "mainMenu"))
+				XElement node = enumerator.Current;
+				string type = node.Attribute("type").Value;
+				if (string.Equals(type, "mainMenu"))
 				{
-					MainMenuNode = createCamNode(xelement4.Attribute("position").Value, xelement4.Attribute("rotation").Value);
+					MainMenuNode = createCamNode(node.Attribute("position").Value, node.Attribute("rotation").Value);
 				}
-				else if (string.Equals(value, "shopConsumables"))
+				else if (string.Equals(type, "shopConsumables"))
 				{
-					ShopConsumablesNode = createCamNode(xelement4.Attribute("position").Value, xelement4.Attribute("rotation").Value);
+					ShopConsumablesNode = createCamNode(node.Attribute("position").Value, node.Attribute("rotation").Value);
 				}
-				else if (string.Equals(value, "shopPerks"))
+				else if (string.Equals(type, "shopPerks"))
 				{
-					ShopPerksNode = createCamNode(xelement4.Attribute("position").Value, xelement4.Attribute("rotation").Value);
+					ShopPerksNode = createCamNode(node.Attribute("position").Value, node.Attribute("rotation").Value);
 				}
-				else if (string.Equals(value, "shopOutfits"))
+				else if (string.Equals(type, "shopOutfits"))
 				{
-					ShopOutfitsNode = createCamNode(xelement4.Attribute("position").Value, xelement4.Attribute("rotation").Value);
+					ShopOutfitsNode = createCamNode(node.Attribute("position").Value, node.Attribute("rotation").Value);
 				}
-				else if (string.Equals(value, "shopTricks"))
+				else if (string.Equals(type, "shopTricks"))
 				{
-					ShopTricksNode = createCamNode(xelement4.Attribute("position").Value, xelement4.Attribute("rotation").Value);
+					ShopTricksNode = createCamNode(node.Attribute("position").Value, node.Attribute("rotation").Value);
 				}
-				else if (string.Equals(value, "shopInfo"))
+				else if (string.Equals(type, "shopInfo"))
 				{
-					ShopInfoNode = createCamNode(xelement4.Attribute("position").Value, xelement4.Attribute("rotation").Value);
+					ShopInfoNode = createCamNode(node.Attribute("position").Value, node.Attribute("rotation").Value);
 				}
-				else if (string.Equals(value, "shopCrate"))
+				else if (string.Equals(type, "shopCrate"))
 				{
-					ShopCrateNode = createCamNode(xelement4.Attribute("position").Value, xelement4.Attribute("rotation").Value);
+					ShopCrateNode = createCamNode(node.Attribute("position").Value, node.Attribute("rotation").Value);
 				}
-				else if (string.Equals(value, "shopRecords"))
+				else if (string.Equals(type, "shopRecords"))
 				{
-					ShopRecordsNode = createCamNode(xelement4.Attribute("position").Value, xelement4.Attribute("rotation").Value);
+					ShopRecordsNode = createCamNode(node.Attribute("position").Value, node.Attribute("rotation").Value);
 				}
-				else if (string.Equals(value, "continue"))
+				else if (string.Equals(type, "continue"))
 				{
-					ContinueNode = createCamNode(xelement4.Attribute("position").Value, xelement4.Attribute("rotation").Value);
+					ContinueNode = createCamNode(node.Attribute("position").Value, node.Attribute("rotation").Value);
 				}
 			}
 		}
-		using (IEnumerator<XElement> enumerator = xelement.Element("followNodes").Elements().GetEnumerator())
+		using (IEnumerator<XElement> enumerator = camera.Element("followNodes").Elements().GetEnumerator())
 		{
 			while (enumerator.MoveNext())
 			{
-				XElement xelement5 = enumerator.Current;
-				string value2 = xelement5.Attribute("profile").Value;
+				XElement node = enumerator.Current;
+				string profile = node.Attribute("profile").Value;
 				// Several entries share one profile object through their "profile" attribute,
 				// which must match a name in cameraProfileNames.
-				if (!FollowCamProfiles.ContainsKey(value2))
+				if (!FollowCamProfiles.ContainsKey(profile))
 				{
-					FollowCamProfiles.Add(value2, new CFollowCamProfile());
+					FollowCamProfiles.Add(profile, new CFollowCamProfile());
 				}
-				string value3 = xelement5.Attribute("type").Value;
-				if (string.Equals(value3, "tier1"))
+				string type = node.Attribute("type").Value;
+				if (string.Equals(type, "tier1"))
 				{
-					FollowCamProfiles[value2].Tier1Node = createCamNode(xelement5.Attribute("position").Value, xelement5.Attribute("rotation").Value);
+					FollowCamProfiles[profile].Tier1Node = createCamNode(node.Attribute("position").Value, node.Attribute("rotation").Value);
 				}
-				else if (string.Equals(value3, "tier2"))
+				else if (string.Equals(type, "tier2"))
 				{
-					FollowCamProfiles[value2].Tier2Node = createCamNode(xelement5.Attribute("position").Value, xelement5.Attribute("rotation").Value);
+					FollowCamProfiles[profile].Tier2Node = createCamNode(node.Attribute("position").Value, node.Attribute("rotation").Value);
 				}
-				else if (string.Equals(value3, "tier3"))
+				else if (string.Equals(type, "tier3"))
 				{
-					FollowCamProfiles[value2].Tier3Node = createCamNode(xelement5.Attribute("position").Value, xelement5.Attribute("rotation").Value);
+					FollowCamProfiles[profile].Tier3Node = createCamNode(node.Attribute("position").Value, node.Attribute("rotation").Value);
 				}
-				else if (string.Equals(value3, "vert"))
+				else if (string.Equals(type, "vert"))
 				{
 					// A "vert" entry also derives every backwards node and the tier 2 and 3 vert
 					// nodes, so in the XML it must come after that profile's tier1, tier2 and
 					// tier3 entries. A later tier entry does not refresh the derived nodes.
-					FollowCamProfiles[value2].Tier1VertNode = createCamNode(xelement5.Attribute("position").Value, xelement5.Attribute("rotation").Value);
-					FollowCamProfiles[value2].PopulateRemainingNodes(xForm);
+					FollowCamProfiles[profile].Tier1VertNode = createCamNode(node.Attribute("position").Value, node.Attribute("rotation").Value);
+					FollowCamProfiles[profile].PopulateRemainingNodes(xForm);
 				}
 			}
 		}
@@ -784,36 +784,36 @@ public class CCameraManager : MonoBehaviour
 		CQualitySettingsProfile cQualitySettingsProfile = new CQualitySettingsProfile();
 		cQualitySettingsProfile.pixelLightCount = System.Convert.ToInt32(settingsNode.Attribute("pixelLightCount").Value);
 		cQualitySettingsProfile.masterTextureLimit = System.Convert.ToInt32(settingsNode.Attribute("masterTextureLimit").Value);
-		int num = System.Convert.ToInt32(settingsNode.Attribute("anisotropicFiltering").Value);
+		int anisotropicFiltering = System.Convert.ToInt32(settingsNode.Attribute("anisotropicFiltering").Value);
 		// Values other than 0, 1 or 2 leave the field at its default. The same applies to shadows
 		// below.
-		if (num == 0)
+		if (anisotropicFiltering == 0)
 		{
 			cQualitySettingsProfile.anisotropicFiltering = AnisotropicFiltering.Disable;
 		}
-		else if (num == 1)
+		else if (anisotropicFiltering == 1)
 		{
 			cQualitySettingsProfile.anisotropicFiltering = AnisotropicFiltering.Enable;
 		}
-		else if (num == 2)
+		else if (anisotropicFiltering == 2)
 		{
 			cQualitySettingsProfile.anisotropicFiltering = AnisotropicFiltering.ForceEnable;
 		}
 		cQualitySettingsProfile.antiAliasing = System.Convert.ToInt32(settingsNode.Attribute("antiAliasing").Value);
 		// Only "true", in any case, counts as true; any other text is false.
-		cQualitySettingsProfile.softParticles = ((!string.Equals(settingsNode.Attribute("softParticles").Value.ToLower(), "true")) ? false : true);
-		cQualitySettingsProfile.realtimeReflectionProbes = ((!string.Equals(settingsNode.Attribute("realtimeReflectionProbes").Value.ToLower(), "true")) ? false : true);
-		cQualitySettingsProfile.billboardsFaceCameraPosition = ((!string.Equals(settingsNode.Attribute("billboardsFaceCameraPosition").Value.ToLower(), "true")) ? false : true);
-		int num2 = System.Convert.ToInt32(settingsNode.Attribute("shadows").Value);
-		if (num2 == 0)
+		cQualitySettingsProfile.softParticles = string.Equals(settingsNode.Attribute("softParticles").Value.ToLower(), "true");
+		cQualitySettingsProfile.realtimeReflectionProbes = string.Equals(settingsNode.Attribute("realtimeReflectionProbes").Value.ToLower(), "true");
+		cQualitySettingsProfile.billboardsFaceCameraPosition = string.Equals(settingsNode.Attribute("billboardsFaceCameraPosition").Value.ToLower(), "true");
+		int shadows = System.Convert.ToInt32(settingsNode.Attribute("shadows").Value);
+		if (shadows == 0)
 		{
 			cQualitySettingsProfile.shadows = ShadowQuality.Disable;
 		}
-		else if (num2 == 1)
+		else if (shadows == 1)
 		{
 			cQualitySettingsProfile.shadows = ShadowQuality.HardOnly;
 		}
-		else if (num2 == 2)
+		else if (shadows == 2)
 		{
 			cQualitySettingsProfile.shadows = ShadowQuality.All;
 		}
@@ -824,8 +824,8 @@ public class CCameraManager : MonoBehaviour
 		cQualitySettingsProfile.shadowDistance = System.Convert.ToInt32(settingsNode.Attribute("shadowDistance").Value);
 		cQualitySettingsProfile.shadowCascades = System.Convert.ToInt32(settingsNode.Attribute("shadowCascades").Value);
 		// This needs at least three comma-separated numbers.
-		string[] array = settingsNode.Attribute("shadowCascade4Split").Value.Split(',');
-		cQualitySettingsProfile.shadowCascade4Split = new Vector3((float)System.Convert.ToDouble(array[0], CultureInfo.InvariantCulture), (float)System.Convert.ToDouble(array[1], CultureInfo.InvariantCulture), (float)System.Convert.ToDouble(array[2], CultureInfo.InvariantCulture));
+		string[] cascadeSplit = settingsNode.Attribute("shadowCascade4Split").Value.Split(',');
+		cQualitySettingsProfile.shadowCascade4Split = new Vector3((float)System.Convert.ToDouble(cascadeSplit[0], CultureInfo.InvariantCulture), (float)System.Convert.ToDouble(cascadeSplit[1], CultureInfo.InvariantCulture), (float)System.Convert.ToDouble(cascadeSplit[2], CultureInfo.InvariantCulture));
 		cQualitySettingsProfile.shadowCascade2Split = (float)System.Convert.ToDouble(settingsNode.Attribute("shadowCascade2Split").Value, CultureInfo.InvariantCulture);
 		cQualitySettingsProfile.blendWeights = (BlendWeights)System.Convert.ToInt32(settingsNode.Attribute("blendWeights").Value);
 		cQualitySettingsProfile.vSyncCount = System.Convert.ToInt32(settingsNode.Attribute("vSyncCount").Value);
