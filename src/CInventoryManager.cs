@@ -169,29 +169,29 @@ public class CInventoryManager : MonoBehaviour
         }
         // The cast truncates fractional coins. runCoins is cleared before banking so a repeat call
         // cannot add the same coins again.
-        int num = (int)(float)runCoins;
+        int earnedCoins = (int)(float)runCoins;
         runCoins = 0f;
-        if (num > 0)
+        if (earnedCoins > 0)
         {
             if (game.SaveManager.Save.DoubledCoins)
             {
                 // The doubled amount goes into coins and EarnedCoins. The unlock text shows the
                 // pre-double figure, so 15 run coins bank 30 and read "+15 X2!".
-                num *= 2;
+                earnedCoins *= 2;
             }
-            coins += num;
+            coins += earnedCoins;
             game.SaveManager.Save.Coins = coins;
-            game.SaveManager.Save.EarnedCoins = num + (int)game.SaveManager.Save.EarnedCoins;
+            game.SaveManager.Save.EarnedCoins = earnedCoins + (int)game.SaveManager.Save.EarnedCoins;
             CUnlock item = new CUnlock();
             item.UnlockType = CUnlock.eUnlockType.UNLOCK_COIN;
             if (game.SaveManager.Save.DoubledCoins)
             {
-                item.Text = "+" + num / 2 + " X2!";
+                item.Text = "+" + earnedCoins / 2 + " X2!";
                 updateCoinHud();
             }
             else
             {
-                item.Text = "+" + num + "!";
+                item.Text = "+" + earnedCoins + "!";
             }
             if (game.GameMode == CGame.eGameMode.MODE_CAREER)
             {
@@ -233,14 +233,14 @@ public class CInventoryManager : MonoBehaviour
         // The header shows banked plus pending coins together. Below 10 it prints the plain
         // number, because the "0,0" format would pad 5 to "05". At 1234 it prints with grouping,
         // for example "1,234".
-        int num = coins + (int)runCoins;
-        header.txtCoins.text = ((num < 10) ? num.ToString() : string.Format("{0:0,0}", num));
+        int shownCoins = coins + (int)runCoins;
+        header.txtCoins.text = ((shownCoins < 10) ? shownCoins.ToString() : string.Format("{0:0,0}", shownCoins));
     }
 
     public void updateDrinkHud()
     {
-        int num = drinks + runDrinks;
-        header.txtDrinks.text = ((num < 10) ? num.ToString() : string.Format("{0:0,0}", num));
+        int shownDrinks = drinks + runDrinks;
+        header.txtDrinks.text = ((shownDrinks < 10) ? shownDrinks.ToString() : string.Format("{0:0,0}", shownDrinks));
         hud.DrinkPickupOff.SetActive(runDrinks == 0);
         hud.DrinkPickupOn.SetActive(runDrinks != 0);
         // The counter reads "picked/available". Once this run's drink has been collected and spent
@@ -278,19 +278,19 @@ public class CInventoryManager : MonoBehaviour
     /// Bypasses run coins and writes straight to the save, so the coins count at once and are never
     /// doubled.
     /// </summary>
-    public void AddCoins(int num)
+    public void AddCoins(int amount)
     {
-        coins += num;
+        coins += amount;
         game.SaveManager.Save.Coins = coins;
-        game.SaveManager.Save.EarnedCoins = num + (int)game.SaveManager.Save.EarnedCoins;
+        game.SaveManager.Save.EarnedCoins = amount + (int)game.SaveManager.Save.EarnedCoins;
         updateCoinHud();
     }
 
-    public void AddDrinks(int num)
+    public void AddDrinks(int amount)
     {
-        drinks += num;
+        drinks += amount;
         game.SaveManager.Save.Drinks = drinks;
-        game.SaveManager.Save.EarnedDrinks = num + (int)game.SaveManager.Save.EarnedDrinks;
+        game.SaveManager.Save.EarnedDrinks = amount + (int)game.SaveManager.Save.EarnedDrinks;
         updateDrinkHud();
     }
 
@@ -317,39 +317,39 @@ public class CInventoryManager : MonoBehaviour
 
     public void GetAdRewardCoins(CUnlock.eUnlockType unlockType)
     {
-        int num = 0;
+        int rewardCoins = 0;
         switch (unlockType)
         {
             case CUnlock.eUnlockType.UNLOCK_ADCOINSMALL:
                 // Every ad coin reward is a multiple of the current respin cost. With a respin
                 // cost of 50, XXXLARGE gives 800. Unlisted types give 0, yet still post a "+0!"
                 // unlock.
-                num = game.PerksManager.GetRespinCost();
+                rewardCoins = game.PerksManager.GetRespinCost();
                 break;
             case CUnlock.eUnlockType.UNLOCK_ADCOINMEDIUM:
-                num = game.PerksManager.GetRespinCost() * 2;
+                rewardCoins = game.PerksManager.GetRespinCost() * 2;
                 break;
             case CUnlock.eUnlockType.UNLOCK_ADCOINLARGE:
-                num = game.PerksManager.GetRespinCost() * 4;
+                rewardCoins = game.PerksManager.GetRespinCost() * 4;
                 break;
             case CUnlock.eUnlockType.UNLOCK_ADCOINXLARGE:
-                num = game.PerksManager.GetRespinCost() * 6;
+                rewardCoins = game.PerksManager.GetRespinCost() * 6;
                 break;
             case CUnlock.eUnlockType.UNLOCK_ADCOINXXLARGE:
-                num = game.PerksManager.GetRespinCost() * 12;
+                rewardCoins = game.PerksManager.GetRespinCost() * 12;
                 break;
             case CUnlock.eUnlockType.UNLOCK_ADCOINXXXLARGE:
-                num = game.PerksManager.GetRespinCost() * 16;
+                rewardCoins = game.PerksManager.GetRespinCost() * 16;
                 break;
         }
-        coins += num;
+        coins += rewardCoins;
         game.SaveManager.Save.Coins = coins;
-        game.SaveManager.Save.EarnedCoins = num + (int)game.SaveManager.Save.EarnedCoins;
+        game.SaveManager.Save.EarnedCoins = rewardCoins + (int)game.SaveManager.Save.EarnedCoins;
         CUnlock item = new CUnlock();
         item.UnlockType = unlockType;
         StringBuilder stringBuilder = new StringBuilder();
         stringBuilder.Append("+");
-        stringBuilder.Append(num);
+        stringBuilder.Append(rewardCoins);
         stringBuilder.Append("!");
         item.Text = ((object)stringBuilder).ToString();
         if (game.GameMode == CGame.eGameMode.MODE_CAREER)
@@ -364,27 +364,27 @@ public class CInventoryManager : MonoBehaviour
 
     public void GetAdRewardDrinks(CUnlock.eUnlockType unlockType)
     {
-        int num = 0;
+        int rewardDrinks = 0;
         switch (unlockType)
         {
             case CUnlock.eUnlockType.UNLOCK_ADDRINKSINGLE:
-                num = 1;
+                rewardDrinks = 1;
                 break;
             case CUnlock.eUnlockType.UNLOCK_ADDRINKSMALL:
-                num = 3;
+                rewardDrinks = 3;
                 break;
             case CUnlock.eUnlockType.UNLOCK_ADDRINKMEDIUM:
-                num = 5;
+                rewardDrinks = 5;
                 break;
         }
-        drinks += num;
+        drinks += rewardDrinks;
         game.SaveManager.Save.Drinks = drinks;
-        game.SaveManager.Save.EarnedDrinks = num + (int)game.SaveManager.Save.EarnedDrinks;
+        game.SaveManager.Save.EarnedDrinks = rewardDrinks + (int)game.SaveManager.Save.EarnedDrinks;
         CUnlock item = new CUnlock();
         item.UnlockType = unlockType;
         StringBuilder stringBuilder = new StringBuilder();
         stringBuilder.Append("+");
-        stringBuilder.Append(num);
+        stringBuilder.Append(rewardDrinks);
         stringBuilder.Append("!");
         item.Text = ((object)stringBuilder).ToString();
         if (game.GameMode == CGame.eGameMode.MODE_CAREER)
@@ -495,20 +495,20 @@ public class CInventoryManager : MonoBehaviour
     {
         // Tokens live only in the save. The header text is updated directly because there is no
         // token HUD helper.
-        int num = (int)game.SaveManager.Save.EndlessChecks;
-        if (num >= cost)
+        int checks = (int)game.SaveManager.Save.EndlessChecks;
+        if (checks >= cost)
         {
-            num -= cost;
-            game.SaveManager.Save.EndlessChecks = num;
-            game.MenuManager.menuHeader.txtTokens.text = num.ToString();
+            checks -= cost;
+            game.SaveManager.Save.EndlessChecks = checks;
+            game.MenuManager.menuHeader.txtTokens.text = checks.ToString();
             return true;
         }
         return false;
     }
 
-    public void AddGems(int num)
+    public void AddGems(int amount)
     {
-        gems += num;
+        gems += amount;
         game.SaveManager.Save.Gems = gems;
         updateGemHud();
     }
@@ -525,39 +525,39 @@ public class CInventoryManager : MonoBehaviour
         return false;
     }
 
-    public void AddCratesOrPacks(CRewardManager.eCrateType crateType, int num)
+    public void AddCratesOrPacks(CRewardManager.eCrateType crateType, int amount)
     {
-        int num2 = 0;
+        int purchasedCrates = 0;
         switch (crateType)
         {
             case CRewardManager.eCrateType.CRATEPACK_EPIC:
-                game.SaveManager.Save.CratepacksEpic += num;
+                game.SaveManager.Save.CratepacksEpic += amount;
                 // Packs also add their shop pack size to PurchasedCrates. CratePackItems is
                 // indexed 0 epic, 1 rare, 2 common. Single crates never count as purchased.
-                num2 = (int)game.ShopManager.CratePackItems[0].Amount;
+                purchasedCrates = (int)game.ShopManager.CratePackItems[0].Amount;
                 break;
             case CRewardManager.eCrateType.CRATEPACK_RARE:
-                game.SaveManager.Save.CratepacksRare += num;
-                num2 = (int)game.ShopManager.CratePackItems[1].Amount;
+                game.SaveManager.Save.CratepacksRare += amount;
+                purchasedCrates = (int)game.ShopManager.CratePackItems[1].Amount;
                 break;
             case CRewardManager.eCrateType.CRATEPACK_COMMON:
-                game.SaveManager.Save.CratepacksCommon += num;
-                num2 = (int)game.ShopManager.CratePackItems[2].Amount;
+                game.SaveManager.Save.CratepacksCommon += amount;
+                purchasedCrates = (int)game.ShopManager.CratePackItems[2].Amount;
                 break;
             case CRewardManager.eCrateType.CRATE_EPIC:
-                game.SaveManager.Save.CratesEpic += num;
+                game.SaveManager.Save.CratesEpic += amount;
                 break;
             case CRewardManager.eCrateType.CRATE_RARE:
-                game.SaveManager.Save.CratesRare += num;
+                game.SaveManager.Save.CratesRare += amount;
                 break;
             case CRewardManager.eCrateType.CRATE_COMMON:
-                game.SaveManager.Save.CratesCommon += num;
+                game.SaveManager.Save.CratesCommon += amount;
                 break;
         }
         game.MenuManager.menuFrontEnd.menuMain.UpdateCrateNotification();
-        if (num2 > 0)
+        if (purchasedCrates > 0)
         {
-            game.SaveManager.Save.PurchasedCrates += num2;
+            game.SaveManager.Save.PurchasedCrates += purchasedCrates;
         }
     }
 
@@ -618,12 +618,12 @@ public class CInventoryManager : MonoBehaviour
     /// </summary>
     public int GetTotalCrates()
     {
-        int num = 0;
-        num += game.SaveManager.Save.CratesEpic;
-        num += game.SaveManager.Save.CratesRare;
-        num += game.SaveManager.Save.CratesCommon;
-        num += (int)game.SaveManager.Save.CratepacksEpic * (int)game.ShopManager.CratePackItems[0].Amount;
-        num += (int)game.SaveManager.Save.CratepacksRare * (int)game.ShopManager.CratePackItems[1].Amount;
-        return num + (int)game.SaveManager.Save.CratepacksCommon * (int)game.ShopManager.CratePackItems[2].Amount;
+        int total = 0;
+        total += game.SaveManager.Save.CratesEpic;
+        total += game.SaveManager.Save.CratesRare;
+        total += game.SaveManager.Save.CratesCommon;
+        total += (int)game.SaveManager.Save.CratepacksEpic * (int)game.ShopManager.CratePackItems[0].Amount;
+        total += (int)game.SaveManager.Save.CratepacksRare * (int)game.ShopManager.CratePackItems[1].Amount;
+        return total + (int)game.SaveManager.Save.CratepacksCommon * (int)game.ShopManager.CratePackItems[2].Amount;
     }
 }
