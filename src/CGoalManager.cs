@@ -133,18 +133,18 @@ public class CGoalManager : MonoBehaviour
 
 	public int GetNumCareerGoals()
 	{
-		int num = 0;
+		int count = 0;
 		for (int i = 0; i < CareerGoals.Count; i++)
 		{
 			for (int j = 0; j < CareerGoals[i].SpotGoals.Count; j++)
 			{
 				for (int k = 0; k < CareerGoals[i].SpotGoals[j].Goals.Count; k++)
 				{
-					num++;
+					count++;
 				}
 			}
 		}
-		return num;
+		return count;
 	}
 
 	/// <summary>
@@ -554,8 +554,8 @@ public class CGoalManager : MonoBehaviour
 
 	public void OnFinish()
 	{
-		bool flag = false;
-		int num = 0;
+		bool completedNow = false;
+		int completedCount = 0;
 		for (int i = 0; i < activeGoals.Count; i++)
 		{
 			if (!activeGoals[i].Completed)
@@ -566,7 +566,7 @@ public class CGoalManager : MonoBehaviour
 					// finish goal is otherwise advanced by one.
 					if (activeGoals[i].CurrentTimes >= (int)activeGoals[i].Times)
 					{
-						flag = true;
+						completedNow = true;
 						onCompletedGoal(activeGoals[i], i, false);
 					}
 					else if (activeGoals[i].GoalType == eGoalType.GOAL_FINISH)
@@ -577,14 +577,14 @@ public class CGoalManager : MonoBehaviour
 			}
 			if (activeGoals[i].Completed)
 			{
-				num++;
+				completedCount++;
 			}
 		}
-		if (flag)
+		if (completedNow)
 		{
 			// The sound is chosen by how many goals are completed in total, not by how many were
 			// completed now. Counts beyond 3 play nothing.
-			switch (num)
+			switch (completedCount)
 			{
 			case 1:
 				game.SoundManager.SoundEvent(CSoundManager.eSoundEvent.GOALCOMPLETE01);
@@ -973,20 +973,20 @@ public class CGoalManager : MonoBehaviour
 			{
 				continue;
 			}
-			bool flag = false;
+			bool matched = false;
 			if (string.Equals(cGoal.TrickName.ToLower(), "any"))
 			{
-				flag = true;
+				matched = true;
 			}
 			else
 			{
 				CSkaterAction action = game.SkaterActionManager.GetAction(game.SkaterActionManager.currentSkaterActionEnum);
 				if (string.Equals(cGoal.TrickName.ToLower(), action.DisplayName.ToLower()))
 				{
-					flag = true;
+					matched = true;
 				}
 			}
-			if (flag && cGoal.InOneGrab)
+			if (matched && cGoal.InOneGrab)
 			{
 				cGoal.GrabTime = 0f;
 			}
@@ -1176,15 +1176,14 @@ public class CGoalManager : MonoBehaviour
 
 	public int GetRegenCost()
 	{
-		int num = game.EndlessManager.BaseRegenGoalsCost;
-		int num2 = game.EndlessManager.MaxRegenGoalsCostMuliplier;
+		int baseCost = game.EndlessManager.BaseRegenGoalsCost;
+		int maxMultiplier = game.EndlessManager.MaxRegenGoalsCostMuliplier;
 		int endlessProgression = game.EndlessManager.GetEndlessProgression();
 		// Cost grows linearly from the base cost at progression 0 to base times the multiplier at
 		// progression 100. With a base of 500 and a multiplier of 4, progression 50 gives 500 + 50
 		// * 1500 / 100 = 1250, which rounds to 1300.
-		int i = (int)interpolate(endlessProgression, 0f, 100f, num, num * num2);
-		int result = round(i, 100);
-		return result;
+		int cost = (int)interpolate(endlessProgression, 0f, 100f, baseCost, baseCost * maxMultiplier);
+		return round(cost, 100);
 	}
 
 	public bool TryBuyGoal(int goalIndex, int cost)
@@ -1319,27 +1318,27 @@ public class CGoalManager : MonoBehaviour
 		cGoal.InOneCombo = false;
 		if (goalNode.Attribute("one_combo") != null)
 		{
-			cGoal.InOneCombo = ((goalNode.Attribute("one_combo").Value.ToLower() == "true") ? true : false);
+			cGoal.InOneCombo = goalNode.Attribute("one_combo").Value.ToLower() == "true";
 		}
 		cGoal.InOneJump = false;
 		if (goalNode.Attribute("one_jump") != null)
 		{
-			cGoal.InOneJump = ((goalNode.Attribute("one_jump").Value.ToLower() == "true") ? true : false);
+			cGoal.InOneJump = goalNode.Attribute("one_jump").Value.ToLower() == "true";
 		}
 		cGoal.InOneBalance = false;
 		if (goalNode.Attribute("one_balance") != null)
 		{
-			cGoal.InOneBalance = ((goalNode.Attribute("one_balance").Value.ToLower() == "true") ? true : false);
+			cGoal.InOneBalance = goalNode.Attribute("one_balance").Value.ToLower() == "true";
 		}
 		cGoal.InOneGrab = false;
 		if (goalNode.Attribute("one_grab") != null)
 		{
-			cGoal.InOneGrab = ((goalNode.Attribute("one_grab").Value.ToLower() == "true") ? true : false);
+			cGoal.InOneGrab = goalNode.Attribute("one_grab").Value.ToLower() == "true";
 		}
 		cGoal.AndFinish = false;
 		if (goalNode.Attribute("and_finish") != null)
 		{
-			cGoal.AndFinish = ((goalNode.Attribute("and_finish").Value.ToLower() == "true") ? true : false);
+			cGoal.AndFinish = goalNode.Attribute("and_finish").Value.ToLower() == "true";
 		}
 		if (goalNode.Attribute("description") != null)
 		{
@@ -1651,9 +1650,9 @@ public class CGoalManager : MonoBehaviour
 			// Outside the entry menu a score goal is measured against the running score, so the
 			// current score plus one base-score step is added on top of the rolled amount to keep
 			// the target ahead of the player.
-			int num = game.ScoreManager.BaseScore * game.ScoreManager.Multiplier;
-			int num2 = game.ScoreManager.Score + num;
-			cGoal.Amount = roundUp(cGoal.Amount + num2, 100);
+			int comboScore = game.ScoreManager.BaseScore * game.ScoreManager.Multiplier;
+			int runningScore = game.ScoreManager.Score + comboScore;
+			cGoal.Amount = roundUp(cGoal.Amount + runningScore, 100);
 		}
 		cGoal.Height = 0;
 		// The -1 default written by loadEndlessGoalType keeps Height at 0 when the XML gives no
@@ -1697,7 +1696,7 @@ public class CGoalManager : MonoBehaviour
 		bool completedBuyGoal = game.SaveManager.Save.CompletedBuyGoal;
 		bool completedUsePerk = game.SaveManager.Save.CompletedUsePerk;
 		// Daily-challenge goals are left out once the letter index reaches 5.
-		bool flag = game.RewardManager.LetterIndex >= 5;
+		bool lettersDone = game.RewardManager.LetterIndex >= 5;
 		newGoalTypes.Clear();
 		for (int i = 0; i < EndlessGoalTypePools.Count; i++)
 		{
@@ -1712,7 +1711,7 @@ public class CGoalManager : MonoBehaviour
 				CGoalType cGoalType = cGoalTypePool.GoalTypes[j];
 				// One-off goal kinds already completed in the save are skipped so they are not
 				// offered again.
-				if ((cGoalType.GoalType == eGoalType.GOAL_USEDRINK && completedUseDrink) || (cGoalType.GoalType == eGoalType.GOAL_BUYGOAL && completedBuyGoal) || (cGoalType.GoalType == eGoalType.GOAL_USEPERK && completedUsePerk) || (cGoalType.GoalType == eGoalType.GOAL_DODAILYCHALLENGE && flag))
+				if ((cGoalType.GoalType == eGoalType.GOAL_USEDRINK && completedUseDrink) || (cGoalType.GoalType == eGoalType.GOAL_BUYGOAL && completedBuyGoal) || (cGoalType.GoalType == eGoalType.GOAL_USEPERK && completedUsePerk) || (cGoalType.GoalType == eGoalType.GOAL_DODAILYCHALLENGE && lettersDone))
 				{
 					continue;
 				}
@@ -1828,19 +1827,18 @@ public class CGoalManager : MonoBehaviour
 		EndlessGoalTypePools.Clear();
 		XmlReader xmlReader = game.XmlManager.GetXmlReader(CXmlManager.eFile.Endless);
 		XDocument xDocument = XDocument.Load(xmlReader);
-		XElement xElement = xDocument.Element("endless");
-		XElement xElement2 = xElement.Element("goals");
-		foreach (XElement item in xElement2.Elements())
+		XElement endless = xDocument.Element("endless");
+		XElement goals = endless.Element("goals");
+		foreach (XElement poolNode in goals.Elements())
 		{
 			CGoalTypePool cGoalTypePool = new CGoalTypePool();
 			// Each pool covers an inclusive progression range taken from its min and max
 			// attributes.
-			cGoalTypePool.LevelRange = new Vector2((float)Convert.ToDouble(item.Attribute("min").Value, CultureInfo.InvariantCulture), (float)Convert.ToDouble(item.Attribute("max").Value, CultureInfo.InvariantCulture));
+			cGoalTypePool.LevelRange = new Vector2((float)Convert.ToDouble(poolNode.Attribute("min").Value, CultureInfo.InvariantCulture), (float)Convert.ToDouble(poolNode.Attribute("max").Value, CultureInfo.InvariantCulture));
 			cGoalTypePool.GoalTypes = new List<CGoalType>();
-			foreach (XElement item2 in item.Elements())
+			foreach (XElement goalNode in poolNode.Elements())
 			{
-				CGoalType item3 = loadEndlessGoalType(item2);
-				cGoalTypePool.GoalTypes.Add(item3);
+				cGoalTypePool.GoalTypes.Add(loadEndlessGoalType(goalNode));
 			}
 			EndlessGoalTypePools.Add(cGoalTypePool);
 		}
@@ -1894,46 +1892,46 @@ public class CGoalManager : MonoBehaviour
 		cGoalType.InOneRun = false;
 		if (goalNode.Attribute("one_run") != null)
 		{
-			cGoalType.InOneRun = ((goalNode.Attribute("one_run").Value.ToLower() == "true") ? true : false);
+			cGoalType.InOneRun = goalNode.Attribute("one_run").Value.ToLower() == "true";
 		}
 		cGoalType.InOneCombo = false;
 		if (goalNode.Attribute("one_combo") != null)
 		{
-			cGoalType.InOneCombo = ((goalNode.Attribute("one_combo").Value.ToLower() == "true") ? true : false);
+			cGoalType.InOneCombo = goalNode.Attribute("one_combo").Value.ToLower() == "true";
 		}
 		cGoalType.InOneJump = false;
 		if (goalNode.Attribute("one_jump") != null)
 		{
-			cGoalType.InOneJump = ((goalNode.Attribute("one_jump").Value.ToLower() == "true") ? true : false);
+			cGoalType.InOneJump = goalNode.Attribute("one_jump").Value.ToLower() == "true";
 		}
 		cGoalType.InOneBalance = false;
 		if (goalNode.Attribute("one_balance") != null)
 		{
-			cGoalType.InOneBalance = ((goalNode.Attribute("one_balance").Value.ToLower() == "true") ? true : false);
+			cGoalType.InOneBalance = goalNode.Attribute("one_balance").Value.ToLower() == "true";
 		}
 		cGoalType.InOneGrab = false;
 		if (goalNode.Attribute("one_grab") != null)
 		{
-			cGoalType.InOneGrab = ((goalNode.Attribute("one_grab").Value.ToLower() == "true") ? true : false);
+			cGoalType.InOneGrab = goalNode.Attribute("one_grab").Value.ToLower() == "true";
 		}
 		return cGoalType;
 	}
 
 	private void printEndlessGoalTypes()
 	{
-		int num = 1;
-		int num2 = 1;
+		int poolNumber = 1;
+		int typeNumber = 1;
 		Debug.Log("DEBUG: PRINTING ENDLESS GOAL TYPE POOLS");
 		foreach (CGoalTypePool endlessGoalTypePool in EndlessGoalTypePools)
 		{
-			num2 = 1;
-			Debug.Log(num + ") POOL RANGE min: " + endlessGoalTypePool.LevelRange.x + " max: " + endlessGoalTypePool.LevelRange.y);
+			typeNumber = 1;
+			Debug.Log(poolNumber + ") POOL RANGE min: " + endlessGoalTypePool.LevelRange.x + " max: " + endlessGoalTypePool.LevelRange.y);
 			foreach (CGoalType goalType in endlessGoalTypePool.GoalTypes)
 			{
-				Debug.Log(num + "-" + num2 + ") trick: " + goalType.TrickName + ", type: " + goalType.TrickType + ", times: " + goalType.TimesRange.x + "-" + goalType.TimesRange.y + ", height: " + goalType.HeightRange.x + "-" + goalType.HeightRange.y + ", distance: " + goalType.DistanceRange.x + "-" + goalType.DistanceRange.y + ", time: " + goalType.TimeRange.x + "-" + goalType.TimeRange.y + ", one run: " + goalType.InOneRun + ", one combo:" + goalType.InOneCombo + ", one jump:" + goalType.InOneJump);
-				num2++;
+				Debug.Log(poolNumber + "-" + typeNumber + ") trick: " + goalType.TrickName + ", type: " + goalType.TrickType + ", times: " + goalType.TimesRange.x + "-" + goalType.TimesRange.y + ", height: " + goalType.HeightRange.x + "-" + goalType.HeightRange.y + ", distance: " + goalType.DistanceRange.x + "-" + goalType.DistanceRange.y + ", time: " + goalType.TimeRange.x + "-" + goalType.TimeRange.y + ", one run: " + goalType.InOneRun + ", one combo:" + goalType.InOneCombo + ", one jump:" + goalType.InOneJump);
+				typeNumber++;
 			}
-			num++;
+			poolNumber++;
 		}
 	}
 
