@@ -75,11 +75,11 @@ public class CLanguageManager : MonoBehaviour
     {
         for (int i = 0; i < texts.Length; i++)
         {
-            TextMeshProUGUI val = texts[i];
+            TextMeshProUGUI text = texts[i];
             CLocText cLocText = new CLocText();
-            cLocText.String = val.text;
-            cLocText.Size = val.fontSize;
-            cLocText.Element = val;
+            cLocText.String = text.text;
+            cLocText.Size = text.fontSize;
+            cLocText.Element = text;
             LocTexts.Add(cLocText);
         }
     }
@@ -90,26 +90,26 @@ public class CLanguageManager : MonoBehaviour
     /// </summary>
     public void LocalizeDynamicString(string english, CLocText locText)
     {
-        bool flag = false;
-        TextAsset val = (TextAsset)((Object)Resources.Load("Localization/Localization", typeof(TextAsset)));
-        MemoryStream input = new MemoryStream(val.bytes);
+        bool found = false;
+        TextAsset localization = (TextAsset)Resources.Load("Localization/Localization", typeof(TextAsset));
+        MemoryStream input = new MemoryStream(localization.bytes);
         using (XmlReader source = XmlReader.Create(input))
         {
             XDocument xDocument = XDocument.Load(source);
-            foreach (XElement item in xDocument.Element((XName)"strings").Elements())
+            foreach (XElement item in xDocument.Element("strings").Elements())
             {
                 // Every row must carry an english attribute, or Value throws on null.
-                if (item.Attribute((XName)"english").Value == english)
+                if (item.Attribute("english").Value == english)
                 {
-                    flag = true;
+                    found = true;
                     setElementString(item, locText);
                     break;
                 }
             }
         }
-        val = null;
+        localization = null;
         input.Dispose();
-        if (!flag)
+        if (!found)
         {
             locText.Element.font = latinFont;
             locText.Element.fontSize = locText.Size;
@@ -123,8 +123,8 @@ public class CLanguageManager : MonoBehaviour
         game.SaveManager.Save.Language = (int)CurrentLanguage;
         // The language is saved before the texts are updated, so the choice persists even if a
         // lookup fails partway.
-        TextAsset val = (TextAsset)((Object)Resources.Load("Localization/Localization", typeof(TextAsset)));
-        MemoryStream memoryStream = new MemoryStream(val.bytes);
+        TextAsset localization = (TextAsset)Resources.Load("Localization/Localization", typeof(TextAsset));
+        MemoryStream memoryStream = new MemoryStream(localization.bytes);
         using (XmlReader source = XmlReader.Create(memoryStream))
         {
             XDocument xDocument = XDocument.Load(source);
@@ -133,9 +133,9 @@ public class CLanguageManager : MonoBehaviour
                 CLocText locText = LocTexts[i];
                 // A linear scan of all rows for each registered text, taking the first match.
                 // Texts with no row keep their current wording and font.
-                foreach (XElement item in xDocument.Element((XName)"strings").Elements())
+                foreach (XElement item in xDocument.Element("strings").Elements())
                 {
-                    if (locText.String == item.Attribute((XName)"english").Value)
+                    if (locText.String == item.Attribute("english").Value)
                     {
                         setElementString(item, locText);
                         break;
@@ -143,7 +143,7 @@ public class CLanguageManager : MonoBehaviour
                 }
             }
         }
-        val = null;
+        localization = null;
         memoryStream.Dispose();
     }
 
@@ -154,38 +154,38 @@ public class CLanguageManager : MonoBehaviour
             case eLocLanguages.LANG_ENGLISH:
                 locText.Element.font = latinFont;
                 locText.Element.fontSize = locText.Size;
-                locText.Element.text = translation.Attribute((XName)"english").Value;
+                locText.Element.text = translation.Attribute("english").Value;
                 break;
             case eLocLanguages.LANG_FRENCH:
                 locText.Element.font = latinFont;
                 locText.Element.fontSize = locText.Size;
-                locText.Element.text = translation.Attribute((XName)"french").Value;
+                locText.Element.text = translation.Attribute("french").Value;
                 break;
             case eLocLanguages.LANG_ITALIAN:
                 locText.Element.font = latinFont;
                 locText.Element.fontSize = locText.Size;
-                locText.Element.text = translation.Attribute((XName)"italian").Value;
+                locText.Element.text = translation.Attribute("italian").Value;
                 break;
             case eLocLanguages.LANG_GERMAN:
                 locText.Element.font = latinFont;
                 locText.Element.fontSize = locText.Size;
-                locText.Element.text = translation.Attribute((XName)"german").Value;
+                locText.Element.text = translation.Attribute("german").Value;
                 break;
             case eLocLanguages.LANG_SPANISH:
                 locText.Element.font = latinFont;
                 locText.Element.fontSize = locText.Size;
-                locText.Element.text = translation.Attribute((XName)"spanish").Value;
+                locText.Element.text = translation.Attribute("spanish").Value;
                 break;
             case eLocLanguages.LANG_PORTUGUESE:
                 locText.Element.font = latinFont;
                 locText.Element.fontSize = locText.Size;
-                locText.Element.text = translation.Attribute((XName)"portuguese").Value;
+                locText.Element.text = translation.Attribute("portuguese").Value;
                 break;
             case eLocLanguages.LANG_RUSSIAN:
                 // An untranslated row repeats the English text. It then keeps the Latin font and
                 // base size, since the Cyrillic or Chinese font and its size tweak are not
                 // applied.
-                if (translation.Attribute((XName)"russian").Value != translation.Attribute((XName)"english").Value)
+                if (translation.Attribute("russian").Value != translation.Attribute("english").Value)
                 {
                     locText.Element.font = cyrillicFont;
                     locText.Element.fontSize = locText.Size + cyrillicSizeTweak;
@@ -195,10 +195,10 @@ public class CLanguageManager : MonoBehaviour
                     locText.Element.font = latinFont;
                     locText.Element.fontSize = locText.Size;
                 }
-                locText.Element.text = translation.Attribute((XName)"russian").Value;
+                locText.Element.text = translation.Attribute("russian").Value;
                 break;
             case eLocLanguages.LANG_CHINESE:
-                if (translation.Attribute((XName)"chinese").Value != translation.Attribute((XName)"english").Value)
+                if (translation.Attribute("chinese").Value != translation.Attribute("english").Value)
                 {
                     locText.Element.font = chineseFont;
                     locText.Element.fontSize = locText.Size + chineseSizeTweak;
@@ -208,7 +208,7 @@ public class CLanguageManager : MonoBehaviour
                     locText.Element.font = latinFont;
                     locText.Element.fontSize = locText.Size;
                 }
-                locText.Element.text = translation.Attribute((XName)"chinese").Value;
+                locText.Element.text = translation.Attribute("chinese").Value;
                 break;
         }
     }
