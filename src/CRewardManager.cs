@@ -371,12 +371,12 @@ public class CRewardManager : MonoBehaviour
     }
 
     // The crate achievements read these save counters.
-    void countEarnedCrates(eRewardType crate, int num)
+    void countEarnedCrates(eRewardType crate, int count)
     {
         CSave save = game.SaveManager.Save;
-        if (crate == eRewardType.REWARD_EPICCRATE) save.EarnedEpicCrates = save.EarnedEpicCrates + num;
-        else if (crate == eRewardType.REWARD_RARECRATE) save.EarnedRareCrates = save.EarnedRareCrates + num;
-        else save.EarnedCommonCrates = save.EarnedCommonCrates + num;
+        if (crate == eRewardType.REWARD_EPICCRATE) save.EarnedEpicCrates = save.EarnedEpicCrates + count;
+        else if (crate == eRewardType.REWARD_RARECRATE) save.EarnedRareCrates = save.EarnedRareCrates + count;
+        else save.EarnedCommonCrates = save.EarnedCommonCrates + count;
     }
 
     void addUnlock(CUnlock unlock)
