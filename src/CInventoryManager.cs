@@ -182,40 +182,40 @@ public class CInventoryManager : MonoBehaviour
             coins += earnedCoins;
             game.SaveManager.Save.Coins = coins;
             game.SaveManager.Save.EarnedCoins = earnedCoins + (int)game.SaveManager.Save.EarnedCoins;
-            CUnlock item = new CUnlock();
-            item.UnlockType = CUnlock.eUnlockType.UNLOCK_COIN;
+            CUnlock coinUnlock = new CUnlock();
+            coinUnlock.UnlockType = CUnlock.eUnlockType.UNLOCK_COIN;
             if (game.SaveManager.Save.DoubledCoins)
             {
-                item.Text = "+" + earnedCoins / 2 + " X2!";
+                coinUnlock.Text = "+" + earnedCoins / 2 + " X2!";
                 updateCoinHud();
             }
             else
             {
-                item.Text = "+" + earnedCoins + "!";
+                coinUnlock.Text = "+" + earnedCoins + "!";
             }
             if (game.GameMode == CGame.eGameMode.MODE_CAREER)
             {
-                game.CareerManager.AddUnlockUnlockedThisRun(item);
+                game.CareerManager.AddUnlockUnlockedThisRun(coinUnlock);
             }
             else
             {
-                game.EndlessManager.AddUnlockUnlockedThisRun(item);
+                game.EndlessManager.AddUnlockUnlockedThisRun(coinUnlock);
             }
         }
         if (runDrinks > 0)
         {
             drinks += runDrinks;
             game.SaveManager.Save.Drinks = drinks;
-            CUnlock item2 = new CUnlock();
-            item2.UnlockType = CUnlock.eUnlockType.UNLOCK_DRINK;
-            item2.Text = "+" + runDrinks + "!";
+            CUnlock drinkUnlock = new CUnlock();
+            drinkUnlock.UnlockType = CUnlock.eUnlockType.UNLOCK_DRINK;
+            drinkUnlock.Text = "+" + runDrinks + "!";
             if (game.GameMode == CGame.eGameMode.MODE_CAREER)
             {
-                game.CareerManager.AddUnlockUnlockedThisRun(item2);
+                game.CareerManager.AddUnlockUnlockedThisRun(drinkUnlock);
             }
             else
             {
-                game.EndlessManager.AddUnlockUnlockedThisRun(item2);
+                game.EndlessManager.AddUnlockUnlockedThisRun(drinkUnlock);
             }
         }
         // These are cleared outside the if blocks, so zero or negative values never carry into the
