@@ -23,7 +23,7 @@ public class CMenuColorProfiles : MonoBehaviour
     for (int profileCount = 0; profileCount < Profiles.childCount; ++profileCount)
     {
       string activeProfileName = string.Empty;
-      Dictionary<string, Color> activeProfileColors = null;
+      Dictionary<string, Color> profileColorStrength = null;
       Transform profile = Profiles.GetChild(profileCount);
 
       for (int profileChild = 0; profileChild < profile.childCount; ++profileChild)
@@ -41,12 +41,11 @@ public class CMenuColorProfiles : MonoBehaviour
         else if (activeProfileName != string.Empty)
         {
           // Set profile colors
-          if (activeProfileColors == null)
+          if (profileColorStrength == null)
           {
-            activeProfileColors = new Dictionary<string, Color>();
-            game.ColorProfiles.Add(activeProfileName, activeProfileColors);
+            profileColorStrength = new Dictionary<string, Color>();
+            game.ColorProfiles.Add(activeProfileName, profileColorStrength);
           }
-          Dictionary<string, Color> profileColorStrength = activeProfileColors;
           
           for (int colorStrength = 0; colorStrength < profileChildTransform.childCount; ++colorStrength)
           {
